@@ -1,0 +1,70 @@
+using UnityEngine;
+using UnityEngine.UI;
+using DG.Tweening;
+
+public static class CheckVersion
+{
+    public static bool Checked;
+    public static bool NeedUpdate;
+    public static bool MaintenanceBreak;
+    public static string StoreURL;
+
+    public static void Check()
+    {
+    }
+}
+
+public class VersionCheckPopup : BasePopup
+{
+    public string NeedUpdateText;
+    public string MaintenanceBreakText;
+
+    public Text Message;
+
+    public override void Start()
+    {
+        base.Start();
+        setupOnClickEventforButton("OkButton", HandleOkay);
+
+        // NeedUpdate takes priority when both flags are set. If neither is set, Message keeps its
+        // prefab text.
+        if (CheckVersion.NeedUpdate) {
+            Message.text = NeedUpdateText;
+        } else if (CheckVersion.MaintenanceBreak) {
+            Message.text = MaintenanceBreakText;
+        }
+    }
+
+    /// <summary>
+    /// Back behaves like OK, so this popup can only be left through the store or a restart.
+    /// </summary>
+    public override void HandleBackButton()
+    {
+        HandleOkay();
+    }
+
+    void HandleOkay()
+    {
+        Debug.Log("handle version check: " + Application.version);
+        if (CheckVersion.NeedUpdate) {
+            GotoStore (CheckVersion.StoreURL);
+        } else {
+            Restart();
+        }
+    }
+
+    void Restart()
+    {
+        ClosePopup();
+        SceneManager.Instance.RestartGame(SceneManager.RestartReason.Unknown);
+    }
+
+    /// <summary>
+    /// The app quits right after opening the store link, so the outdated build stops running.
+    /// </summary>
+    void GotoStore(string url)
+    {
+        Application.OpenURL(url);
+        Application.Quit();
+    }
+}

@@ -1,0 +1,14 @@
+namespace backend
+{
+	/// <summary>
+	/// Each name matches one MessageReceiver callback.
+	/// </summary>
+	public enum ConnectionEvent
+	{
+		OnConnected,
+		OnConnectionFailed,
+		OnDisconnected,
+		OnMessageSent,
+		OnMessageReceived
+	}
+}
