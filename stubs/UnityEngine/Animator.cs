@@ -1,0 +1,93 @@
+// Stand-in for the Unity engine (UnityEngine): an Animator that only records what it is asked; no clips play.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum AnimatorControllerParameterType
+    {
+        Float = 1,
+        Int = 3,
+        Bool = 4,
+        Trigger = 9
+    }
+
+    public class AnimatorControllerParameter
+    {
+        public string name { get; set; }
+        public AnimatorControllerParameterType type { get; set; }
+    }
+
+    public struct AnimatorStateInfo
+    {
+        private readonly string stateName;
+
+        internal AnimatorStateInfo(string stateName)
+        {
+            this.stateName = stateName;
+        }
+
+        public bool IsName(string name)
+        {
+            return stateName != null && (name == stateName || name == "Base Layer." + stateName);
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        // The parameters in the order first set, with their last values; the state is the last trigger set.
+        internal List<AnimatorControllerParameter> parameterList = new List<AnimatorControllerParameter>();
+        internal Dictionary<string, object> values = new Dictionary<string, object>();
+        internal Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        internal string state;
+
+        public AnimatorControllerParameter[] parameters
+        {
+            get { return parameterList.ToArray(); }
+        }
+
+        public void SetTrigger(string name)
+        {
+            Set(name, AnimatorControllerParameterType.Trigger, true);
+            state = name;
+        }
+
+        public void SetBool(string name, bool value)
+        {
+            Set(name, AnimatorControllerParameterType.Bool, value);
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            Set(name, AnimatorControllerParameterType.Float, value);
+        }
+
+        public void SetInteger(string name, int value)
+        {
+            Set(name, AnimatorControllerParameterType.Int, value);
+        }
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            layerWeights[layerIndex] = weight;
+        }
+
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
+        {
+            return new AnimatorStateInfo(state);
+        }
+
+        public void Stop()
+        {
+        }
+
+        private void Set(string name, AnimatorControllerParameterType type, object value)
+        {
+            if (!values.ContainsKey(name))
+            {
+                parameterList.Add(new AnimatorControllerParameter { name = name, type = type });
+            }
+            values[name] = value;
+        }
+    }
+}

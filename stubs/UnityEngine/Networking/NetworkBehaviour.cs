@@ -1,0 +1,40 @@
+// Stand-in for Unity's UNET (UnityEngine.Networking): one process is server and client.
+using System;
+
+namespace UnityEngine.Networking
+{
+    public class NetworkBehaviour : MonoBehaviour
+    {
+        public bool isServer
+        {
+            get { return NetworkServer.active; }
+        }
+
+        public bool isClient
+        {
+            get { return NetworkClient.active; }
+        }
+
+        public NetworkConnection connectionToClient
+        {
+            get { return NetworkServer.localConnection; }
+        }
+
+        public virtual void OnStartClient()
+        {
+        }
+
+        public virtual void OnStartAuthority()
+        {
+        }
+
+        public virtual void OnStopAuthority()
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SyncVarAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for Unity's UNET (UnityEngine.Networking): one process is server and client.
+using System.Collections.Generic;
+using UnityEngine.Networking.Match;
+
+namespace UnityEngine.Networking
+{
+    public class NetworkManager : MonoBehaviour
+    {
+        public static NetworkManager singleton;
+
+        public NetworkMatch matchMaker;
+        public List<MatchDesc> matches;
+        public bool isNetworkActive;
+
+        private void Awake()
+        {
+            singleton = this;
+        }
+
+        public virtual NetworkClient StartHost()
+        {
+            if (NetworkServer.active)
+            {
+                Debug.LogError("StartServer listen failed.");
+                return null;
+            }
+            NetworkServer.Listen();
+            NetworkClient.active = true;
+            isNetworkActive = true;
+            return new NetworkClient();
+        }
+
+        public void StopHost()
+        {
+            NetworkServer.Shutdown();
+            StopClient();
+        }
+
+        public void StopClient()
+        {
+            isNetworkActive = false;
+            NetworkClient.active = false;
+            StopMatchMaker();
+            NetworkServer.DestroySpawnedObjects();
+        }
+
+        public void StartMatchMaker()
+        {
+            matchMaker = gameObject.AddComponent<NetworkMatch>();
+        }
+
+        public void StopMatchMaker()
+        {
+            if (matchMaker != null)
+            {
+                Destroy(matchMaker);
+                matchMaker = null;
+            }
+            matches = null;
+        }
+
+        public virtual void OnMatchCreate(CreateMatchResponse matchInfo)
+        {
+            if (!matchInfo.success)
+            {
+                Debug.LogError("Create Failed:" + matchInfo);
+                return;
+            }
+            StartHost();
+        }
+
+        public virtual void OnMatchJoined(JoinMatchResponse matchInfo)
+        {
+            if (!matchInfo.success)
+            {
+                Debug.LogError("Join Failed:" + matchInfo);
+                return;
+            }
+            NetworkClient.active = true;
+            isNetworkActive = true;
+        }
+
+        public virtual void OnMatchList(ListMatchResponse matchList)
+        {
+            matches = matchList.matches;
+        }
+    }
+}
