@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using com.supersonicads.sdk;
-using AnalyticsController;
 using Facebook.Unity;
 using Newtonsoft.Json.Linq;
 using backend;

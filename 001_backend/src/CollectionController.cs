@@ -347,7 +347,7 @@ public class CollectionController : MonoBehaviour
 			// stacks must hold at least StackLocations.Length entries. Filling stops once that
 			// many sets are placed or the sets run out.
 			PogStack stack = stacks[locCount];
-			stack.SetStackData(pair.Value, setCap: true);
+			stack.SetStackData(pair.Value, updateUI: true);
 
 			// update pogstackUI
 			stack.UpdatePogStackUI();

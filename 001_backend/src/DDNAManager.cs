@@ -168,7 +168,7 @@ public class DDNAManager : MonoBehaviour
 
 	string GetCurrentSceneName()
 	{
-		return SceneManager.GetActiveScene().name;
+		return UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 	}
 
 	string GetMusic()

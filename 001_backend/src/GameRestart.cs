@@ -14,7 +14,7 @@ public class GameRestart : MonoBehaviour {
     {
         // The network is shut down before the active scene reloads by name.
         ResetNetwork();
-        SceneManager.LoadScene(SceneManager.GetActiveScene().name);
+        UnityEngine.SceneManagement.SceneManager.LoadScene(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
     public void ResetNetwork()

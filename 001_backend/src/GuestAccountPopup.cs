@@ -40,7 +40,7 @@ public class GuestAccountPopup : BasePopup {
 			MiniLoaderController.Instance.SpawnInGameLoader (true);
 			backend.AnalyticsHelper.Instance.StartTimer (backend.AnalyticsHelper.TimerReason.Welcome);
 			backend.UserManager.Instance.User.RegisterFacebook (result => {
-				if (result == backend.User.LoginResult.SUCCESS) {
+				if (result == backend.User.LoginResult.Success) {
 					Main.Instance.AccountLogin = true;					
 					SceneManager.Instance.LoadScene (SceneManager.SceneToLoad.MainScene, true);
 				} else {
@@ -64,7 +64,7 @@ public class GuestAccountPopup : BasePopup {
 		backend.UserManager.Instance.User.RegisterGuest (result => {
 			// On success, the account login is marked and the main scene loads. Failure is only
 			// logged.
-			if (result == backend.User.LoginResult.SUCCESS) {
+			if (result == backend.User.LoginResult.Success) {
 				Main.Instance.AccountLogin = true;
 				SceneManager.Instance.LoadScene (SceneManager.SceneToLoad.MainScene, true);
 			} else {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using ArabicSupport;
 
 /// <summary>
 /// Adds nothing to BasePopup; all behaviour is inherited.

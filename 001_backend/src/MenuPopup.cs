@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using backend;
-using backend.Transactions;
 
 /// <summary>
 /// Settings menu popup. While it is open, PvP is marked unavailable. ClosePopup restores PvP

@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.Assertions;
-using StorageSpace;
 
 /// <summary>
 /// Cap positions, scales and the UI bounce are recomputed every frame from the controller fields.

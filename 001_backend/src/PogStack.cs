@@ -872,6 +872,6 @@ public class PogStack : MonoBehaviour
 
         CapStatus capStatus = UserManager.Instance.User.GetCapStatus(capId);
         // Both not-owned and new count as newly seen.
-        ATManager.Instance.RecordCollectionCapTapped(cap, capStatus == CapStatus.NotOwned || capStatus == CapStatus.New);
+        ATManager.Instance.RecordCollectionCapTapped(cap, capStatus == CapStatus.DoesntHave || capStatus == CapStatus.New);
     }
 }

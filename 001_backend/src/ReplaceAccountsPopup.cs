@@ -85,9 +85,9 @@ public class ReplaceAccountsPopup : BasePopup {
             // Send message to server to inform to choose Guest progress
             UserManager.Instance.User.SwitchGuestToFacebook (FacebookManager.Instance.FacebookId, 
                                                              UserManager.Instance.User.PlayerID, (User.LoginResult result) => {
-                // Only a SUCCESS result restarts the game. On any other result the popup is
+                // Only a Success result restarts the game. On any other result the popup is
                 // already closed, nothing restarts, and the toggle choice is lost.
-                if(result == User.LoginResult.SUCCESS) {
+                if(result == User.LoginResult.Success) {
                     if(ATManager.Instance != null) { ATManager.Instance.RecordChooseGuestProgress(guestUser, fbUser); }
                     BackendService.Instance.Disconnect ();
                     SceneManager.Instance.RestartGame (SceneManager.RestartReason.ChooseGuestProgress);

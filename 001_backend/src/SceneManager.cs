@@ -1,12 +1,10 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using TrueSync;
 using backend;
 using System;
 using System.Linq;
 using UnityEngine.SceneManagement;
-using com.solsara.bingo.pandora;
 
 /// <summary>
 /// Persistent singleton that switches scenes and performs full restarts. The static cover-up loader

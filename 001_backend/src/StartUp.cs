@@ -1,5 +1,4 @@
 using backend;
-using Stores;
 using UnityEngine;
 
 /// <summary>

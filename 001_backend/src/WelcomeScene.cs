@@ -31,7 +31,7 @@ public class WelcomeScene : MonoBehaviour
 			}
 		}
 
-		PopupManager.Instance.SpawnPopup("WelcomeGUI", addCamera : false, addReferenceResolution : true);
+		PopupManager.Instance.SpawnPopup("WelcomeGUI", false, true);
 	}
 
 	void initGooglePlayservice()

@@ -99,7 +99,7 @@ namespace backend
 
         /// <summary>
         /// Requests go out strictly in order, one at a time. Only the head is sent, and only while
-        /// it is Idle.
+        /// it is Inactive.
         /// </summary>
         public void SendRequest(Request request)
         {
@@ -314,9 +314,9 @@ namespace backend
 
         private void UpdateQueue()
         {
-            // A request already in flight is not Idle, so it is not resent. The next request goes
+            // A request already in flight is not Inactive, so it is not resent. The next request goes
             // out when the previous one's response dequeues it.
-            if (msgCenter.IsConnected() && (this.pendingRequests.Count > 0) && (this.pendingRequests.Peek().Status == RequestStatus.Idle))
+            if (msgCenter.IsConnected() && (this.pendingRequests.Count > 0) && (this.pendingRequests.Peek().Status == RequestStatus.Inactive))
             {
                 msgCenter.SendMessage(this.pendingRequests.Peek());
             }

@@ -196,7 +196,7 @@ namespace backend
 
         public void OnOpenPack(bool premium, int amount)
         {
-            this.OnCollected(premium ? MissionType.mission_open_premium_pack : MissionType.mission_open_standard_pack, amount);
+            this.OnCollected(premium ? MissionType.mission_premium_pack : MissionType.mission_normal_pack, amount);
         }
 
         public void OnAcceptPVP()

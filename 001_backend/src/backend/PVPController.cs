@@ -188,7 +188,7 @@ namespace backend
 		{
 			ResponseRequest r = response as ResponseRequest;
 			if (r != null) {
-				JObject jo = r.JsonData;
+				JObject jo = (JObject)r.JsonData;
 				int totalWon = jo["user"]["total_win"].ToObject<int>();
 				UserManager.Instance.User.UpdateTotalWin(totalWon);
 
@@ -429,7 +429,7 @@ namespace backend
 						SpaceController.Instance.JoinPrivateMatch (this.invitation.StreetID, pvpMatch.RoomID,
 							pvpMatch.RoomPassword, Region, false);
 					}
-					user.Missions.OnAcceptPVP();
+					this.user.Missions.OnAcceptPVP();
 				} else {
 					PopupManager.Instance.SpawnPopup("NoPlayerFoundPopup", 
 						false, false, false);
@@ -520,7 +520,7 @@ namespace backend
 				autoDecline = (inv.reason == PVPDeclineReason.Auto), doNotDisturb = (inv.reason == PVPDeclineReason.DontDisturb), invitorID = inv.PlayerID }, response => {
 					ResponseRequest r = response as ResponseRequest;
 					if (r != null) {
-						JObject jo = r.JsonData;
+						JObject jo = (JObject)r.JsonData;
 						bool declined = jo["declined"].ToObject<bool>();
 						commands.Finish(true);
 					} else {
@@ -564,7 +564,7 @@ namespace backend
 				new SendPVPInvite.Params { playerID = user.PlayerID, streetID = cmd.param.ToString () }, response => {
 					ResponseRequest r = response as ResponseRequest;
 					if (r != null) {
-						JObject jarr = r.JsonData;
+						JObject jarr = (JObject)r.JsonData;
 
 						bool invited = jarr ["invited"].ToObject<bool> ();
 						string playerId = jarr ["player_id_invited"].ToObject<string> ();
@@ -600,7 +600,7 @@ namespace backend
 					invitedPlayerID = cmd.param.ToString() }, response => {
 						ResponseRequest r = response as ResponseRequest;
 						if (r != null) {
-							JObject jo = r.JsonData;
+							JObject jo = (JObject)r.JsonData;
 							bool cancelled = jo["cancelled"].ToObject<bool>();
 							commands.Finish(cancelled);
 							invitedPlayerID = null;

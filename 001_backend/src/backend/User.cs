@@ -821,7 +821,7 @@ namespace backend
             {
                 // Locked takes precedence over the new flag, so a locked cap reports Locked even
                 // when NewUnlocked is 1.
-                return cap.Locked == 1 ? CapStatus.Locked : (cap.NewUnlocked == 1 ? CapStatus.NewCap : CapStatus.HaveCap);
+                return cap.Locked == 1 ? CapStatus.Locked : (cap.NewUnlocked == 1 ? CapStatus.New : CapStatus.Normal);
             }
             return CapStatus.DoesntHave;
         }
