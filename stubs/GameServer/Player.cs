@@ -1,0 +1,204 @@
+// Stand-in for the game's server: plain, players in memory, answers the client's wire protocol. This is a player record.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    /// <summary>
+    /// One player, kept in memory only. The field names follow the wire names of the user block
+    /// (User.ParseUserData and the models Cap, Slammer, Achievement, InviteRewards, RewardPacksData).
+    /// </summary>
+    public class Player
+    {
+        public string PlayerId;
+        public string FbId;
+        /// <summary>As the client sent it: already URI-escaped.</summary>
+        public string DisplayName;
+        public string Region;
+        public DateTime CreatedAt;
+        public string LastSlamCount;
+        public int Slams;
+        public int Xp;
+        public int Tier;
+        public int Bills;
+        public int Coins;
+        public int SlammerId;
+        public int Level;
+        public int TotalDraw;
+        public int TotalWin;
+        public int TotalLose;
+        public int Combo;
+        public float TotalUsdSpent;
+        /// <summary>cap_id → amount.</summary>
+        public SortedDictionary<int, int> Caps = new SortedDictionary<int, int>();
+        /// <summary>slammer_id → status, as the SlammerStatus names (Locked, Available, Equipped).</summary>
+        public SortedDictionary<int, string> Slammers = new SortedDictionary<int, string>();
+        public List<MissionSlot> Missions = new List<MissionSlot>();
+        public JArray Achievements = new JArray();
+        public int InstallReward;
+        public int ReferralReward;
+        public List<string> Inviters = new List<string>();
+        public int FreePackAmount;
+        public int LootPackAmount;
+        public int LootPackPvpWins;
+        public long LastFreePackClaimTime;
+        public long LastLootPackClaimTime;
+        /// <summary>The last send_device_info and send_facebook_info parameters, as sent.</summary>
+        public Dictionary<string, string> DeviceInfo = new Dictionary<string, string>();
+        public Dictionary<string, string> FacebookInfo = new Dictionary<string, string>();
+
+        public class MissionSlot
+        {
+            public int MissionId;
+            public string MissionType;
+            public int Slot;
+            public bool Locked;
+            public int ConditionValue;
+            public DateTime RenewTimestamp;
+        }
+
+        /// <summary>
+        /// A new player: the values of the data's "new_player" (coins, bills, xp, level, tier,
+        /// slammer_id, free_pack_amount), slams = max_slam_refillable, the caps of starter_caps_1 (a
+        /// repeated id adds to its amount), the equipped slammer, and the first three missions of the
+        /// data in slots 1 to 3, unlocked.
+        /// </summary>
+        public static Player Create(GameData data, string playerId, string fbId, string displayName, string region)
+        {
+            DateTime now = DateTime.UtcNow;
+            Player p = new Player();
+            p.PlayerId = playerId;
+            p.FbId = fbId;
+            p.DisplayName = displayName;
+            p.Region = region;
+            p.CreatedAt = new DateTime(now.Ticks - now.Ticks % TimeSpan.TicksPerMillisecond, DateTimeKind.Utc);
+            p.LastSlamCount = new DateTimeOffset(p.CreatedAt).ToUnixTimeMilliseconds().ToString(CultureInfo.InvariantCulture);
+            p.Coins = data.StartValue("coins", 500);
+            p.Bills = data.StartValue("bills", 10);
+            p.Xp = data.StartValue("xp", 0);
+            p.Level = data.StartValue("level", 1);
+            p.Tier = data.StartValue("tier", 1);
+            p.SlammerId = data.StartValue("slammer_id", 0);
+            p.Slams = data.StartValue("max_slam_refillable", 10);
+            p.FreePackAmount = data.StartValue("free_pack_amount", 0);
+            p.LastFreePackClaimTime = new DateTimeOffset(p.CreatedAt).ToUnixTimeMilliseconds();
+            foreach (int capId in data.ConfigArray("starter_caps_1"))
+            {
+                int amount;
+                p.Caps.TryGetValue(capId, out amount);
+                p.Caps[capId] = amount + 1;
+            }
+            p.Slammers[p.SlammerId] = "Equipped";
+            int slot = 1;
+            foreach (JToken mission in data.Items("mission"))
+            {
+                if (slot > 3)
+                {
+                    break;
+                }
+                p.Missions.Add(new MissionSlot
+                {
+                    MissionId = (int)mission["mission_id"],
+                    MissionType = (string)mission["mission_type"],
+                    Slot = slot,
+                    Locked = false,
+                    ConditionValue = 0,
+                    RenewTimestamp = p.CreatedAt
+                });
+                slot++;
+            }
+            return p;
+        }
+
+        /// <summary>
+        /// The user block of register_user, get_user and get_facebook_user: every key
+        /// User.ParseUserData reads, in its order.
+        /// </summary>
+        public JObject UserBlock(GameData data)
+        {
+            JObject user = new JObject();
+            user["display_name"] = DisplayName;
+            user["player_id"] = PlayerId;
+            user["fb_id"] = FbId;
+            user["last_slam_count"] = LastSlamCount;
+            user["slams"] = Slams;
+            user["xp"] = Xp;
+            user["tier"] = Tier;
+            user["bills"] = Bills;
+            user["coins"] = Coins;
+            user["slammer_id"] = SlammerId;
+            user["level"] = Level;
+            user["total_draw"] = TotalDraw;
+            user["total_win"] = TotalWin;
+            user["total_lose"] = TotalLose;
+            user["combo"] = Combo;
+            user["total_usd_spent"] = TotalUsdSpent;
+            user["region"] = Region;
+            user["created_at"] = Iso(CreatedAt);
+
+            JArray missions = new JArray();
+            foreach (MissionSlot m in Missions)
+            {
+                missions.Add(new JObject
+                {
+                    ["mission_id"] = m.MissionId,
+                    ["locked"] = m.Locked,
+                    ["condition_value"] = m.ConditionValue,
+                    ["renew_timestamp"] = Iso(m.RenewTimestamp),
+                    ["slot"] = m.Slot,
+                    ["mission_type"] = m.MissionType
+                });
+            }
+
+            JArray caps = new JArray();
+            foreach (KeyValuePair<int, int> cap in Caps)
+            {
+                caps.Add(new JObject
+                {
+                    ["cap_id"] = cap.Key,
+                    ["set_id"] = data.CapSet(cap.Key),
+                    ["amount"] = cap.Value,
+                    ["locked"] = 0,
+                    ["new_unlocked"] = 0
+                });
+            }
+
+            JArray slammers = new JArray();
+            foreach (KeyValuePair<int, string> slammer in Slammers)
+            {
+                slammers.Add(new JObject { ["slammer_id"] = slammer.Key, ["status"] = slammer.Value });
+            }
+
+            return new JObject
+            {
+                ["user"] = user,
+                ["missions"] = missions,
+                ["invite_rewards"] = new JObject
+                {
+                    ["install_reward"] = InstallReward,
+                    ["referral_reward"] = ReferralReward,
+                    ["inviters"] = new JArray(Inviters.ToArray())
+                },
+                ["caps"] = caps,
+                ["achievements"] = Achievements.DeepClone(),
+                ["slammers"] = slammers,
+                ["rewards"] = new JObject
+                {
+                    ["free_pack_amount"] = FreePackAmount,
+                    ["loot_pack_amount"] = LootPackAmount,
+                    ["loot_pack_pvp_wins"] = LootPackPvpWins,
+                    ["last_free_pack_claim_time"] = LastFreePackClaimTime,
+                    ["last_loot_pack_claim_time"] = LastLootPackClaimTime
+                }
+            };
+        }
+
+        /// <summary>UTC, ISO 8601 with milliseconds, e.g. "2024-05-01T12:00:00.123Z".</summary>
+        private static string Iso(DateTime time)
+        {
+            return time.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
+        }
+    }
+}
