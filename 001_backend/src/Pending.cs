@@ -82,18 +82,6 @@ public class PogsManager : NetworkBehaviour
     public void WantRematch() { throw new NotImplementedException("pending"); }
 }
 
-public class PogsSpawner : MonoBehaviour
-{
-    public static PogsSpawner Instance;
-    public bool FixedStackOffset;
-    public List<Transform> Pogs = new List<Transform>();
-
-    public static void ClearTextureFromCache() { throw new NotImplementedException("pending"); }
-    public static Texture GetPogTextureFromCache(string pogId) { throw new NotImplementedException("pending"); }
-    public static bool IsFaceUp(Transform pog) { throw new NotImplementedException("pending"); }
-    public void AddPog(Transform pog) { throw new NotImplementedException("pending"); }
-}
-
 public class PogSlammer : MonoBehaviour
 {
     public static PogSlammer Instance;
@@ -176,21 +164,6 @@ public class FBInviteElement : MonoBehaviour
     public event Action<bool> OnSelectValueChanged;
 
     public void SetData(backend.InvitableFriend friend, int index) { throw new NotImplementedException("pending"); }
-}
-
-public class ErrorPopup : BasePopup
-{
-    public class ErrorMessage
-    {
-        public string Title;
-        public string Message;
-        public string ButtonText;
-        public string URL;
-        public int ErrorCode;
-    }
-
-    public static void Create(ErrorMessage message) { throw new NotImplementedException("pending"); }
-    public static bool IsErrorPopupDisplayed() { throw new NotImplementedException("pending"); }
 }
 
 public abstract class CurrencyCounter : MonoBehaviour
@@ -306,17 +279,6 @@ public class BezierSpline : MonoBehaviour
     public Vector3 GetPoint(float t) { throw new NotImplementedException("pending"); }
 }
 
-public interface IUniqueIDProducer
-{
-    string GetDeviceID();
-    string GetAdvertisingID();
-    string GetPlatformID();
-}
-
-public class AchievementEventData
-{
-}
-
 public class MainSceneUIManager : BaseUIManager
 {
     public static MainSceneUIManager Instance;
@@ -354,20 +316,6 @@ public class UserDataHelper : MonoBehaviour
     public int GetEXPForLevel(int level) { throw new NotImplementedException("pending"); }
 }
 
-public class GooglePlayServiceManager
-{
-    public bool IsSignin { get { throw new NotImplementedException("pending"); } }
-
-    public static void Init() { throw new NotImplementedException("pending"); }
-    public static GooglePlayServiceManager Getinstance() { throw new NotImplementedException("pending"); }
-    public void SignIn() { throw new NotImplementedException("pending"); }
-    public void SignOut() { throw new NotImplementedException("pending"); }
-    public bool ShouldWaitforSigninPopup() { throw new NotImplementedException("pending"); }
-    public void SetupLoginLogoutCallback(Action<bool> login, Action logout) { throw new NotImplementedException("pending"); }
-    public void ShowAchievementUI() { throw new NotImplementedException("pending"); }
-    public void UnlockAchievement(string id) { throw new NotImplementedException("pending"); }
-}
-
 public static class Rnd
 {
     public static float Range(float power) { throw new NotImplementedException("pending"); }
@@ -384,50 +332,6 @@ public static class Bezier
     public static Vector3 GetFirstDerivative(Vector3 p0, Vector3 p1, Vector3 p2, Vector3 p3, float t) { throw new NotImplementedException("pending"); }
 }
 
-public class IAPManager : MonoBehaviour
-{
-    public class Product
-    {
-        public string ProductId;
-        public string LocalPriceString;
-        public int SlamAmount;
-    }
-
-    public static IAPManager Instance;
-    public Product[] StoreSlamProducts;
-    public bool IsShowingPurchasePopup;
-    public event Action<string> PurchaseComplete;
-    public event Action<string, int> PurchaseFailed;
-
-    public void FetchProducts() { throw new NotImplementedException("pending"); }
-    public void BuyProductID(string productId) { throw new NotImplementedException("pending"); }
-    public string GetProductType(string productId) { throw new NotImplementedException("pending"); }
-    public Dictionary<string, string> GetProductInfo(string productType, string productId) { throw new NotImplementedException("pending"); }
-}
-
-public class AchievementManager
-{
-    public static void Init() { throw new NotImplementedException("pending"); }
-    public static AchievementManager GetInstance() { throw new NotImplementedException("pending"); }
-    public void LoadAchievementStatus() { throw new NotImplementedException("pending"); }
-    public void SaveAndUnlockAchievement(AchievementEventDefinition.EventDataType type) { throw new NotImplementedException("pending"); }
-    public void SaveAndUnlockAllAchievement() { throw new NotImplementedException("pending"); }
-    public void ForceCompleteAchievementType(AchievementEventDefinition.EventDataType type) { throw new NotImplementedException("pending"); }
-}
-
-public class AchievementEventDefinition
-{
-    public enum EventDataType { CheckpointOnboard, SlammerCount }
-}
-
-public class UniqueIdentifiers
-{
-    public static UniqueIdentifiers Inst;
-
-    public string GetDeviceID() { throw new NotImplementedException("pending"); }
-    public string GetAdvertisingID() { throw new NotImplementedException("pending"); }
-}
-
 public class ProfilePicFactory : MonoBehaviour
 {
     public static ProfilePicFactory Instance;
@@ -441,14 +345,6 @@ public class ProfilePicFactory : MonoBehaviour
 public static class Anim
 {
     public static float PlayWithIntervals(float controller, float duration, int order, AnimationCurve curve, int count) { throw new NotImplementedException("pending"); }
-}
-
-public class LoadingBarController : MonoBehaviour
-{
-    public static LoadingBarController Instance;
-
-    public void SetStatus(string status) { throw new NotImplementedException("pending"); }
-    public void HideLoadingBar(bool animate) { throw new NotImplementedException("pending"); }
 }
 
 public class InvitePopup : BasePopup
@@ -495,41 +391,6 @@ public class InvitationSentPopup : BasePopup
     public void SetText(int slams) { throw new NotImplementedException("pending"); }
 }
 
-public abstract class AbstractAdsController
-{
-    public delegate void RecieveCheckPlacementCallback(string placementName, bool avaliable);
-    public class RewardData
-    {
-        public string Name;
-        public int Quantity;
-    }
-
-    protected static AbstractAdsController instance;
-    protected bool videoAdsAvaliable;
-    protected string CurrentPlacement;
-    protected Action<string, string, int> recieveRewardCallback;
-
-    public static AbstractAdsController GetInstance() { throw new NotImplementedException("pending"); }
-    public void Pause() { throw new NotImplementedException("pending"); }
-    public void Resume() { throw new NotImplementedException("pending"); }
-    public void ShowAds(string placementName, Action<string> failCallback) { throw new NotImplementedException("pending"); }
-    public void IsAdsAvaliable(string placementName, RecieveCheckPlacementCallback callback) { throw new NotImplementedException("pending"); }
-    public bool RegisterVideoAvailability(Action<bool> callback) { throw new NotImplementedException("pending"); }
-    public void UnregisterVideoAvailability(Action<bool> callback) { throw new NotImplementedException("pending"); }
-    public void RegisterVideoClosedEvent(Action callback) { throw new NotImplementedException("pending"); }
-    public void UnregisterVideoClosedEvent(Action callback) { throw new NotImplementedException("pending"); }
-    public void SetupRecieveRewardCallback(Action<string, string, int> callback) { throw new NotImplementedException("pending"); }
-    public virtual RewardData GetRewardTypeAndQuantity(string placementName) { throw new NotImplementedException("pending"); }
-    protected bool isSupportPlatform() { throw new NotImplementedException("pending"); }
-    protected virtual void checkisPlacementAvaliableFromServer(string placementName, RecieveCheckPlacementCallback callback) { throw new NotImplementedException("pending"); }
-    protected virtual void debugRewardItemCallback(string placementName) { throw new NotImplementedException("pending"); }
-    protected virtual void videoRewardClaimEvent(SupersonicPlacement placement) { throw new NotImplementedException("pending"); }
-    protected virtual void videoRewardInitSuccessEvent() { throw new NotImplementedException("pending"); }
-    protected virtual void videoRewardInitFailEvent(SupersonicError error) { throw new NotImplementedException("pending"); }
-    protected virtual void videoRewardOpenedEvent() { throw new NotImplementedException("pending"); }
-    protected virtual void videoRewardClosedEvent() { throw new NotImplementedException("pending"); }
-}
-
 public static class StringLocalizeExtensions
 {
     public static string Localize(this string term) { throw new NotImplementedException("pending"); }
@@ -537,139 +398,4 @@ public static class StringLocalizeExtensions
 
 namespace backend
 {
-    public class NameConverter : JsonConverter
-    {
-        public override bool CanConvert(Type objectType) { throw new NotImplementedException("pending"); }
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) { throw new NotImplementedException("pending"); }
-        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotImplementedException("pending"); }
-    }
-
-    public class EnumConverter<T> : JsonConverter
-    {
-        public override bool CanConvert(Type objectType) { throw new NotImplementedException("pending"); }
-        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer) { throw new NotImplementedException("pending"); }
-        public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) { throw new NotImplementedException("pending"); }
-    }
-
-    public class InvitableFriend
-    {
-        public string name;
-
-        public InvitableFriend(string id, string name, string pictureUrl) { throw new NotImplementedException("pending"); }
-    }
-
-    public class InvitableFriendList
-    {
-        public InvitableFriend[] invitableFriends;
-        public string nextUrl;
-        public string prevUrl;
-
-        public InvitableFriend this[int index] { get { throw new NotImplementedException("pending"); } }
-    }
-
-    public class ClearStackBonus
-    {
-        public int CapsFlippedCoinBonus;
-        public int SkillRatingCoinBonus;
-        public int BillFirstDailyStack;
-    }
-
-    public class Achievement
-    {
-        public string AchievementID;
-        public int GoalPoint;
-        public int CurrentPoint;
-        public int FinishUpdate;
-    }
-
-    public class Cap
-    {
-        public int CapID;
-        public int SetID;
-        public int Amount;
-        public int Locked;
-        public int NewUnlocked;
-    }
-
-    public class Slammer
-    {
-        public int SlammerID;
-        public SlammerStatus Status;
-    }
-
-    public class RewardPacksData
-    {
-        public long ServerTimeMS;
-        public float LocalTime;
-        public int FreePackAmount;
-        public int LootPackAmount;
-        public int LootPackPVPWins;
-        public long LastFreePackClaimTimeMS;
-        public long LastLootPackClaimTimeMS;
-    }
-
-    public class InviteRewards
-    {
-        public int InstallReward;
-        public int ReferralReward;
-        public List<string> Inviters;
-    }
-
-    public class UserManager : MonoBehaviour
-    {
-        public static UserManager Instance;
-        public static string UserDataPath { get { throw new NotImplementedException("pending"); } }
-        public User User;
-
-        public void Initialize(Action onInitialized) { throw new NotImplementedException("pending"); }
-        public void Reset() { throw new NotImplementedException("pending"); }
-        public void ForceLogoutNextSession() { throw new NotImplementedException("pending"); }
-        public void OnFatalError(int errorCode) { throw new NotImplementedException("pending"); }
-    }
-
-    public static class Utils
-    {
-        public static T ParseProperty<T>(JToken json, string key, T defaultValue) { throw new NotImplementedException("pending"); }
-        public static string StringArrayToString<T>(IEnumerable<T> items, bool quote = false) { throw new NotImplementedException("pending"); }
-        public static List<string> ConvertStringToStringList(string s) { throw new NotImplementedException("pending"); }
-        public static long GetTimestampMS() { throw new NotImplementedException("pending"); }
-        public static long GetTimestampMS(DateTime dateTime) { throw new NotImplementedException("pending"); }
-        public static DateTime GetDateTimeFromMS(long ms) { throw new NotImplementedException("pending"); }
-        public static float ToSeconds(long ms) { throw new NotImplementedException("pending"); }
-        public static string DecompressGzip(string compressed) { throw new NotImplementedException("pending"); }
-        public static JToken DecompressResponse(string compressed) { throw new NotImplementedException("pending"); }
-        public static bool ExistsFile(string path) { throw new NotImplementedException("pending"); }
-        public static void CreateDirectory(string path) { throw new NotImplementedException("pending"); }
-        public static void DeleteFile(string path) { throw new NotImplementedException("pending"); }
-        public static byte[] ReadBinaryFile(string path) { throw new NotImplementedException("pending"); }
-        public static void WriteBinaryFile(string path, byte[] data) { throw new NotImplementedException("pending"); }
-        public static string ReadTextFile(string path, string password = null) { throw new NotImplementedException("pending"); }
-        public static void WriteTextFile(string path, string text, string password = null) { throw new NotImplementedException("pending"); }
-        public static T ReadJSONFile<T>(string path, string password = null) { throw new NotImplementedException("pending"); }
-        public static void WriteJSONFile<T>(string path, T obj, string password = null) { throw new NotImplementedException("pending"); }
-    }
-
-    public class AnalyticsHelper
-    {
-        public enum TimerReason { Init, Welcome }
-
-        public static AnalyticsHelper Instance;
-        public TimerReason Reason;
-
-        public void StartTimer(TimerReason reason) { throw new NotImplementedException("pending"); }
-        public long EndTimer() { throw new NotImplementedException("pending"); }
-    }
-
-    public static class Logger
-    {
-        public static bool IsEnabled() { throw new NotImplementedException("pending"); }
-        public static void LogWarning(string message) { throw new NotImplementedException("pending"); }
-        public static void LogError(string message) { throw new NotImplementedException("pending"); }
-        public static void LogErrorFormat(string format, params object[] args) { throw new NotImplementedException("pending"); }
-    }
-
-    class SSLConnection : TCPConnection
-    {
-        public SSLConnection(TCPConnection.OnEvent callback) : base(callback) { throw new NotImplementedException("pending"); }
-    }
 }

@@ -149,7 +149,17 @@ namespace backend
                 hostName, ar => 
                 {  
                     // Runs when the lookup completes, which need not be on the main thread.
-                    var entry = Dns.EndGetHostEntry(ar);
+                    IPHostEntry entry;
+                    try
+                    {
+                        entry = Dns.EndGetHostEntry(ar);
+                    }
+                    catch (Exception exc)
+                    {
+                        // An unknown host leaves Ping at -1, which counts as not bad.
+                        Debug.Log("Ping.StartPing failed: " + exc.Message);
+                        return;
+                    }
                     pingTimeout = 0;
                     // Falls back to the host name when the lookup returns no IPv4 address.
                     serverIP = hostName;
@@ -310,7 +320,16 @@ namespace backend
                 tcp = new TcpClient(AddressFamily.InterNetworkV6);
                 connected = false;
                 Debug.Log("IP4 connection failed: " + exc);
-                tcp.BeginConnect(Url, Port, ConnectCallbackIP6, tcp);
+                try
+                {
+                    tcp.BeginConnect(Url, Port, ConnectCallbackIP6, tcp);
+                }
+                catch (Exception ip6)
+                {
+                    // An address with no IPv6 form fails here at once, like a failed IPv6 attempt.
+                    OnConnectionFailed(ip6.Message);
+                    DisconnectWithReason(new MessageData { message = ip6.Message, reason = EventReason.ConnectionException });
+                }
             }
         }
 
@@ -430,7 +449,20 @@ namespace backend
         {
             int read = 0;
 
-            read = GetStream().EndRead(result);
+            try
+            {
+                read = GetStream().EndRead(result);
+            }
+            catch (Exception exc)
+            {
+                // A closed or reset socket ends the read loop here. A terminated connection has
+                // already reported its end.
+                if (!appTerminated)
+                {
+                    DisconnectWithReason(new MessageData { message = exc.Message, reason = EventReason.ReadException });
+                }
+                return;
+            }
 
             // A read of zero bytes means the server closed the connection.
             if (read < 1)

@@ -121,7 +121,8 @@ namespace backend
 
                 // Handlers get the new value as the argument while Bills still returns the old
                 // one, because the field is assigned after the call.
-                this.BillChangedAction(value);
+                if (this.BillChangedAction != null)
+                    this.BillChangedAction(value);
                 this.bills = value;
             }
         }
@@ -211,7 +212,8 @@ namespace backend
 				{
 					// Handlers run before the field changes, so Level still returns the old value
 					// inside them. Only an increase fires the event; a lower value is just stored.
-					this.LevelUpAction (value);
+					if (this.LevelUpAction != null)
+						this.LevelUpAction (value);
 				}
 
                 level = value;
@@ -1453,8 +1455,11 @@ namespace backend
 											displayName = Uri.EscapeDataString(name)
 										}, (linkAccountResponse) =>
 											{
-                                                FacebookID = FacebookManager.Instance.FacebookId;
-                                                Serialize();
+                                                if (linkAccountResponse is ResponseRequest)
+                                                {
+                                                    FacebookID = FacebookManager.Instance.FacebookId;
+                                                    Serialize();
+                                                }
 
                                                 callback(linkAccountResponse is ResponseRequest ? LoginResult.Success : LoginResult.ServerError, u);
 
@@ -1503,8 +1508,11 @@ namespace backend
                         displayName = Uri.EscapeDataString(name)
                     }, (linkAccountResponse) =>
                     {
-                        FacebookID = FacebookManager.Instance.FacebookId;
-                        Serialize();
+                        if (linkAccountResponse is ResponseRequest)
+                        {
+                            FacebookID = FacebookManager.Instance.FacebookId;
+                            Serialize();
+                        }
 
                         callback(linkAccountResponse is ResponseRequest ? LoginResult.Success : LoginResult.ServerError);
                     }));

@@ -103,6 +103,7 @@ namespace UnityEngine
             SendAll("Update");
             RunCoroutines(false);
             SendAll("LateUpdate");
+            SendAll("OnGUI");
             RunCoroutines(true);
             FlushDestroyed();
             if (pendingScene != null)
@@ -164,6 +165,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in root.transform.GetComponentsInChildren<MonoBehaviour>(true))
             {
+                behaviours.Add(mb);
                 if (building != null)
                 {
                     building.Add(mb);
@@ -512,7 +514,9 @@ namespace UnityEngine
 
         internal static void LogException(Exception e)
         {
-            Debug.Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace);
+            // The engine's own reflection frames tell nothing about the script.
+            IEnumerable<string> frames = (e.StackTrace ?? "").Split('\n').Where(f => !f.TrimStart().StartsWith("at System."));
+            Debug.Write(LogType.Exception, e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", frames));
         }
     }
 }

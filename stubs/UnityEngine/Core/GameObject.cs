@@ -111,7 +111,7 @@ namespace UnityEngine
             int depth = 0;
             for (Transform t = transform; t != null; t = t.parentT, depth++)
             {
-                ancestors.UnionWith(t.gameObject.components.Select(x => x.GetType()));
+                ancestors.UnionWith(t.gameObject.components.Where(x => !(x is Transform)).Select(x => x.GetType()));
             }
             if (depth > 4)
             {

@@ -206,6 +206,11 @@ namespace UnityEngine
             return v + t * w + Cross(q, t);
         }
 
+        public static Vector3 operator *(Quaternion rotation, Vector3 point)
+        {
+            return rotation.Rotate(point);
+        }
+
         public static Quaternion operator *(Quaternion a, Quaternion b)
         {
             return new Quaternion(
