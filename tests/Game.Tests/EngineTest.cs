@@ -14,7 +14,7 @@ namespace Game.Tests
 
         protected EngineTest()
         {
-            Engine.LogWriter = TextWriter.Null;
+            Engine.LogWriter = Environment.GetEnvironmentVariable("TEST_LOG") == null ? TextWriter.Null : new StreamWriter(Environment.GetEnvironmentVariable("TEST_LOG"), true) { AutoFlush = true };
             Engine.Reset(DataPath);
         }
 

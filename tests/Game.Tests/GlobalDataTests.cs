@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    public class GlobalDataTests
+    public class GlobalDataTests : GameTest
     {
         [Fact]
         public void GameConfigArraysArriveAsBracketedStrings()
@@ -16,6 +16,23 @@ namespace Game.Tests
             Assert.Equal(new[] { 3, 7 }, data.Config.slammer_tier_require);
             Assert.Empty(data.Config.starter_caps_1);
             Assert.Equal(600, data.Config.slam_refill_time);
+        }
+
+        [Fact]
+        public void DownloadedOnceThenReadFromTheEncryptedCache()
+        {
+            RegisterGuest();
+            Assert.Equal(1, Sent("get_global_data"));
+            string cache = System.IO.File.ReadAllText(Config.LocalDataDirPath + "/GlobalData.json");
+            Assert.DoesNotContain("game_config", cache);
+
+            StartGame();
+            Until(() => LoggedIn, "the saved guest's log-in");
+
+            Assert.Equal(2, Sent("get_data_version"));
+            Assert.Equal(1, Sent("get_global_data"));
+            Assert.Equal(User.GlobalDataVersion, Server.DataVersion);
+            Assert.NotEmpty(GlobalDataManager.Data.Caps);
         }
     }
 }

@@ -1,0 +1,54 @@
+// The start: builds the prefabs that Unity would load from prefab files, from 001_backend/prefabs.json
+// (for each prefab, the components on its root and the named children the code looks up).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace Player
+{
+    public static class Prefabs
+    {
+        public class Prefab
+        {
+            [JsonProperty("components")]
+            public string[] Components = new string[0];
+
+            [JsonProperty("children")]
+            public Dictionary<string, string> Children = new Dictionary<string, string>();
+        }
+
+        public static Dictionary<string, GameObject> Load()
+        {
+            string file = Path.Combine(AppContext.BaseDirectory, "prefabs.json");
+            return JsonConvert.DeserializeObject<Dictionary<string, Prefab>>(File.ReadAllText(file))
+                .ToDictionary(p => p.Key, p => Build(p.Key, p.Value));
+        }
+
+        private static GameObject Build(string name, Prefab prefab)
+        {
+            GameObject root = Engine.CreatePrefab(name);
+            foreach (string component in prefab.Components)
+            {
+                root.AddComponent(Type(component));
+            }
+            foreach (KeyValuePair<string, string> child in prefab.Children)
+            {
+                GameObject go = new GameObject(child.Key);
+                go.transform.SetParent(root.transform, false);
+                go.AddComponent(Type(child.Value));
+            }
+            return root;
+        }
+
+        // A project class, else a Unity one.
+        private static Type Type(string name)
+        {
+            return typeof(Main).Assembly.GetType(name)
+                ?? typeof(Camera).Assembly.GetType("UnityEngine." + name)
+                ?? typeof(Camera).Assembly.GetType("UnityEngine.UI." + name, true);
+        }
+    }
+}
