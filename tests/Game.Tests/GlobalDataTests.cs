@@ -23,8 +23,10 @@ namespace Game.Tests
         {
             RegisterGuest();
             Assert.Equal(1, Sent("get_global_data"));
-            string cache = System.IO.File.ReadAllText(Config.LocalDataDirPath + "/GlobalData.json");
-            Assert.DoesNotContain("game_config", cache);
+            string cache = Config.LocalDataDirPath + "/GlobalData.json";
+            string compressed = Utils.ReadTextFile(cache, Config.LocalDataEncryptionPasswd);
+            Assert.Contains("game_config", Utils.DecompressGzip(compressed));
+            Assert.NotEqual(compressed, System.IO.File.ReadAllText(cache));
 
             StartGame();
             Until(() => LoggedIn, "the saved guest's log-in");

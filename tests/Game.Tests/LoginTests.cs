@@ -101,6 +101,18 @@ namespace Game.Tests
             Assert.True(User.IsNewUser);
         }
 
+        [Fact]
+        public void ForcedLogoutIsSentAtTheNextStart()
+        {
+            RegisterGuest();
+            UserManager.Instance.ForceLogoutNextSession();
+
+            StartGame();
+            Until(() => LoggedIn, "the log-in after the forced logout");
+            Assert.Equal(1, Sent("force_logout"));
+            Assert.False(System.IO.File.Exists(Config.LocalDataForceLogoutFile));
+        }
+
         private static void FacebookLogOut()
         {
             FacebookManager.Instance.Logout();
