@@ -20,6 +20,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void GameConfigArraysArriveAsBracketedStrings()
+        {
+            GlobalData data = JsonConvert.DeserializeObject<GlobalData>(
+                "{\"game_config\":{\"current_version\":\"[1.0,1.1]\",\"slammer_tier_require\":\"[3,,7]\",\"starter_caps_1\":\"[]\",\"slam_refill_time\":600}}");
+
+            Assert.Equal(new[] { "1.0", "1.1" }, data.Config.current_version);
+            Assert.Equal(new[] { 3, 7 }, data.Config.slammer_tier_require);
+            Assert.Empty(data.Config.starter_caps_1);
+            Assert.Equal(600, data.Config.slam_refill_time);
+        }
+
+        [Fact]
         public void MissingOrNullPropertiesReadAsTheDefault()
         {
             JToken json = JObject.Parse("{\"coins\":5,\"fb_id\":null}");

@@ -26,7 +26,7 @@ namespace UnityEngine
         private static bool quitSent;
 
         public static string ActiveScene { get; private set; } = "";
-        public static int FrameCount { get; private set; }
+        internal static int FrameCount { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
         internal static IEnumerable<GameObject> Objects { get { return objects.Where(o => o.InScene).ToList(); } }
@@ -69,7 +69,7 @@ namespace UnityEngine
         }
 
         // Objects made in build get their serialized values set before Awake, as a scene file gives them.
-        public static void Build(Action build)
+        private static void Build(Action build)
         {
             List<MonoBehaviour> outer = building;
             building = new List<MonoBehaviour>();
@@ -114,15 +114,6 @@ namespace UnityEngine
             {
                 quitSent = true;
                 SendAll("OnApplicationQuit");
-            }
-        }
-
-        // Steps frames of deltaTime until the given (unscaled) time has passed or the game quits.
-        public static void Run(float seconds, float deltaTime = 0.02f)
-        {
-            for (float t = 0f; t < seconds && !QuitRequested; t += deltaTime)
-            {
-                Step(deltaTime);
             }
         }
 
