@@ -39,11 +39,8 @@ namespace Player
             game.AddComponent<AssetBundleManager>();
             // The sounds the code plays by name, with no clips: audio is silent here.
             SoundManager sound = game.AddComponent<SoundManager>();
-            sound.sourcesPool.Add(game.AddComponent<AudioSource>());
-            foreach (string name in Sounds)
-            {
-                sound.sounds.Add(new SoundManager.Sound { name = name });
-            }
+            sound.sourcesPool = new List<AudioSource> { game.AddComponent<AudioSource>() };
+            sound.sounds = Sounds.Select(name => new SoundManager.Sound { name = name }).ToList();
             game.AddComponent<DontDestroyOnLoad>();
             new GameObject("Main").AddComponent<Main>();
             SceneManager scenes = new GameObject("SceneManager").AddComponent<SceneManager>();

@@ -29,6 +29,8 @@ namespace UnityEngine
         internal static int FrameCount { get; private set; }
         public static bool QuitRequested { get; internal set; }
 
+        internal static bool Building { get { return building != null; } }
+
         internal static IEnumerable<GameObject> Objects { get { return objects.Where(o => o.InScene).ToList(); } }
 
         // A fresh engine: every object gone, time at zero, PlayerPrefs and data under dataPath.
@@ -84,7 +86,11 @@ namespace UnityEngine
             }
             foreach (MonoBehaviour mb in made)
             {
-                Wake(mb);
+                if (!mb.destroyed)
+                {
+                    mb.owner.FillPrefabFields(mb);
+                    Wake(mb);
+                }
             }
         }
 
@@ -270,11 +276,12 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (Component c in go.transform.GetComponentsInChildren<Component>(true))
+            Transform[] tree = go.transform.GetComponentsInChildren<Transform>(true);
+            foreach (Component c in tree.SelectMany(t => t.gameObject.components).ToList())
             {
                 DestroyComponent(c);
             }
-            foreach (Transform t in go.transform.GetComponentsInChildren<Transform>(true))
+            foreach (Transform t in tree)
             {
                 t.gameObject.destroyed = true;
                 objects.Remove(t.gameObject);

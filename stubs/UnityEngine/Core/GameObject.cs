@@ -94,14 +94,18 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
-            FillPrefabFields(c);
+            if (!Engine.Building)
+            {
+                FillPrefabFields(c);
+            }
             Engine.Added(c);
             return c;
         }
 
         // Unity fills serialized references from scene and prefab files, which this project lacks:
-        // each empty one gets a blank child named after the field, holding that component.
-        private void FillPrefabFields(Component c)
+        // each empty one gets a blank child named after the field, holding that component. In a
+        // scene being built this waits until the builder has set what it sets.
+        internal void FillPrefabFields(Component c)
         {
             if (c.GetType().Assembly == typeof(Object).Assembly)
             {
