@@ -375,11 +375,17 @@ namespace backend
         {
             // Responses are matched to the head request purely by order. This works because only
             // one request is sent at a time. Every message, this one included, is also queued for
-            // Update.
+            // Update. A reply that arrives after HandleFatalError or Disconnect cleared the queue
+            // has no request and is dropped.
             if (message.Type == MessageType.ResponseRequest)
             {
+                Request request;
+                if (!this.pendingRequests.TryPeek(out request))
+                {
+                    return;
+                }
                 ResponseRequest response = (ResponseRequest)message;
-                this.pendingRequests.Peek().OnResponseWorkerThread(response);
+                request.OnResponseWorkerThread(response);
             }
 
             asyncQueue.Enqueue(message);

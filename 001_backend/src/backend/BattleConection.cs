@@ -495,7 +495,18 @@ namespace backend
                 builder.Length = 0;
             }
 
-            GetStream().BeginRead(readBuffer, 0, BUFFER_SIZE, ReadCallback, null);
+            try
+            {
+                GetStream().BeginRead(readBuffer, 0, BUFFER_SIZE, ReadCallback, null);
+            }
+            catch (Exception exc)
+            {
+                // Terminate can close the socket while the lines above are handled.
+                if (!appTerminated)
+                {
+                    DisconnectWithReason(new MessageData { message = exc.Message, reason = EventReason.ReadException });
+                }
+            }
         }
 
         //Sends a message.
