@@ -162,15 +162,7 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in root.transform.GetComponentsInChildren<MonoBehaviour>(true))
             {
-                behaviours.Add(mb);
-                if (building != null)
-                {
-                    building.Add(mb);
-                }
-                else
-                {
-                    Wake(mb);
-                }
+                Added(mb);
             }
         }
 
