@@ -26,7 +26,15 @@ namespace Player
                 {
                     return name + " is not interactable";
                 }
-                button.onClick.Invoke();
+                // As the event system does, an exception in a listener is logged.
+                try
+                {
+                    button.onClick.Invoke();
+                }
+                catch (Exception e)
+                {
+                    Engine.LogException(e);
+                }
                 return "clicked " + name;
             }
             Toggle toggle = go.GetComponent<Toggle>();
@@ -46,10 +54,43 @@ namespace Player
             return "typed into " + name;
         }
 
-        // The scene, the open popups, and the active buttons, toggles, texts and input fields.
+        // A finger on the screen: pressed at the first point, moved through the others and lifted at
+        // the last, one frame each.
+        public static Action[] Touch(Vector3[] points)
+        {
+            return new Action[] { () => Input.Press(points[0]) }
+                .Concat(points.Skip(1).Select(point => (Action)(() => Input.Move(point))))
+                .Concat(new Action[] { Input.Lift }).ToArray();
+        }
+
+        // Stands for what physics would do to a slammed stack: the top caps still in play land face up.
+        public static string Flip(int count)
+        {
+            if (PogsSpawner.Instance == null)
+            {
+                return "no stack";
+            }
+            Transform[] caps = InPlay().OrderByDescending(cap => cap.position.y).Take(count).ToArray();
+            foreach (Transform cap in caps)
+            {
+                cap.rotation = Quaternion.identity;
+            }
+            return "turned " + caps.Length + " caps face up";
+        }
+
+        // The scene, the space, the stack, the open popups, and the active buttons, toggles, texts
+        // and input fields.
         public static string Show()
         {
             StringBuilder text = new StringBuilder("scene " + Engine.ActiveScene + "\n");
+            if (SpaceManager.Instance != null && SpaceManager.Instance.CurrentSpace != null)
+            {
+                text.Append("space ").Append(SpaceManager.Instance.CurrentSpace.SpaceId).Append('\n');
+            }
+            if (PogsSpawner.Instance != null)
+            {
+                text.Append("stack ").Append(InPlay().Count(cap => !PogsSpawner.IsFaceUp(cap))).Append(" caps\n");
+            }
             foreach (GameObject go in Active())
             {
                 string kind = go.GetComponent<BasePopup>() != null ? "popup"
@@ -64,6 +105,12 @@ namespace Player
                 }
             }
             return text.ToString().TrimEnd();
+        }
+
+        // The caps not yet flipped by a slam.
+        private static Transform[] InPlay()
+        {
+            return PogsSpawner.Instance.Pogs.Where(cap => cap != null && !cap.GetComponent<PogBehaviour>().IsFlipped()).ToArray();
         }
 
         private static GameObject[] Active()

@@ -1,5 +1,6 @@
 // The start: builds the prefabs that Unity would load from prefab files, from 001_backend/prefabs.json
-// (for each prefab, the components on its root and the named children the code looks up).
+// (for each prefab, the components on its root and the named children the code looks up, each with
+// the components named in its value, separated by spaces).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -29,16 +30,20 @@ namespace Player
 
         private static GameObject Build(string name, Prefab prefab)
         {
+            // The children come first, so that the root's fields find the children named after them.
             GameObject root = Engine.CreatePrefab(name);
-            foreach (string component in prefab.Components)
-            {
-                root.AddComponent(Type(component));
-            }
             foreach (KeyValuePair<string, string> child in prefab.Children)
             {
                 GameObject go = new GameObject(child.Key);
                 go.transform.SetParent(root.transform, false);
-                go.AddComponent(Type(child.Value));
+                foreach (string component in child.Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    go.AddComponent(Type(component));
+                }
+            }
+            foreach (string component in prefab.Components)
+            {
+                root.AddComponent(Type(component));
             }
             return root;
         }

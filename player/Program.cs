@@ -2,8 +2,10 @@
 // LoaderScene and runs frames until the game quits, reading a person's commands from standard input.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.Globalization;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
 
@@ -40,7 +42,11 @@ namespace Player
             while (!Engine.QuitRequested)
             {
                 string command;
-                if (clock.Elapsed.TotalSeconds >= waitUntil && commands.TryTake(out command))
+                if (Gesture.Count > 0)
+                {
+                    Gesture.Dequeue()();
+                }
+                else if (clock.Elapsed.TotalSeconds >= waitUntil && commands.TryTake(out command))
                 {
                     waitUntil = clock.Elapsed.TotalSeconds + Run(command);
                 }
@@ -50,12 +56,31 @@ namespace Player
             return 0;
         }
 
+        // A touch's steps, one a frame.
+        private static readonly Queue<Action> Gesture = new Queue<Action>();
+
         // Runs one command; returns how long to wait before the next one.
         private static double Run(string command)
         {
             string[] words = command.Trim().Split(new[] { ' ' }, 3);
             switch (words[0])
             {
+                case "touch":
+                    float[] xy = command.Trim().Split(' ').Skip(1).Select(word => float.Parse(word, CultureInfo.InvariantCulture)).ToArray();
+                    if (xy.Length < 2 || xy.Length % 2 != 0)
+                    {
+                        Say("touch X Y [X Y ...]");
+                        break;
+                    }
+                    foreach (Action step in Player.Touch(Enumerable.Range(0, xy.Length / 2).Select(i => new Vector3(xy[2 * i], xy[2 * i + 1])).ToArray()))
+                    {
+                        Gesture.Enqueue(step);
+                    }
+                    Say("touched");
+                    break;
+                case "flip":
+                    Say(words.Length > 1 ? Player.Flip(int.Parse(words[1], CultureInfo.InvariantCulture)) : "flip COUNT");
+                    break;
                 case "click":
                     Say(words.Length > 1 ? Player.Click(words[1]) : "click NAME");
                     break;
@@ -77,7 +102,7 @@ namespace Player
                 case "":
                     break;
                 default:
-                    Say("commands: click NAME, type NAME TEXT, show, wait SECONDS, pause, resume, quit");
+                    Say("commands: click NAME, type NAME TEXT, touch X Y [X Y ...], flip COUNT, show, wait SECONDS, pause, resume, quit");
                     break;
             }
             return 0;

@@ -11,8 +11,11 @@ namespace Player
     {
         private static readonly string[] Sounds =
         {
-            "ButtonClick", "LevelUp", "ClearedStackClearedIn", "ClearedStackCoinBonus",
-            "ClearedStackDollarBillCollected", "ClearedStackDollarBillFlyUp"
+            "ButtonClick", "LevelUp", "ClearedStackClearedIn", "ClearedStackClearedOut", "ClearedStackYellowBar",
+            "ClearedStackCoinBonus18", "ClearedStackCoinBonus30", "ClearedStackCoinBonus35", "ClearedStackCoinBonus40",
+            "ClearedStackCoinBonus45", "ClearedStackCoinBonus55", "ClearedStackCoinCollected30",
+            "ClearedStackCoinCollected110", "ClearedStackDollarBillAppear", "ClearedStackDollarBillCollected",
+            "ClearedStackDollarBillFlyUp"
         };
 
         public static void Register(string host, int port)
@@ -20,8 +23,8 @@ namespace Player
             Dictionary<string, GameObject> prefabs = Prefabs.Load();
             Engine.RegisterScene("LoaderScene", () => LoaderScene(host, port, prefabs));
             Engine.RegisterScene("WelcomeScene", WelcomeScene);
-            Engine.RegisterScene("MainScene", MainScene);
-            Engine.RegisterScene("Gameplay", Gameplay);
+            Engine.RegisterScene("MainScene", () => MainScene(prefabs));
+            Engine.RegisterScene("Gameplay", () => Gameplay(prefabs));
         }
 
         private static void LoaderScene(string host, int port, Dictionary<string, GameObject> prefabs)
@@ -70,24 +73,121 @@ namespace Player
 
         // The main scene's objects sit under MultiplayerScene, which keeps them across the
         // Gameplay loads.
-        private static void MainScene()
+        private static void MainScene(Dictionary<string, GameObject> prefabs)
         {
-            Camera();
             Transform root = new GameObject("MultiplayerScene").AddComponent<MultiplayerScene>().transform;
+            Camera().transform.SetParent(root, false);
             Child<MainScene>(root);
-            Child<SpaceManager>(root);
-            Child<SpaceController>(root);
+            Spaces(Child<SpaceManager>(root), Child<SpaceController>(root));
             Child<MatchFinder>(root);
             Child<GameRestart>(root);
-            Child<GameplayLoader>(root);
+            GameplayLoader loader = Child<GameplayLoader>(root);
+            loader.PogsManagerPrefab = prefabs["PogsManager"].GetComponent<PogsManager>();
+            loader.PogsSpawnerPrefab = prefabs["PogsSpawner"].GetComponent<PogsSpawner>();
+            loader.PogSlammerPrefab = prefabs["PogSlammer"].GetComponent<PogSlammer>();
+            PogsManager manager = loader.PogsManagerPrefab;
+            manager.CoinsController = manager.GetComponent<CoinsCalculator>();
+            manager.PogPrefab = prefabs["Pog"].GetComponent<PogBehaviour>();
+            manager.SlammerPrefab = prefabs["Slammer"].GetComponent<SlammerBehaviour>();
+            loader.PogSlammerPrefab.MaxDistanceFromStack = 1f;
+            loader.PogSlammerPrefab.SlamStrength = 1f;
             Child<CoinsManager>(root);
             Child<CouponsManager>(root);
+            Child<ClearStackManager>(root).ClearStackAnimPrefab = RewardRig(prefabs["RewardCoinManager"]);
+            // The tutorial's Animator controller is an engine asset that is not here: starting
+            // solo play enters the state after the tutorial.
+            Child<TutorialManager>(root).gameObject.AddComponent<Animator>()
+                .AddState("StartSinglePlayer", new SetTutorialComplete { ToSet = true });
+            Child<PogsDatabase>(root);
+            // Each cap keeps its rarity at least this often (percent), else drops one or two.
+            Child<SingleplayerStackData>(root).ChanceData = new float[] { 100, 100, 90, 90, 80, 80, 70 };
+            Child<MultiplayerStackData>(root);
+            Child<TipsSetting>(root);
+            MainScreen.Build(root);
         }
 
-        private static void Gameplay()
+        // Each space's camera spot looks down at the table from above its own place; the stack stands
+        // at the origin under Solo's.
+        private static readonly string[] SpaceIds = { "Collection", "Kiosk", "Solo", "Streets", "Trophy" };
+
+        private static void Spaces(SpaceManager spaces, SpaceController controller)
         {
-            Camera();
-            new GameObject("NetworkManager").AddComponent<UnityEngine.Networking.NetworkManager>();
+            CameraMovement camera = UnityEngine.Camera.main.gameObject.AddComponent<CameraMovement>();
+            camera.DefaultLocation = "Solo";
+            camera.DefaultTransitionCurve = new CameraMovement.TransitionCurve { Id = "Default", Speed = 1f, Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
+            camera.CameraLocations = SpaceIds.Concat(new[] { "Multi", "Clear1", "Clear2", "Clear3", "Clear4" })
+                .Select((id, i) => CameraLocation(camera.transform.parent, id, i)).ToArray();
+
+            spaces.DefaultSpace = "Solo";
+            spaces.Spaces = SpaceIds.Concat(new[] { "Multi" }).Select((id, i) => new SpaceManager.Space
+            {
+                SpaceId = id,
+                CameraId = id,
+                LeftSpace = i > 0 && i < SpaceIds.Length ? SpaceIds[i - 1] : id,
+                RightSpace = i < SpaceIds.Length - 1 ? SpaceIds[i + 1] : id,
+                OnEnterSpace = new UnityEngine.Events.UnityEvent(),
+                OnExitSpace = new UnityEngine.Events.UnityEvent(),
+                OnCameraStop = new UnityEngine.Events.UnityEvent()
+            }).ToArray();
+            SpaceManager.Space streets = spaces.Spaces.First(space => space.SpaceId == "Streets");
+            streets.OnEnterSpace.AddListener(controller.ShowChallengePopup);
+            streets.OnExitSpace.AddListener(controller.HideChallengePopup);
+            SpaceManager.Space trophy = spaces.Spaces.First(space => space.SpaceId == "Trophy");
+            trophy.OnEnterSpace.AddListener(controller.ShowTrophySpacePopup);
+            trophy.OnExitSpace.AddListener(controller.HideTrophySpacePopup);
+        }
+
+        private static CameraMovement.CameraLocation CameraLocation(Transform parent, string id, int index)
+        {
+            Camera spot = Child<Camera>(parent);
+            spot.name = id + "Camera";
+            spot.enabled = false;
+            spot.transform.position = new Vector3(id == "Solo" || id.StartsWith("Clear") ? 0f : (index - 2) * 20f, 10f, 0f);
+            spot.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            return new CameraMovement.CameraLocation
+            {
+                Id = id,
+                Location = spot.transform,
+                Transitions = new CameraMovement.Transition[0],
+                OnStartTransitionIn = new UnityEngine.Events.UnityEvent(),
+                OnFinishTransitionIn = new UnityEngine.Events.UnityEvent(),
+                OnStartTransitionOut = new UnityEngine.Events.UnityEvent(),
+                OnFinishTransitionOut = new UnityEngine.Events.UnityEvent()
+            };
+        }
+
+        // The stack-clear reward: coins drop on one spot, fly to the coin counter and are counted.
+        private static RewardCoinManager RewardRig(GameObject prefab)
+        {
+            RewardCoinManager rig = prefab.GetComponent<RewardCoinManager>();
+            // Amount sets the pace, a coin each SpawnTime / Amount seconds.
+            rig.SpawnTime = rig.CoinFlyOutTime = rig.CoinSequenceDuration = rig.CouponFlyOutTime = 1f;
+            rig.Amount = 50;
+            rig.DistaceToCam = 5f;
+            rig.FlyOutCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            rig.posAndProb = new[]
+            {
+                new RewardCoinManager.PosAndProbability { pos = prefab.transform.Find("CoinSpot").gameObject, probability = new float[] { 10, 10 } }
+            };
+            return rig;
+        }
+
+        private static void Gameplay(Dictionary<string, GameObject> prefabs)
+        {
+            new GameObject("NetworkManager").AddComponent<UnityEngine.Networking.NetworkManager>().playerPrefab = prefabs["NetworkPogPlayer"];
+            new GameObject("MatchSettingsData").AddComponent<MatchSettingsData>().Settings = new[]
+            {
+                new PogsManager.MatchSettings
+                {
+                    Name = "Solo",
+                    MinPogBoostForce = new Vector3(-1f, 2f, -1f),
+                    MaxPogBoostForce = new Vector3(1f, 4f, 1f),
+                    MinPogBoostTorque = 1f,
+                    MaxPogBoostTorque = 5f,
+                    ExtraMassOnPogBoost = 1f,
+                    FlippedPogsLocations = new[] { new Vector3(2f, 0f, 0f) }
+                }
+            };
         }
 
         private static T Child<T>(Transform parent) where T : Component
@@ -97,11 +197,11 @@ namespace Player
             return go.AddComponent<T>();
         }
 
-        private static void Camera()
+        private static Camera Camera()
         {
             GameObject camera = new GameObject("Main Camera");
             camera.tagValue = "MainCamera";
-            camera.AddComponent<Camera>();
+            return camera.AddComponent<Camera>();
         }
     }
 }

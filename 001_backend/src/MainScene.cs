@@ -379,9 +379,9 @@ public class MainScene : MonoBehaviour {
 		if(IsLevelingUp) {
 			if(backend.GlobalDataManager.Data != null &&
 			   backend.GlobalDataManager.Data.SinglePlayers != null) {
-				// At level 5 this reads entry 3. Below level 2 no entry is read and no reward is
-				// subtracted.
-				int newLevelArrayIndex = backend.UserManager.Instance.User.Level - 2;
+				// The new level's row, the reward LevelUpPopup shows and pays: at level 5 this reads
+				// entry 4.
+				int newLevelArrayIndex = backend.UserManager.Instance.User.Level - 1;
 
 				if(newLevelArrayIndex >= 0) {
 					var levelStat = backend.GlobalDataManager.Data.SinglePlayers[newLevelArrayIndex];

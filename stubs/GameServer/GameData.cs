@@ -38,11 +38,29 @@ namespace GameServer
             return value == null ? fallback : value.Value<int>();
         }
 
+        /// <summary>A game_config number, or the fallback.</summary>
+        public int ConfigInt(string key, int fallback)
+        {
+            JToken value = Json["game_config"]?[key];
+            return value == null ? fallback : value.Value<int>();
+        }
+
+        public float ConfigFloat(string key, float fallback)
+        {
+            JToken value = Json["game_config"]?[key];
+            return value == null ? fallback : value.Value<float>();
+        }
+
         /// <summary>A game_config array sent as one bracketed string, e.g. "[1,2,3]".</summary>
         public List<int> ConfigArray(string key)
         {
+            return IdList((string)Json["game_config"]?[key]);
+        }
+
+        /// <summary>The numbers of a bracketed list such as "[1,2,3]"; null gives none.</summary>
+        public static List<int> IdList(string text)
+        {
             List<int> values = new List<int>();
-            string text = (string)Json["game_config"]?[key];
             if (text == null)
             {
                 return values;
@@ -60,14 +78,69 @@ namespace GameServer
         /// <summary>The set of a cap, or 0 for a cap the data does not list.</summary>
         public int CapSet(int capId)
         {
+            JToken cap = Cap(capId);
+            return cap == null ? 0 : (int)cap["set_id"];
+        }
+
+        /// <summary>
+        /// The coins a cap is worth, as the client's PogsDatabase reads them: its ovr_value when
+        /// above 0, else the cap_value of its rarity; 0 for a cap the data does not list.
+        /// </summary>
+        public int CapValue(int capId)
+        {
+            JToken cap = Cap(capId);
+            if (cap == null)
+            {
+                return 0;
+            }
+            int value = (int)cap["ovr_value"];
+            JToken rarity = Rarity((int)cap["rarity"]);
+            return value > 0 || rarity == null ? value : (int)rarity["cap_value"];
+        }
+
+        /// <summary>The xp a cap gives: the xp_value of its rarity, as PogsDatabase reads it; else 0.</summary>
+        public int CapExp(int capId)
+        {
+            JToken cap = Cap(capId);
+            JToken rarity = cap == null ? null : Rarity((int)cap["rarity"]);
+            return rarity == null ? 0 : (int)rarity["xp_value"];
+        }
+
+        /// <summary>The coin_bonus_mult of a slammer, or 1 for a slammer the data does not list.</summary>
+        public float SlammerCoinBonus(int slammerId)
+        {
+            foreach (JToken slammer in Items("slammers"))
+            {
+                if ((int)slammer["slammer_id"] == slammerId)
+                {
+                    return (int)slammer["coin_bonus_mult"];
+                }
+            }
+            return 1f;
+        }
+
+        private JToken Cap(int capId)
+        {
             foreach (JToken cap in Items("caps"))
             {
                 if ((int)cap["cap_id"] == capId)
                 {
-                    return (int)cap["set_id"];
+                    return cap;
                 }
             }
-            return 0;
+            return null;
+        }
+
+        private JToken Rarity(int rarity)
+        {
+            foreach (JToken row in Items("rarity"))
+            {
+                if ((int)row["rarity"] == rarity)
+                {
+                    return row;
+                }
+            }
+            return null;
         }
 
         public IEnumerable<JToken> Items(string key)

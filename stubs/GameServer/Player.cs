@@ -31,6 +31,10 @@ namespace GameServer
         public int TotalLose;
         public int Combo;
         public float TotalUsdSpent;
+        /// <summary>How many slams in a row, up to the last one, flipped at least one cap.</summary>
+        public int Streak;
+        /// <summary>The UTC day of the last stack clear that paid bill_first_daily_stack.</summary>
+        public DateTime DailyStackDay;
         /// <summary>cap_id → amount.</summary>
         public SortedDictionary<int, int> Caps = new SortedDictionary<int, int>();
         /// <summary>slammer_id → status, as the SlammerStatus names (Locked, Available, Equipped).</summary>
@@ -110,6 +114,106 @@ namespace GameServer
                 slot++;
             }
             return p;
+        }
+
+        /// <summary>
+        /// Adds the slams refilled since LastSlamCount: slam_amount_per_refill per whole
+        /// slam_refill_time seconds, up to max_slam_refillable, and moves LastSlamCount on by those
+        /// periods. At or above the maximum no refill is counting, so LastSlamCount is now.
+        /// </summary>
+        public void Refill(GameData data, long now)
+        {
+            int max = data.ConfigInt("max_slam_refillable", 10);
+            long period = data.ConfigInt("slam_refill_time", 600) * 1000L;
+            long last = long.Parse(LastSlamCount, CultureInfo.InvariantCulture);
+            if (Slams < max && period > 0 && now - last >= period)
+            {
+                long refills = (now - last) / period;
+                Slams = (int)Math.Min(max, Slams + refills * data.ConfigInt("slam_amount_per_refill", 1));
+                last += refills * period;
+            }
+            if (Slams >= max)
+            {
+                last = now;
+            }
+            LastSlamCount = last.ToString(CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// Pays one slam that flipped these caps and returns {slams, coins, bills, xp, level}.
+        /// Coins (when paid) are the client's CoinsCalculator.Calculate, in the same float steps;
+        /// xp (when given) is the sum of the caps' xp, and each level of single_player whose
+        /// xp_required the total reaches is entered, paying that row's lv_up_coin, lv_up_slam and
+        /// lv_up_coupon (bills). The streak then goes up by one, or back to 0 when no cap flipped. A
+        /// cleared stack is paid as ClearStack says and sent as "stack_clear".
+        /// </summary>
+        public JObject Slam(GameData data, List<int> caps, bool fullStack, bool stackFlipped, bool payCoins, bool giveXp, long now)
+        {
+            if (payCoins && caps.Count > 0)
+            {
+                float perValue = data.ConfigInt("single_coin_multiplier", 1);
+                float coins = 0;
+                foreach (int cap in caps)
+                {
+                    coins += (data.CapValue(cap) * perValue);
+                }
+                if (fullStack)
+                {
+                    coins *= (1 + caps.Count * data.ConfigFloat("fsf_bonus_multiplier", 0f));
+                }
+                else if (caps.Count >= 2)
+                {
+                    coins *= (1 + caps.Count * data.ConfigFloat("combo_multiplier", 0f) + Streak * data.ConfigFloat("streak_multiplier", 0f));
+                }
+                coins *= data.SlammerCoinBonus(SlammerId);
+                Coins += (int)Math.Round(coins, MidpointRounding.ToEven);
+            }
+            if (giveXp)
+            {
+                foreach (int cap in caps)
+                {
+                    Xp += data.CapExp(cap);
+                }
+                List<JToken> levels = new List<JToken>(data.Items("single_player"));
+                while (Level < levels.Count && Xp >= (int)levels[Level]["xp_required"])
+                {
+                    JToken row = levels[Level];
+                    Level++;
+                    Coins += (int)row["lv_up_coin"];
+                    Slams += (int)row["lv_up_slam"];
+                    Bills += (int)row["lv_up_coupon"];
+                }
+            }
+            Streak = caps.Count > 0 ? Streak + 1 : 0;
+            JObject stackClear = stackFlipped ? ClearStack(data, now) : null;
+            JObject result = new JObject { ["slams"] = Slams, ["coins"] = Coins, ["bills"] = Bills, ["xp"] = Xp, ["level"] = Level };
+            if (stackClear != null)
+            {
+                result["stack_clear"] = stackClear;
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Pays a cleared stack and returns it as ClearStackBonus: game_config
+        /// caps_flipped_coin_bonus and skill_rating_coin_bonus in coins, and bill_first_daily_stack
+        /// in bills for the first cleared stack of the UTC day (0 after it).
+        /// </summary>
+        private JObject ClearStack(GameData data, long now)
+        {
+            int capsBonus = data.ConfigInt("caps_flipped_coin_bonus", 0);
+            int skillBonus = data.ConfigInt("skill_rating_coin_bonus", 0);
+            DateTime today = DateTimeOffset.FromUnixTimeMilliseconds(now).UtcDateTime.Date;
+            int bills = DailyStackDay == today ? 0 : data.ConfigInt("bill_first_daily_stack", 0);
+            DailyStackDay = today;
+            Coins += capsBonus + skillBonus;
+            Bills += bills;
+            return new JObject
+            {
+                ["caps_flipped_coin_bonus"] = capsBonus,
+                ["skill_rating_coin_bonus"] = skillBonus,
+                ["bill_first_daily_stack"] = bills
+            };
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: plain, players in memory, answers the client's wire protocol.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
@@ -28,6 +29,8 @@ namespace GameServer
         public const int BadRequest = 400;
         /// <summary>The fb_id already belongs to another player.</summary>
         public const int Conflict = 409;
+        /// <summary>use_slams with no slam left after the refills.</summary>
+        public const int NoSlams = 402;
 
         private readonly GameData data;
         private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
@@ -304,6 +307,36 @@ namespace GameServer
                         }
                     }
                     return Result(action, new JObject());
+
+                case "use_slams":
+                case "tutorial_slammer":
+                    p = GetPlayer(playerId);
+                    if (p == null)
+                    {
+                        return Error(action, NotFound, "no such player");
+                    }
+                    long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                    p.Refill(data, now);
+                    bool tutorial = action == "tutorial_slammer";
+                    if (!tutorial)
+                    {
+                        if (p.Slams <= 0)
+                        {
+                            return Error(action, NoSlams, "no slams left");
+                        }
+                        p.Slams--;
+                    }
+                    return Result(action, p.Slam(data, GameData.IdList(Param(args, "caps_flipped")), Param(args, "full_stack") == "1",
+                        Param(args, "stack_flipped") == "1", !tutorial || Param(args, "add_coins") == "1", !tutorial || Param(args, "add_xp") == "1", now));
+
+                case "refresh_slammer":
+                    p = GetPlayer(playerId);
+                    if (p == null)
+                    {
+                        return Error(action, NotFound, "no such player");
+                    }
+                    p.Refill(data, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
+                    return Result(action, new JObject { ["slams"] = p.Slams, ["last_slam_count"] = long.Parse(p.LastSlamCount, CultureInfo.InvariantCulture) });
 
                 default:
                     return Error(action, BadRequest, "unknown action: " + action);

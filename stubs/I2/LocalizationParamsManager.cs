@@ -1,4 +1,5 @@
-// Replacement for I2 Localization's LocalizationParamsManager (I2.Loc): puts each parameter's value in place of {[NAME]} in the Text on its object.
+// Replacement for I2 Localization's LocalizationParamsManager (I2.Loc): puts each parameter's value in place of {[NAME]} in the Text on its object
+// (a Text with no template shows the values).
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
@@ -23,6 +24,12 @@ namespace I2.Loc
             if (template == null)
             {
                 template = label.text ?? string.Empty;
+            }
+            // A Text that holds no template shows the values themselves.
+            if (template.Length == 0)
+            {
+                label.text = string.Join(" ", values.Values);
+                return;
             }
             StringBuilder text = new StringBuilder(template);
             foreach (KeyValuePair<string, string> parameter in values)

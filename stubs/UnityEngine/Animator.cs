@@ -40,6 +40,13 @@ namespace UnityEngine
         internal Dictionary<string, object> values = new Dictionary<string, object>();
         internal Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         internal string state;
+        // The controller asset's part that the start gives: the behaviours of the state each trigger enters.
+        internal Dictionary<string, StateMachineBehaviour[]> states = new Dictionary<string, StateMachineBehaviour[]>();
+
+        public void AddState(string trigger, params StateMachineBehaviour[] behaviours)
+        {
+            states[trigger] = behaviours;
+        }
 
         public AnimatorControllerParameter[] parameters
         {
@@ -50,6 +57,14 @@ namespace UnityEngine
         {
             Set(name, AnimatorControllerParameterType.Trigger, true);
             state = name;
+            StateMachineBehaviour[] behaviours;
+            if (states.TryGetValue(name, out behaviours))
+            {
+                foreach (StateMachineBehaviour behaviour in behaviours)
+                {
+                    behaviour.OnStateEnter(this, new AnimatorStateInfo(name), 0);
+                }
+            }
         }
 
         public void SetBool(string name, bool value)

@@ -746,6 +746,13 @@ namespace backend
                         var serverTime = Utils.GetDateTimeFromMS(res.ServerTime);
                         callback(this.slams, slamTime, serverTime);
                     }
+                    else
+                    {
+                        // On an error the slams stay, and the next refill is counted from the
+                        // last server time, so the caller polls again a refill later.
+                        var lastServerTime = Utils.GetDateTimeFromMS(BackendService.Instance.LastServerTimeMS);
+                        callback(this.slams, lastServerTime, lastServerTime);
+                    }
                 }));
         }
 

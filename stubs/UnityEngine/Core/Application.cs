@@ -179,7 +179,17 @@ namespace UnityEngine
     public static class Resources
     {
         public static Object Load(string path) { return null; }
-        public static T Load<T>(string path) where T : Object { return null; }
+        // No art ships with the project: a texture loads as a blank placeholder named after its path.
+        public static T Load<T>(string path) where T : Object
+        {
+            if (!typeof(T).IsAssignableFrom(typeof(Texture2D)))
+            {
+                return null;
+            }
+            Texture2D blank = new Texture2D(1, 1, TextureFormat.RGB24, false);
+            blank.name = path.Substring(path.LastIndexOf('/') + 1);
+            return (T)(Object)blank;
+        }
         public static void UnloadAsset(Object assetToUnload) { }
 
         public static AsyncOperation UnloadUnusedAssets()

@@ -53,6 +53,7 @@ namespace UnityEngine
             FrameCount = 0;
             QuitRequested = quitSent = false;
             Time.Reset();
+            Input.Reset();
             Application.Reset(dataPath);
             PlayerPrefs.Reset();
         }
@@ -112,6 +113,7 @@ namespace UnityEngine
             SendAll("OnGUI");
             RunCoroutines(true);
             FlushDestroyed();
+            Input.EndFrame();
             if (pendingScene != null)
             {
                 OpenScene();

@@ -103,8 +103,8 @@ namespace UnityEngine
         }
 
         // Unity fills serialized references from scene and prefab files, which this project lacks:
-        // each empty one gets a blank child named after the field, holding that component. In a
-        // scene being built this waits until the builder has set what it sets.
+        // each empty one gets the child named after the field, blank if there is none, holding that
+        // component. In a scene being built this waits until the builder has set what it sets.
         internal void FillPrefabFields(Component c)
         {
             if (c.GetType().Assembly == typeof(Object).Assembly)
@@ -136,10 +136,11 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    GameObject child = new GameObject(f.Name);
+                    Transform named = transform.Find(f.Name);
+                    GameObject child = named != null ? named.gameObject : new GameObject(f.Name);
                     child.transform.SetParent(transform, false);
                     f.SetValue(c, ft == typeof(GameObject) ? (object)child
-                        : typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.AddComponent(ft));
+                        : typeof(Transform).IsAssignableFrom(ft) ? child.transform : child.components.FirstOrDefault(x => !x.destroyed && ft.IsInstanceOfType(x)) ?? child.AddComponent(ft));
                 }
             }
         }

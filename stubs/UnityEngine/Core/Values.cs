@@ -13,6 +13,8 @@ namespace UnityEngine
             this.x = x;
             this.y = y;
         }
+
+        public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
     }
 
     public struct Vector3

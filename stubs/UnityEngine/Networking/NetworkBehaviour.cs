@@ -24,6 +24,10 @@ namespace UnityEngine.Networking
         {
         }
 
+        public virtual void OnStartLocalPlayer()
+        {
+        }
+
         public virtual void OnStartAuthority()
         {
         }

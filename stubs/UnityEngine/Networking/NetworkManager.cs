@@ -8,6 +8,7 @@ namespace UnityEngine.Networking
     {
         public static NetworkManager singleton;
 
+        public GameObject playerPrefab;
         public NetworkMatch matchMaker;
         public List<MatchDesc> matches;
         public bool isNetworkActive;
@@ -27,7 +28,26 @@ namespace UnityEngine.Networking
             NetworkServer.Listen();
             NetworkClient.active = true;
             isNetworkActive = true;
+            AddLocalPlayer();
             return new NetworkClient();
+        }
+
+        // The local client's player object, spawned from playerPrefab as the host's client connects.
+        private void AddLocalPlayer()
+        {
+            if (playerPrefab == null)
+            {
+                return;
+            }
+            GameObject player = Instantiate(playerPrefab);
+            NetworkServer.Spawn(player);
+            foreach (NetworkBehaviour behaviour in player.transform.GetComponentsInChildren<NetworkBehaviour>(true))
+            {
+                if (behaviour.gameObject == player)
+                {
+                    behaviour.OnStartLocalPlayer();
+                }
+            }
         }
 
         public void StopHost()
