@@ -54,9 +54,10 @@ namespace Game.Tests
         }
 
         // A start of the game with the data folder as the last run left it: a new process, so
-        // the singletons made on first use are gone too.
+        // the singletons made on first use and the caps' texture cache are gone too.
         protected void StartGame()
         {
+            PogsSpawner.ClearTextureFromCache();
             typeof(GlobalDataManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             typeof(FacebookManager).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Engine.Reset(DataPath);
@@ -65,13 +66,13 @@ namespace Game.Tests
         }
 
         // Runs frames, paced so that the server's answers arrive in game time, until the condition holds.
-        protected void Until(Func<bool> condition, string what)
+        protected void Until(Func<bool> condition, string what, float frameTime = Player.Player.FrameTime)
         {
             Stopwatch clock = Stopwatch.StartNew();
             while (!condition())
             {
                 Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out waiting for " + what);
-                Engine.Step(Player.Player.FrameTime);
+                Engine.Step(frameTime);
                 Thread.Sleep(5);
             }
         }

@@ -54,6 +54,7 @@ namespace UnityEngine
             QuitRequested = quitSent = false;
             Time.Reset();
             Input.Reset();
+            Networking.NetworkServer.Reset();
             Application.Reset(dataPath);
             PlayerPrefs.Reset();
         }

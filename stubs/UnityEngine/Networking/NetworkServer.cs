@@ -53,6 +53,14 @@ namespace UnityEngine.Networking
             localConnection = null;
         }
 
+        // A fresh engine has no server or client running.
+        internal static void Reset()
+        {
+            Shutdown();
+            spawned.Clear();
+            NetworkClient.active = false;
+        }
+
         internal static void DestroySpawnedObjects()
         {
             foreach (GameObject obj in spawned)
