@@ -44,39 +44,6 @@ public partial class PogsManager : NetworkBehaviour
     public void WantRematch() { throw new NotImplementedException("pending"); }
 }
 
-public class PageController : MonoBehaviour
-{
-    public UnityEvent OnStartChangePage = new UnityEvent();
-    public UnityEvent OnFinishChangePage = new UnityEvent();
-    public UnityEvent OnSetNextPageData = new UnityEvent();
-    public UnityEvent OnSetPreviousPageData = new UnityEvent();
-    public bool Interactable { get { throw new NotImplementedException("pending"); } set { throw new NotImplementedException("pending"); } }
-    public bool IsMoving { get { throw new NotImplementedException("pending"); } }
-    public bool ChangingPage { get { throw new NotImplementedException("pending"); } }
-    public float NormalizedContainerPosition { get { throw new NotImplementedException("pending"); } }
-    public int CurrentPageIndex { get { throw new NotImplementedException("pending"); } }
-    public int NextPageIndex { get { throw new NotImplementedException("pending"); } }
-    public int PreviousPageIndex { get { throw new NotImplementedException("pending"); } }
-
-    public void Initialize() { throw new NotImplementedException("pending"); }
-    public void ChangePage(int direction, bool forceChange = false) { throw new NotImplementedException("pending"); }
-    public void Next(bool force) { throw new NotImplementedException("pending"); }
-    public void Previous(bool force) { throw new NotImplementedException("pending"); }
-    public int GetPageIndex(int direction) { throw new NotImplementedException("pending"); }
-    public List<PogStack> GetPageItems(int pageControllerIndex) { throw new NotImplementedException("pending"); }
-    public List<PogStack> GetCurrentPageItems() { throw new NotImplementedException("pending"); }
-    public List<PogStack> GetNextPageItems() { throw new NotImplementedException("pending"); }
-    public List<PogStack> GetPreviousPageItems() { throw new NotImplementedException("pending"); }
-    public void SetPageItems(int pageControllerIndex, List<PogStack> items) { throw new NotImplementedException("pending"); }
-    public void SetPageItem(int pageControllerIndex, PogStack item, Transform position) { throw new NotImplementedException("pending"); }
-    public void SetParentToPage(Transform t, int pageControllerIndex) { throw new NotImplementedException("pending"); }
-    public void ShowActivePage(int pageControllerIndex, bool show) { throw new NotImplementedException("pending"); }
-    public GameObject GetExtraItem(int pageControllerIndex, string key) { throw new NotImplementedException("pending"); }
-    public void SetExtraItem(int pageControllerIndex, string key, GameObject item) { throw new NotImplementedException("pending"); }
-    public void ResetItemPosition(int pageControllerIndex, int itemIndex) { throw new NotImplementedException("pending"); }
-    public void ResetItemsPositions(int pageControllerIndex) { throw new NotImplementedException("pending"); }
-}
-
 public class NewConsole : MonoBehaviour
 {
     public event Action<string> OnUpdateLogDisplay;

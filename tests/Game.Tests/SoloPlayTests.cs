@@ -57,6 +57,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void UserPastLevelOneStartsAgainAfterTheCollectionHasLoaded()
+        {
+            StartSolo();
+            ServerPlayer.Level = 2;
+            ServerPlayer.Xp = 5;
+
+            StartGame();
+            Until(() => LoggedIn && PogsManager.Instance != null && PogsManager.Instance.MatchStarted, "the solo stack");
+            Assert.False(CollectionController.Instance.Loading);
+            Assert.Equal(5, PogsSpawner.Instance.Pogs.Count);
+        }
+
+        [Fact]
         public void SlamWithNoCapTurnedSpendsOneSlam()
         {
             StartSolo();
