@@ -48,10 +48,11 @@ namespace Player
             return root;
         }
 
-        // A project class, else a Unity one.
+        // A project class, else a stand-in's by its full name, else a Unity one.
         private static Type Type(string name)
         {
             return typeof(Main).Assembly.GetType(name)
+                ?? typeof(Camera).Assembly.GetType(name)
                 ?? typeof(Camera).Assembly.GetType("UnityEngine." + name)
                 ?? typeof(Camera).Assembly.GetType("UnityEngine.UI." + name, true);
         }
