@@ -453,15 +453,7 @@ public class MainSceneUIManager : BaseUIManager
 
     private void handleLevelUp()
     {
-        User user = currentUser();
-        if (user == null)
-        {
-            return;
-        }
-
-        displayedLevel = user.Level;
-        levelText.text = displayedLevel.ToString();
-        refreshExp();
+        UpdateAllUIElements(false);
     }
 
     /// <summary>
