@@ -37,6 +37,8 @@ namespace GameServer
         public DateTime DailyStackDay;
         /// <summary>cap_id → amount.</summary>
         public SortedDictionary<int, int> Caps = new SortedDictionary<int, int>();
+        /// <summary>The caps marked new (sent as new_unlocked 1): got for the first time, until mark_set_view of their set.</summary>
+        public SortedSet<int> NewCaps = new SortedSet<int>();
         /// <summary>slammer_id → status, as the SlammerStatus names (Locked, Available, Equipped).</summary>
         public SortedDictionary<int, string> Slammers = new SortedDictionary<int, string>();
         public List<MissionSlot> Missions = new List<MissionSlot>();
@@ -256,25 +258,6 @@ namespace GameServer
                 });
             }
 
-            JArray caps = new JArray();
-            foreach (KeyValuePair<int, int> cap in Caps)
-            {
-                caps.Add(new JObject
-                {
-                    ["cap_id"] = cap.Key,
-                    ["set_id"] = data.CapSet(cap.Key),
-                    ["amount"] = cap.Value,
-                    ["locked"] = 0,
-                    ["new_unlocked"] = 0
-                });
-            }
-
-            JArray slammers = new JArray();
-            foreach (KeyValuePair<int, string> slammer in Slammers)
-            {
-                slammers.Add(new JObject { ["slammer_id"] = slammer.Key, ["status"] = slammer.Value });
-            }
-
             return new JObject
             {
                 ["user"] = user,
@@ -285,17 +268,103 @@ namespace GameServer
                     ["referral_reward"] = ReferralReward,
                     ["inviters"] = new JArray(Inviters.ToArray())
                 },
-                ["caps"] = caps,
+                ["caps"] = CapsBlock(data),
                 ["achievements"] = Achievements.DeepClone(),
-                ["slammers"] = slammers,
-                ["rewards"] = new JObject
+                ["slammers"] = SlammersBlock(),
+                ["rewards"] = RewardsBlock()
+            };
+        }
+
+        /// <summary>The reward packs as RewardPacksData (user block, claim_pack).</summary>
+        public JObject RewardsBlock()
+        {
+            return new JObject
+            {
+                ["free_pack_amount"] = FreePackAmount,
+                ["loot_pack_amount"] = LootPackAmount,
+                ["loot_pack_pvp_wins"] = LootPackPvpWins,
+                ["last_free_pack_claim_time"] = LastFreePackClaimTime,
+                ["last_loot_pack_claim_time"] = LastLootPackClaimTime
+            };
+        }
+
+        /// <summary>The collection as Cap entries, one per cap id with its amount (user block, refresh_collection).</summary>
+        public JArray CapsBlock(GameData data)
+        {
+            JArray caps = new JArray();
+            foreach (KeyValuePair<int, int> cap in Caps)
+            {
+                caps.Add(CapEntry(data, cap.Key, cap.Value));
+            }
+            return caps;
+        }
+
+        /// <summary>The slammers as Slammer entries {slammer_id, status}.</summary>
+        public JArray SlammersBlock()
+        {
+            JArray slammers = new JArray();
+            foreach (KeyValuePair<int, string> slammer in Slammers)
+            {
+                slammers.Add(new JObject { ["slammer_id"] = slammer.Key, ["status"] = slammer.Value });
+            }
+            return slammers;
+        }
+
+        /// <summary>
+        /// Adds one copy of each cap of the list and returns one Cap entry per item, amount 1, in
+        /// the list's order. A cap the player did not own is marked new.
+        /// </summary>
+        public JArray AddCaps(GameData data, List<int> caps)
+        {
+            JArray entries = new JArray();
+            foreach (int capId in caps)
+            {
+                int amount;
+                if (!Caps.TryGetValue(capId, out amount))
                 {
-                    ["free_pack_amount"] = FreePackAmount,
-                    ["loot_pack_amount"] = LootPackAmount,
-                    ["loot_pack_pvp_wins"] = LootPackPvpWins,
-                    ["last_free_pack_claim_time"] = LastFreePackClaimTime,
-                    ["last_loot_pack_claim_time"] = LastLootPackClaimTime
+                    NewCaps.Add(capId);
                 }
+                Caps[capId] = amount + 1;
+                entries.Add(CapEntry(data, capId, 1));
+            }
+            return entries;
+        }
+
+        /// <summary>
+        /// The tier as the client's User.UpdateTierNumber sets it: the highest N whose
+        /// slammer_tier_require[N-1] the number of Available and Equipped slammers reaches; kept
+        /// when none is reached.
+        /// </summary>
+        public void UpdateTier(GameData data)
+        {
+            int unlocked = 0;
+            foreach (string status in Slammers.Values)
+            {
+                if (status == "Available" || status == "Equipped")
+                {
+                    unlocked++;
+                }
+            }
+            List<int> require = data.ConfigArray("slammer_tier_require");
+            for (int tier = require.Count - 1; tier >= 0; tier--)
+            {
+                if (unlocked >= require[tier])
+                {
+                    Tier = tier + 1;
+                    return;
+                }
+            }
+        }
+
+        private JObject CapEntry(GameData data, int capId, int amount)
+        {
+            return new JObject
+            {
+                ["cap_id"] = capId,
+                ["set_id"] = data.CapSet(capId),
+                ["amount"] = amount,
+                ["locked"] = 0,
+                ["new_unlocked"] = NewCaps.Contains(capId) ? 1 : 0
             };
         }
 

@@ -31,6 +31,13 @@ namespace GameServer
         public const int Conflict = 409;
         /// <summary>use_slams with no slam left after the refills.</summary>
         public const int NoSlams = 402;
+        /// <summary>Too few coins or coupons (bills) for the price; nothing is spent.</summary>
+        public const int NotEnough = 403;
+        /// <summary>
+        /// Not in the player's state: a reward pack not ready, a set not complete (add_slammer), a
+        /// slammer not Locked (unlock_slammer) or not Available/Equipped (equip_slammer).
+        /// </summary>
+        public const int NotAllowed = 405;
 
         private readonly GameData data;
         private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
@@ -53,6 +60,9 @@ namespace GameServer
 
         /// <summary>The message of that error (593: the store URL the client shows).</summary>
         public string FailNextMessage = "error from the stand-in server";
+
+        /// <summary>Draws the caps of packs; a test may put a seeded one.</summary>
+        public Random Rng = new Random();
 
         /// <summary>When set, gets one line per request ("-> action") and per reply ("<- " + first 200 chars).</summary>
         public Action<string> Log;
@@ -338,9 +348,185 @@ namespace GameServer
                     p.Refill(data, DateTimeOffset.UtcNow.ToUnixTimeMilliseconds());
                     return Result(action, new JObject { ["slams"] = p.Slams, ["last_slam_count"] = long.Parse(p.LastSlamCount, CultureInfo.InvariantCulture) });
 
+                case "open_booster_pack":
+                case "open_tutorial_booster":
+                case "open_rematch_pack":
+                case "claim_pack":
+                case "refresh_collection":
+                case "add_slammer":
+                case "unlock_slammer":
+                case "equip_slammer":
+                case "mark_set_view":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : Collection(action, args, p);
+
                 default:
                     return Error(action, BadRequest, "unknown action: " + action);
             }
+        }
+
+        /// <summary>
+        /// The collection and kiosk actions. Packs: open_booster_pack pays the kiosk item's
+        /// price_coin and price_coupon (bills) and gives pack_amount packs of its pack_type from the
+        /// sets of series_id (all caps for an unknown series); open_tutorial_booster gives the caps
+        /// of starter_pack_1, free; open_rematch_pack pays the street's rematch_coupon and gives its
+        /// stack (cap_rN caps of rarity N); claim_pack gives one pack of pack_type (normal when
+        /// absent) for freepack_product_id (a stocked free pack, else one whose refill time has
+        /// passed since the last claim) or lootpack_product_id (a stocked loot pack and
+        /// lootpack_win_to_open PvP wins, which go back to 0). Slammers: add_slammer gives the
+        /// slammer, Locked, once every cap of its set is owned; unlock_slammer makes a Locked one
+        /// Available and updates the tier; equip_slammer equips an Available or Equipped one, the
+        /// one equipped before becoming Available. mark_set_view clears the new marks of the set's caps.
+        /// </summary>
+        private string Collection(string action, JObject args, Player p)
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            JToken slammer = data.Find("slammers", "slammer_id", Param(args, "slammer_id"));
+            int slammerId = slammer == null ? 0 : (int)slammer["slammer_id"];
+            string status;
+            p.Slammers.TryGetValue(slammerId, out status);
+            switch (action)
+            {
+                case "open_booster_pack":
+                    JToken product = data.Find("kiosk", "product_id", Param(args, "product_id"));
+                    if (product == null)
+                    {
+                        return Error(action, BadRequest, "unknown product_id");
+                    }
+                    if (p.Coins < (int)product["price_coin"] || p.Bills < (int)product["price_coupon"])
+                    {
+                        return Error(action, NotEnough, "not enough coins or coupons");
+                    }
+                    p.Coins -= (int)product["price_coin"];
+                    p.Bills -= (int)product["price_coupon"];
+                    JToken series = data.Find("series", "series_id", Param(args, "series_id"));
+                    List<int> sets = series == null ? new List<int>() : GameData.IdList((string)series["sets_array"]);
+                    JArray packs = new JArray();
+                    for (int i = 0; i < (int)product["pack_amount"]; i++)
+                    {
+                        packs.Add(p.AddCaps(data, data.DrawPack((string)product["pack_type"], sets, Rng)));
+                    }
+                    return Result(action, new JObject { ["user"] = Wallet(p), ["packs"] = packs });
+
+                case "open_tutorial_booster":
+                    JArray tutorialCaps = p.AddCaps(data, data.ConfigArray("starter_pack_1"));
+                    return Result(action, new JObject { ["user"] = Wallet(p), ["caps"] = tutorialCaps });
+
+                case "open_rematch_pack":
+                    JToken street = data.Find("streets", "street_id", Param(args, "street_id"));
+                    if (street == null)
+                    {
+                        return Error(action, BadRequest, "unknown street_id");
+                    }
+                    if (p.Bills < (int)street["rematch_coupon"])
+                    {
+                        return Error(action, NotEnough, "not enough coupons");
+                    }
+                    p.Bills -= (int)street["rematch_coupon"];
+                    JArray stack = p.AddCaps(data, data.DrawStack(street, Rng));
+                    return Result(action, new JObject { ["user"] = Wallet(p), ["pack"] = stack });
+
+                case "claim_pack":
+                    string productId = Param(args, "product_id");
+                    if (productId != null && productId == data.ConfigString("freepack_product_id"))
+                    {
+                        if (p.FreePackAmount > 0)
+                        {
+                            p.FreePackAmount--;
+                        }
+                        else if (now - p.LastFreePackClaimTime >= data.ConfigInt("freepack_refill_time", 0) * 1000L)
+                        {
+                            p.LastFreePackClaimTime = now;
+                        }
+                        else
+                        {
+                            return Error(action, NotAllowed, "the free pack is not ready");
+                        }
+                    }
+                    else if (productId != null && productId == data.ConfigString("lootpack_product_id"))
+                    {
+                        if (p.LootPackAmount <= 0 || p.LootPackPvpWins < data.ConfigInt("lootpack_win_to_open", 0))
+                        {
+                            return Error(action, NotAllowed, "the loot pack is not ready");
+                        }
+                        p.LootPackAmount--;
+                        p.LootPackPvpWins = 0;
+                        p.LastLootPackClaimTime = now;
+                    }
+                    else
+                    {
+                        return Error(action, BadRequest, "unknown product_id");
+                    }
+                    JArray pack = p.AddCaps(data, data.DrawPack(Param(args, "pack_type") ?? "mvp_normal_pack", new List<int>(), Rng));
+                    return Result(action, new JObject { ["rewards"] = p.RewardsBlock(), ["pack"] = new JArray { pack } });
+
+                case "refresh_collection":
+                    return Result(action, new JObject { ["collection"] = p.CapsBlock(data) });
+
+                case "add_slammer":
+                    if (slammer == null)
+                    {
+                        return Error(action, BadRequest, "unknown slammer_id");
+                    }
+                    List<int> setCaps = data.SetCaps((int)slammer["set_id"]);
+                    if (setCaps.Count == 0 || !setCaps.TrueForAll(p.Caps.ContainsKey))
+                    {
+                        return Error(action, NotAllowed, "the set is not complete");
+                    }
+                    if (status == null)
+                    {
+                        p.Slammers[slammerId] = "Locked";
+                    }
+                    return Result(action, new JObject { ["slammers"] = p.SlammersBlock() });
+
+                case "unlock_slammer":
+                    if (slammer == null)
+                    {
+                        return Error(action, BadRequest, "unknown slammer_id");
+                    }
+                    if (status != "Locked")
+                    {
+                        return Error(action, NotAllowed, "the slammer is not locked");
+                    }
+                    p.Slammers[slammerId] = "Available";
+                    p.UpdateTier(data);
+                    return Result(action, new JObject());
+
+                case "equip_slammer":
+                    if (slammer == null)
+                    {
+                        return Error(action, BadRequest, "unknown slammer_id");
+                    }
+                    if (status != "Available" && status != "Equipped")
+                    {
+                        return Error(action, NotAllowed, "the slammer is not unlocked");
+                    }
+                    foreach (int id in new List<int>(p.Slammers.Keys))
+                    {
+                        if (p.Slammers[id] == "Equipped")
+                        {
+                            p.Slammers[id] = "Available";
+                        }
+                    }
+                    p.Slammers[slammerId] = "Equipped";
+                    p.SlammerId = slammerId;
+                    return Result(action, new JObject());
+
+                default: // mark_set_view
+                    int setId;
+                    if (!int.TryParse(Param(args, "set_id"), NumberStyles.Integer, CultureInfo.InvariantCulture, out setId))
+                    {
+                        return Error(action, BadRequest, "set_id missing");
+                    }
+                    p.NewCaps.RemoveWhere(cap => data.CapSet(cap) == setId);
+                    return Result(action, new JObject());
+            }
+        }
+
+        /// <summary>The {coins, bills} the pack replies send as "user".</summary>
+        private static JObject Wallet(Player p)
+        {
+            return new JObject { ["coins"] = p.Coins, ["bills"] = p.Bills };
         }
 
         private Player FindByFb(string fbId)

@@ -415,6 +415,10 @@ namespace backend
                     callback(caps);
                     this.CheckForNewSlammer();
                 }
+                else
+                {
+                    callback(null);
+                }
             }, (responseWorkerThread) =>
             {
                 // Runs before the main-thread callback above, which reads the coins, bills and
@@ -488,6 +492,10 @@ namespace backend
                         PVP.SubscribeMatch();
                     }
 					this.Missions.OnOpenPack(premium, packs.Count);
+                }
+                else
+                {
+                    callback(null);
                 }
             }, (responseWorkerThread) =>
             {
@@ -581,6 +589,10 @@ namespace backend
                             ATManager.Instance.RecordCollectionSlammerEquipped(slammer);
                         }
                         callback(true);
+                    }
+                    else
+                    {
+                        callback(false);
                     }
                 }));
         }
