@@ -105,6 +105,7 @@ namespace Player
             Child<TipsSetting>(root);
             Collection.Build(root, prefabs);
             MainScreen.Build(root);
+            Kiosk.Build(root, prefabs);
         }
 
         // Each space's camera spot looks down at the table from above its own place; the stack stands

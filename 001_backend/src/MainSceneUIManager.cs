@@ -130,6 +130,11 @@ public class MainSceneUIManager : BaseUIManager
         {
             BottomNavigationController.Instance.Init();
         }
+        // The world canvas's space buttons, the kiosk's offers among them.
+        foreach (WorldUICanvas worldUICanvas in FindObjectsOfType<WorldUICanvas>())
+        {
+            worldUICanvas.Init();
+        }
         setCurrentSpaceNavigation();
 
         UpdateAllUIElements(true);

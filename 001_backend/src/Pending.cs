@@ -64,54 +64,9 @@ public class FBInviteElement : MonoBehaviour
     public void SetData(backend.InvitableFriend friend, int index) { throw new NotImplementedException("pending"); }
 }
 
-public class VendingRig : MonoBehaviour
-{
-    public static VendingRig Instance;
-    public GameObject Caps;
-    public GameObject FX;
-    public GameObject ExplosionFXRef;
-    public int amount;
-    public bool IsAnimating;
-
-    public void Purchase(bool isPremium) { throw new NotImplementedException("pending"); }
-    public void loadCaps(string[] caps) { throw new NotImplementedException("pending"); }
-    public IEnumerator OpenPack() { throw new NotImplementedException("pending"); }
-}
-
-public class UnpackingCapsController : MonoBehaviour
-{
-    public UnityEvent OnAnimationComplete = new UnityEvent();
-}
-
-public class UnpackingCapsData : MonoBehaviour
-{
-    [Serializable] public class CapObjs
-    {
-        public GameObject CapObject;
-        public GameObject FXObject;
-    }
-
-    public CapObjs[] CapObjects;
-
-    public void SetAim() { throw new NotImplementedException("pending"); }
-}
-
-public class KioskItemController : MonoBehaviour
-{
-    public void Init() { throw new NotImplementedException("pending"); }
-}
-
 public class SimpleLoadingBar : MonoBehaviour
 {
     public float progress;
-}
-
-public class PosToPosGroupMover : MonoBehaviour
-{
-    public event Action FirstObjectReachTarget;
-    public event Action FinishTransition;
-
-    public void MoveObjectsToPosition(Transform[] items, Transform target) { throw new NotImplementedException("pending"); }
 }
 
 public class NewTierController : MonoBehaviour
@@ -119,21 +74,9 @@ public class NewTierController : MonoBehaviour
     public UnityEvent OnAnimationEnded = new UnityEvent();
 }
 
-public class BezierSpline : MonoBehaviour
-{
-    public Vector3 GetPoint(float t) { throw new NotImplementedException("pending"); }
-}
-
 public class InvitePopup : BasePopup
 {
     public static bool DidShow;
-}
-
-public class StorePopup : BasePopup
-{
-    public void ShowCoins(bool show) { throw new NotImplementedException("pending"); }
-    public void ShowCoupons(bool show) { throw new NotImplementedException("pending"); }
-    public void ShowSlams(bool show) { throw new NotImplementedException("pending"); }
 }
 
 public class PurchaseConfirmationForOutOfSlamPopup : BasePopup

@@ -67,7 +67,7 @@ public class StoreManager : MonoBehaviour
         Instance = this;
     }
 
-    void OnDelete()
+    void OnDestroy()
     {
         Instance = null;
     }
@@ -152,6 +152,13 @@ public class StoreManager : MonoBehaviour
         {
             // only for tutorial
             backend.UserManager.Instance.User.OpenTutorialBooster(productID, (string[] caps) => {
+                // A refused purchase opens nothing and releases the lock.
+                if (caps == null)
+                {
+                    isOpeningPack = false;
+                    return;
+                }
+
                 if (ATManager.Instance != null)
                 {
                     ATManager.Instance.RecordTapPackButton(isTutorial, product, true);
@@ -194,6 +201,14 @@ public class StoreManager : MonoBehaviour
                 // regular
                 backend.UserManager.Instance.User.OpenBoosterPack(productID, seriesId.ToString(), false, (List<string[]> caps) =>
                 {
+                    // A refused purchase opens nothing and releases the lock.
+                    if (caps == null)
+                    {
+                        isOpeningPack = false;
+                        backend.UserManager.Instance.User.PVP.IsAvailable = true;
+                        return;
+                    }
+
                     if (ATManager.Instance != null)
                     {
                         ATManager.Instance.RecordTapPackButton(isTutorial, product, true);
@@ -256,6 +271,14 @@ public class StoreManager : MonoBehaviour
             Debug.Log("Buy Premium Packs: " + product.pack_amount);
             backend.UserManager.Instance.User.OpenBoosterPack(productID, seriesId.ToString(), true, (List<string[]> caps) =>
             {
+                // A refused purchase opens nothing and releases the lock.
+                if (caps == null)
+                {
+                    isOpeningPack = false;
+                    backend.UserManager.Instance.User.PVP.IsAvailable = true;
+                    return;
+                }
+
                 if (ATManager.Instance != null)
                 {
                     ATManager.Instance.RecordTapPackButton(isTutorial, product, true);
@@ -407,10 +430,11 @@ public class StoreManager : MonoBehaviour
         newSlammers.AddRange(receivedCaps);
         RateUsController.Instance.SetNewCapCondition(newSlammers);
 
-        if (RateUsController.Instance.NewCapCondition && RateUsController.Instance.CheckShouldRateUs())
+        if (RateUsController.Instance.NewCapCondition)
         {
             RateUsController.Instance.SetWaitToSpawnPopup(true);
-            RateUsController.Instance.SpawnRateUsPopup();
+            if (RateUsController.Instance.CheckShouldRateUs())
+                RateUsController.Instance.SpawnRateUsPopup();
         }
     }
 
