@@ -1,0 +1,76 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    // The Kiosk space, from a new guest's start with 500 coins and 10 coupons. The game data's
+    // packs: one standard pack for 100 coins, five for 450; one premium pack for 5 coupons, five
+    // for 20.
+    public class KioskTests : GameTest
+    {
+        private void StartInKiosk()
+        {
+            RegisterGuest();
+            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the main screen");
+            Click("ButtonKiosk");
+            Until(() => !SpaceManager.Instance.IsCameraMoving(), "the camera");
+        }
+
+        private static int CapsOwned { get { return User.Caps.Values.Sum(cap => cap.Amount); } }
+
+        [Fact]
+        public void BuyingAPackSpendsItsPriceAndAddsItsCapsToTheCollection()
+        {
+            StartInKiosk();
+            int caps = CapsOwned;
+
+            Click("BuyStandardPack1");
+            Until(() => User.Coins == 400 && CapsOwned == caps + 5, "the opened pack");
+
+            Assert.Equal(400, Server.GetPlayer(User.PlayerID).Coins);
+            Assert.Equal(caps + 5, Server.GetPlayer(User.PlayerID).Caps.Values.Sum());
+            Until(() => !Shows("EmptyPopup(Clone)") && VendingRig.Instance == null, "the end of the opening");
+        }
+
+        [Fact]
+        public void TooFewCouponsOpenStorePopupAndSpendNothing()
+        {
+            StartInKiosk();
+
+            Click("BuyPremiumPack5");
+            Until(() => Shows("StorePopup(Clone)"), "the store");
+
+            Assert.Equal(0, Sent("open_booster_pack"));
+            Assert.Equal(10, User.Bills);
+        }
+
+        [Fact]
+        public void ServerErrorToAPackPurchaseUnlocksTheKiosk()
+        {
+            StartInKiosk();
+            Server.FailNextWith = GameServer.Server.NotEnough;
+
+            Click("BuyStandardPack1");
+            Until(() => Sent("open_booster_pack") == 1, "the refused purchase");
+            Engine.Step(Player.Player.FrameTime);
+            Assert.Equal(500, User.Coins);
+
+            Click("BuyStandardPack1");
+            Until(() => User.Coins == 400, "the second purchase");
+            Assert.Equal(2, Sent("open_booster_pack"));
+        }
+
+        [Fact]
+        public void PackPriceIsInCoinsForStandardAndCouponsForPremiumPacks()
+        {
+            StartInKiosk();
+            int coins, coupons;
+
+            StoreManager.Instance.GetPrice(5, false, out coins, out coupons);
+            Assert.Equal(new[] { 450, 0 }, new[] { coins, coupons });
+            StoreManager.Instance.GetPrice(1, true, out coins, out coupons);
+            Assert.Equal(new[] { 0, 5 }, new[] { coins, coupons });
+        }
+    }
+}
