@@ -15,7 +15,7 @@ namespace Player
             "ClearedStackCoinBonus18", "ClearedStackCoinBonus30", "ClearedStackCoinBonus35", "ClearedStackCoinBonus40",
             "ClearedStackCoinBonus45", "ClearedStackCoinBonus55", "ClearedStackCoinCollected30",
             "ClearedStackCoinCollected110", "ClearedStackDollarBillAppear", "ClearedStackDollarBillCollected",
-            "ClearedStackDollarBillFlyUp"
+            "ClearedStackDollarBillFlyUp", "PogsSlideShort", "PogsSlideClose"
         };
 
         public static void Register(string host, int port)
@@ -134,6 +134,10 @@ namespace Player
             SpaceManager.Space streets = spaces.Spaces.First(space => space.SpaceId == "Streets");
             streets.OnEnterSpace.AddListener(controller.ShowChallengePopup);
             streets.OnExitSpace.AddListener(controller.HideChallengePopup);
+            // CollectionController wakes after this builder, so its actions are found when the events come.
+            SpaceManager.Space collection = spaces.Spaces.First(space => space.SpaceId == "Collection");
+            collection.OnEnterSpace.AddListener(() => CollectionController.Instance.EnterCollection());
+            collection.OnExitSpace.AddListener(() => CollectionController.Instance.ExitCollection());
             SpaceManager.Space trophy = spaces.Spaces.First(space => space.SpaceId == "Trophy");
             trophy.OnEnterSpace.AddListener(controller.ShowTrophySpacePopup);
             trophy.OnExitSpace.AddListener(controller.HideTrophySpacePopup);

@@ -241,8 +241,9 @@ public class CollectionController : MonoBehaviour
 		// set stack data after pogstacks are initialized and added to page
 		SetupStackInEachPage();
 
-		// Init position of each StackUI
+		// Init position of each StackUI, shown only over the page's sets
 		SetupStackUIsPosition();
+		ShowOnlyStackUIsBefore(GetMaxLocationCount(currentPageIndex));
 
 		// dot indicator init
 		SetupDotIndicator();
@@ -1131,18 +1132,14 @@ public class CollectionController : MonoBehaviour
     #region SWIPING
 
 	/// <summary>
-	/// Any index below the set-page count reports every location. Any index at or past it gets the
-	/// remainder, e.g. 10 sets over 4 locations gives 2, and 0 when the sets divide evenly.
+	/// The number of sets on the page: every location on a full page, the remainder on the last,
+	/// partly filled one and none past it, e.g. 10 sets over 4 locations gives 4, 4, 2, then 0 on
+	/// the coming-soon page.
 	/// </summary>
 	private int GetMaxLocationCount(int pageIndex)
 	{
 		int locCount = StackLocations.Length;
-		if (pageIndex < GetPageCount())
-		{
-			return locCount;
-        }
-
-        return PogsDatabase.Instance.SetDataLookup.Count % locCount;
+		return Mathf.Max(0, Mathf.Min(locCount, PogsDatabase.Instance.SetDataLookup.Count - pageIndex * locCount));
     }
 
 	private void ShowStacks(List<PogStack> stacks)
@@ -2029,7 +2026,7 @@ public class CollectionController : MonoBehaviour
 				yield return null;
 			}
 
-			Destroy(unlockTier);
+			Destroy(unlockTier.gameObject);
 		}
 		else
 		{

@@ -69,11 +69,6 @@ public class SimpleLoadingBar : MonoBehaviour
     public float progress;
 }
 
-public class NewTierController : MonoBehaviour
-{
-    public UnityEvent OnAnimationEnded = new UnityEvent();
-}
-
 public class InvitePopup : BasePopup
 {
     public static bool DidShow;
@@ -87,11 +82,6 @@ public class PurchaseConfirmationForOutOfSlamPopup : BasePopup
 public class IncomingMatchPopup : BasePopup
 {
     public void SetMatchData(backend.PVPInvitation invitation) { throw new NotImplementedException("pending"); }
-}
-
-public class StillLockedPopup : BasePopup
-{
-    public void setDisplayText(int remainingCaps, string setName) { throw new NotImplementedException("pending"); }
 }
 
 public class ReferralInstallPopup : BasePopup

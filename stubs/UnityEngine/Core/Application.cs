@@ -76,6 +76,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
+        private static float fixedTime;
 
         internal static void Advance(float dt)
         {
@@ -85,10 +86,22 @@ namespace UnityEngine
             time += deltaTime;
         }
 
+        // The next fixed step, when the frame's time has reached it.
+        internal static bool FixedStep()
+        {
+            if (fixedTime + fixedDeltaTime > time)
+            {
+                return false;
+            }
+            fixedTime += fixedDeltaTime;
+            return true;
+        }
+
         internal static void Reset()
         {
             timeScale = 1f;
             deltaTime = unscaledDeltaTime = time = unscaledTime = 0f;
+            fixedTime = 0f;
             fixedDeltaTime = 0.02f;
         }
     }

@@ -108,6 +108,12 @@ namespace UnityEngine
                     Send(mb, "Start");
                 }
             }
+            // As in Unity, FixedUpdate comes before Update, once for each whole fixed step of
+            // Time.fixedDeltaTime that the frame's time reached.
+            while (Time.FixedStep())
+            {
+                SendAll("FixedUpdate");
+            }
             SendAll("Update");
             RunCoroutines(false);
             SendAll("LateUpdate");

@@ -171,6 +171,11 @@ namespace UnityEngine
                 }
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
+                    // Listeners added at run time are not serialized: a clone's event starts empty.
+                    if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) && IsSerialized(f) && !f.FieldType.IsAbstract && f.GetValue(target) == null)
+                    {
+                        f.SetValue(target, Activator.CreateInstance(f.FieldType, true));
+                    }
                     if (typeof(UnityEventBase).IsAssignableFrom(f.FieldType) || !(engineType || IsSerialized(f)))
                     {
                         continue;
