@@ -78,8 +78,8 @@ namespace Player
             return "turned " + caps.Length + " caps face up";
         }
 
-        // The scene, the space, the stack, the open popups, and the active buttons, toggles, texts
-        // and input fields.
+        // The scene, the space, the stack, the open popups, and the active buttons, toggles, texts,
+        // input fields and badges.
         public static string Show()
         {
             StringBuilder text = new StringBuilder("scene " + Engine.ActiveScene + "\n");
@@ -98,6 +98,7 @@ namespace Player
                     : go.GetComponent<Toggle>() != null ? "toggle " + (go.GetComponent<Toggle>().isOn ? "on" : "off")
                     : go.GetComponent<InputField>() != null ? "input \"" + go.GetComponent<InputField>().text + "\""
                     : go.GetComponent<Text>() != null && go.GetComponent<Text>().text != "" ? "text \"" + go.GetComponent<Text>().text + "\""
+                    : go.GetComponent<Image>() != null && go.name.EndsWith("Badge") ? "badge"
                     : null;
                 if (kind != null)
                 {

@@ -103,6 +103,7 @@ namespace Player
             Child<SingleplayerStackData>(root).ChanceData = new float[] { 100, 100, 90, 90, 80, 80, 70 };
             Child<MultiplayerStackData>(root);
             Child<TipsSetting>(root);
+            Child<RewardPacksManager>(root);
             Collection.Build(root, prefabs);
             MainScreen.Build(root);
             Kiosk.Build(root, prefabs);

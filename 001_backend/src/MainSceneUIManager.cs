@@ -135,6 +135,13 @@ public class MainSceneUIManager : BaseUIManager
         {
             worldUICanvas.Init();
         }
+        // The free and prize packs' readiness lights the Battle tab.
+        if (RewardPacksManager.Instance != null)
+        {
+            RewardPacksManager.Instance.OnFreePackStatusUpdated += ready => setBattleNotification(BottomNavigationController.ButtonNotification.NewFreePack, ready);
+            RewardPacksManager.Instance.OnPrizePackStatusUpdated += ready => setBattleNotification(BottomNavigationController.ButtonNotification.NewPrizePack, ready);
+            RewardPacksManager.Instance.Initialize();
+        }
         setCurrentSpaceNavigation();
 
         UpdateAllUIElements(true);
@@ -190,6 +197,14 @@ public class MainSceneUIManager : BaseUIManager
         if (BottomNavigationController.Instance != null)
         {
             BottomNavigationController.Instance.SetNotification("ButtonTrophy", BottomNavigationController.ButtonNotification.MissionComplete, show);
+        }
+    }
+
+    private void setBattleNotification(BottomNavigationController.ButtonNotification notification, bool ready)
+    {
+        if (BottomNavigationController.Instance != null)
+        {
+            BottomNavigationController.Instance.SetNotification("ButtonBattle", notification, ready);
         }
     }
 

@@ -62,6 +62,15 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ReadyFreePackLightsTheBattleTab()
+        {
+            StartInKiosk();
+
+            Assert.True(Shows("FreePackBadge"));
+            Assert.False(Shows("PrizePackBadge"));
+        }
+
+        [Fact]
         public void PackPriceIsInCoinsForStandardAndCouponsForPremiumPacks()
         {
             StartInKiosk();
