@@ -34,6 +34,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void PremiumPacksLastCapIsOfRarityThreeOrMore()
+        {
+            StartInKiosk();
+            int caps = CapsOwned;
+            int rare = User.Caps.Values.Where(cap => PogsDatabase.Instance.GetPogRarity(cap.CapID.ToString()) >= 3).Sum(cap => cap.Amount);
+
+            Click("BuyPremiumPack1");
+            Until(() => User.Bills == 5 && CapsOwned == caps + 5, "the opened pack");
+
+            Assert.True(User.Caps.Values.Where(cap => PogsDatabase.Instance.GetPogRarity(cap.CapID.ToString()) >= 3).Sum(cap => cap.Amount) > rare);
+        }
+
+        [Fact]
         public void TooFewCouponsOpenStorePopupAndSpendNothing()
         {
             StartInKiosk();
