@@ -30,12 +30,14 @@ namespace Player
 
         private static GameObject Build(string name, Prefab prefab)
         {
-            // The children come first, so that the root's fields find the children named after them.
+            // The children come first, so that the root's fields find the children named after them;
+            // "parent/child" names a child of an earlier child.
             GameObject root = Engine.CreatePrefab(name);
             foreach (KeyValuePair<string, string> child in prefab.Children)
             {
-                GameObject go = new GameObject(child.Key);
-                go.transform.SetParent(root.transform, false);
+                int slash = child.Key.LastIndexOf('/');
+                GameObject go = new GameObject(child.Key.Substring(slash + 1));
+                go.transform.SetParent(slash < 0 ? root.transform : root.transform.Find(child.Key.Substring(0, slash)), false);
                 foreach (string component in child.Value.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     go.AddComponent(Type(component));

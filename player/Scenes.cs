@@ -44,6 +44,8 @@ namespace Player
             SoundManager sound = game.AddComponent<SoundManager>();
             sound.sourcesPool = new List<AudioSource> { game.AddComponent<AudioSource>() };
             sound.sounds = Sounds.Select(name => new SoundManager.Sound { name = name }).ToList();
+            // Played escalating, which steps through its clips.
+            sound.sounds.Add(new SoundManager.Sound { name = "CoinCollect", clips = new AudioClip[1] });
             game.AddComponent<DontDestroyOnLoad>();
             new GameObject("Main").AddComponent<Main>();
             SceneManager scenes = new GameObject("SceneManager").AddComponent<SceneManager>();

@@ -108,7 +108,7 @@ public class AdsController : AbstractAdsController
 
         bool placementAvaliable = false;
         // The server decides per player whether this placement may be shown. The answer arrives
-        // later in the callback.
+        // later in the callback, which also records the availability once it is known.
         BackendService.Instance.SendRequest(new PlacementAvailable(new PlacementAvailable.Params() { placementID = placementName, playerID = UserManager.Instance.User.PlayerID },
         (getPlacementAvaliableCallback) =>
         {
@@ -137,9 +137,9 @@ public class AdsController : AbstractAdsController
                     callback(placementName, false);
                 }
             }
+
+            ATManager.Instance.RecordRewardedVideoAdAvailability(placementName, videoAdsAvaliable, placementAvaliable);
         }));
-                
-        ATManager.Instance.RecordRewardedVideoAdAvailability(placementName, videoAdsAvaliable, placementAvaliable);
     }
 
     protected override void debugRewardItemCallback(string placementName)

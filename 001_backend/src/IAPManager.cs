@@ -5,9 +5,9 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// The real-money store: the products of the game data (iap_product) and their purchase. No
-/// billing service is built in, so every purchase is answered as failed; nothing is ever paid for,
-/// and no receipt goes to the game server (buy_product).
+/// The real-money store: the products of the game data (iap_product) and their purchase through
+/// the device's billing service (Billing.BillingClient). A paid purchase's receipt goes to the game
+/// server (buy_product), which credits it.
 /// </summary>
 public class IAPManager : MonoBehaviour
 {
@@ -17,10 +17,6 @@ public class IAPManager : MonoBehaviour
         public string LocalPriceString;
         public int SlamAmount;
     }
-
-    // Failure codes as Unity IAP's PurchaseFailureReason numbers them.
-    private const int FAILURE_PURCHASING_UNAVAILABLE = 0;
-    private const int FAILURE_PRODUCT_UNAVAILABLE = 2;
 
     // Product types as PurchaseConfirmationPopup matches them.
     private const string TYPE_COINS = "Coins";
@@ -38,14 +34,19 @@ public class IAPManager : MonoBehaviour
     public Product[] StoreSlamProducts { get; private set; } = new Product[0];
 
     /// <summary>
-    /// True from a purchase request until the store answers it.
+    /// True from a purchase request until the store or, for a paid one, the game server answers it.
     /// </summary>
     public bool IsShowingPurchasePopup { get; private set; }
 
     /// <summary>
-    /// Raised only for a paid purchase, so never in this build.
+    /// Raised once the game server has credited a paid purchase and the user's coins, slams and
+    /// bills are updated.
     /// </summary>
     public event Action<string> PurchaseComplete;
+    /// <summary>
+    /// The code is an IAPErrors one: productNotFound, transactionFailed (not paid) or
+    /// verificationFailed (the game server refused the receipt).
+    /// </summary>
     public event Action<string, int> PurchaseFailed;
 
     private backend.GlobalData.IapProduct[] products = new backend.GlobalData.IapProduct[0];
@@ -74,20 +75,22 @@ public class IAPManager : MonoBehaviour
             }
         }
         StoreSlamProducts = slamProducts.ToArray();
+        Billing.BillingClient.Initialize(Array.ConvertAll(products, product => product.product_id));
 
         Debug.Log("IAPManager:FetchProducts " + products.Length + " products, " + StoreSlamProducts.Length + " of slams");
     }
 
     /// <summary>
-    /// The store answers on a later frame, as a billing service would: PurchaseFailed, with
-    /// "product unavailable" for an id not in the game data, else "purchasing unavailable".
+    /// The billing service is asked on a later frame, as its answer would come. Not paid:
+    /// PurchaseFailed. Paid: the receipt goes to the game server, and its answer raises
+    /// PurchaseComplete or PurchaseFailed.
     /// </summary>
     public void BuyProductID(string productId)
     {
         backend.GlobalData.IapProduct product = findProduct(productId);
 
         IsShowingPurchasePopup = true;
-        StartCoroutine(answerPurchase(productId, product == null ? FAILURE_PRODUCT_UNAVAILABLE : FAILURE_PURCHASING_UNAVAILABLE));
+        StartCoroutine(purchase(productId, product));
 
         if (product != null && ATManager.Instance != null)
         {
@@ -165,12 +168,69 @@ public class IAPManager : MonoBehaviour
         return null;
     }
 
-    private IEnumerator answerPurchase(string productId, int errorCode)
+    private IEnumerator purchase(string productId, backend.GlobalData.IapProduct product)
     {
         yield return null;
 
+        Billing.BillingClient.Purchase(productId, (paid, receipt, transactionId) =>
+        {
+            if (paid)
+            {
+                sendReceipt(product, receipt, transactionId);
+            }
+            else
+            {
+                fail(productId, product == null ? IAPErrors.productNotFound : IAPErrors.transactionFailed);
+            }
+        });
+    }
+
+    /// <summary>
+    /// The receipt's quotes are escaped: the request JSON is built by hand, unescaped.
+    /// </summary>
+    private void sendReceipt(backend.GlobalData.IapProduct product, string receipt, string transactionId)
+    {
+        backend.User user = backend.UserManager.Instance.User;
+        backend.BackendService.Instance.SendRequest(new backend.BuyProduct(new backend.BuyProduct.Params()
+        {
+            playerID = user.PlayerID,
+            receipt = receipt.Replace("\"", "\\\""),
+            productId = product.product_id,
+            localCurrency = PRICE_CURRENCY,
+            localPrice = product.price_usd.ToString("0.00", CultureInfo.InvariantCulture),
+            transactionID = transactionId
+        }, (response) =>
+        {
+            backend.ResponseRequest res = response as backend.ResponseRequest;
+            if (res == null)
+            {
+                fail(product.product_id, IAPErrors.verificationFailed);
+                return;
+            }
+
+            Newtonsoft.Json.Linq.JToken userJSON = res.JsonData["user"];
+            user.SetCoins(backend.Utils.ParseProperty(userJSON, "coins", user.Coins), "buyProduct");
+            user.SetSlams(backend.Utils.ParseProperty(userJSON, "slams", user.Slams), "buyProduct");
+            user.SetBills(backend.Utils.ParseProperty(userJSON, "bills", user.Bills), "buyProduct");
+            IsShowingPurchasePopup = false;
+
+            if (ATManager.Instance != null)
+            {
+                ATManager.Instance.RecordIAPPurchased(ATManager.Instance.SessionStartedAtServerTime, ATManager.Instance.CustomSessionID,
+                    transactionId, product.product_id, product.price_usd, PRICE_CURRENCY);
+            }
+
+            if (PurchaseComplete != null)
+            {
+                PurchaseComplete(product.product_id);
+            }
+        }));
+    }
+
+    private void fail(string productId, int errorCode)
+    {
         IsShowingPurchasePopup = false;
-        Debug.LogWarning("IAPManager: purchase of " + productId + " failed, code " + errorCode + " (no billing service)");
+        Debug.LogWarning("IAPManager: purchase of " + productId + " failed, code " + errorCode);
 
         if (PurchaseFailed != null)
         {

@@ -587,6 +587,7 @@ public class MainScene : MonoBehaviour {
 			slamsBeforeRefill = backend.UserManager.Instance.User.Slams;
 
 			StoreManager.Instance.CompletePurchasing += ShowRefillAnimation;
+			IAPManager.Instance.PurchaseFailed += EndRefill;
 
 			IAPManager.Instance.BuyProductID(productId);
 		}
@@ -605,11 +606,16 @@ public class MainScene : MonoBehaviour {
 
 			outOfSlamPopup.SetSlamAmount(slamsBeforeRefill, backend.UserManager.Instance.User.Slams);
 
+			EndRefill(productId, 0);
+		}
+
+		// Ends the refill, paid or failed: until then IsOutOfSlamPurchase stays true.
+		void EndRefill(string productId, int errorCode) {
 			purchasedProductId = null;
 
 			StoreManager.Instance.CompletePurchasing -= ShowRefillAnimation;
+			IAPManager.Instance.PurchaseFailed -= EndRefill;
 
-			// Until that completion arrives, IsOutOfSlamPurchase stays true.
 			Instance.IsOutOfSlamPurchase = false;
 		}
 	}

@@ -74,11 +74,6 @@ public class InvitePopup : BasePopup
     public static bool DidShow;
 }
 
-public class PurchaseConfirmationForOutOfSlamPopup : BasePopup
-{
-    public void SetSlamAmount(int before, int after) { throw new NotImplementedException("pending"); }
-}
-
 public class IncomingMatchPopup : BasePopup
 {
     public void SetMatchData(backend.PVPInvitation invitation) { throw new NotImplementedException("pending"); }

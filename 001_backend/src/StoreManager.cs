@@ -67,8 +67,14 @@ public class StoreManager : MonoBehaviour
         Instance = this;
     }
 
+    void Start()
+    {
+        RegisterIAPCallbacks();
+    }
+
     void OnDestroy()
     {
+        UnregisterIAPCallbacks();
         Instance = null;
     }
 
@@ -486,6 +492,13 @@ public class StoreManager : MonoBehaviour
         Debug.Log(string.Format("Successfully purchased {0}.", _productId));
         // The blocking popup closes on both success and failure.
         PopupManager.Instance.SpecialClosePopup("EmptyPopup");
+
+        // A store purchase shows what it gave; a slam refill shows its own popup (SlamsRefillHandler).
+        if (!MainScene.Instance.IsOutOfSlamPurchase)
+        {
+            PopupManager.Instance.SpawnPopup("PurchaseConfirmationPopup", false, true, false).GetComponent<PurchaseConfirmationPopup>()
+                .Init(IAPManager.Instance.GetProductType(_productId), _productId);
+        }
 
         if (completePurchasingHandler != null)
         {

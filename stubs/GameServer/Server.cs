@@ -35,7 +35,8 @@ namespace GameServer
         public const int NotEnough = 403;
         /// <summary>
         /// Not in the player's state: a reward pack not ready, a set not complete (add_slammer), a
-        /// slammer not Locked (unlock_slammer) or not Available/Equipped (equip_slammer).
+        /// slammer not Locked (unlock_slammer) or not Available/Equipped (equip_slammer), a
+        /// placement not available (placement_viewed).
         /// </summary>
         public const int NotAllowed = 405;
 
@@ -57,6 +58,9 @@ namespace GameServer
         /// being handled, and the value goes back to 0. 520, 542, 593 and 771 are fatal for the client.
         /// </summary>
         public int FailNextWith;
+
+        /// <summary>When set, FailNextWith waits for a request of this action.</summary>
+        public string FailNextAction;
 
         /// <summary>The message of that error (593: the store URL the client shows).</summary>
         public string FailNextMessage = "error from the stand-in server";
@@ -230,7 +234,7 @@ namespace GameServer
             }
             Write("-> " + action);
 
-            int fail = Interlocked.Exchange(ref FailNextWith, 0);
+            int fail = FailNextAction == null || FailNextAction == action ? Interlocked.Exchange(ref FailNextWith, 0) : 0;
             if (fail != 0)
             {
                 return Error(action, fail, FailNextMessage);
@@ -360,9 +364,82 @@ namespace GameServer
                     p = GetPlayer(playerId);
                     return p == null ? Error(action, NotFound, "no such player") : Collection(action, args, p);
 
+                case "placement_available":
+                case "placement_viewed":
+                case "buy_product":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : Reward(action, args, p);
+
                 default:
                     return Error(action, BadRequest, "unknown action: " + action);
             }
+        }
+
+        /// <summary>
+        /// Rewarded videos and real-money products. placement_available answers the data's
+        /// "placements" item of placement_id as "placement" {placement_id, available (its available
+        /// is not 0), reward_name, reward_amount}. placement_viewed credits an available
+        /// placement's reward_amount (reward_name Coins: coins, Slams: slams, Coupon: bills).
+        /// buy_product credits the iap_product of product_id (coin_get, slam_get, coupon_get as
+        /// bills) and adds its price_usd to total_usd_spent; the receipt is not checked. Both
+        /// credit after the slam refills and answer the new totals as "user" {coins, slams, bills}.
+        /// </summary>
+        private string Reward(string action, JObject args, Player p)
+        {
+            long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+            if (action == "buy_product")
+            {
+                JToken product = data.Find("iap_product", "product_id", Param(args, "product_id"));
+                if (product == null)
+                {
+                    return Error(action, BadRequest, "unknown product_id");
+                }
+                p.Refill(data, now);
+                p.Coins += (int)product["coin_get"];
+                p.Slams += (int)product["slam_get"];
+                p.Bills += (int)product["coupon_get"];
+                p.TotalUsdSpent += (float)product["price_usd"];
+                return Result(action, new JObject { ["user"] = Totals(p) });
+            }
+            JToken placement = data.Find("placements", "placement_id", Param(args, "placement_id"));
+            if (placement == null)
+            {
+                return Error(action, BadRequest, "unknown placement_id");
+            }
+            bool available = (int)placement["available"] != 0;
+            string rewardName = (string)placement["reward_name"];
+            int amount = (int)placement["reward_amount"];
+            if (action == "placement_available")
+            {
+                return Result(action, new JObject
+                {
+                    ["placement"] = new JObject
+                    {
+                        ["placement_id"] = placement["placement_id"],
+                        ["available"] = available,
+                        ["reward_name"] = rewardName,
+                        ["reward_amount"] = amount
+                    }
+                });
+            }
+            if (!available)
+            {
+                return Error(action, NotAllowed, "the placement is not available");
+            }
+            p.Refill(data, now);
+            switch (rewardName)
+            {
+                case "Coins":
+                    p.Coins += amount;
+                    break;
+                case "Slams":
+                    p.Slams += amount;
+                    break;
+                case "Coupon":
+                    p.Bills += amount;
+                    break;
+            }
+            return Result(action, new JObject { ["user"] = Totals(p) });
         }
 
         /// <summary>
@@ -527,6 +604,12 @@ namespace GameServer
         private static JObject Wallet(Player p)
         {
             return new JObject { ["coins"] = p.Coins, ["bills"] = p.Bills };
+        }
+
+        /// <summary>The {coins, slams, bills} the reward and purchase replies send as "user".</summary>
+        private static JObject Totals(Player p)
+        {
+            return new JObject { ["coins"] = p.Coins, ["slams"] = p.Slams, ["bills"] = p.Bills };
         }
 
         private Player FindByFb(string fbId)

@@ -58,10 +58,31 @@ namespace Game.Tests
             Assert.Equal(10, User.Bills);
         }
 
+        public override void Dispose()
+        {
+            Billing.BillingClient.AnswerPaid = false;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void PaidCouponsFromTheStoreAreCreditedAndConfirmed()
+        {
+            StartInKiosk();
+            Click("BuyPremiumPack5");
+            Until(() => Shows("coupons_small"), "the store's coupons");
+            Billing.BillingClient.AnswerPaid = true;
+
+            Click("coupons_small");
+            Until(() => User.Bills == 20 && Shows("PurchaseConfirmationPopup(Clone)"), "the credited coupons");
+            Assert.Equal(1, Sent("buy_product"));
+            Assert.Equal(20, Server.GetPlayer(User.PlayerID).Bills);
+        }
+
         [Fact]
         public void ServerErrorToAPackPurchaseUnlocksTheKiosk()
         {
             StartInKiosk();
+            Server.FailNextAction = "open_booster_pack";
             Server.FailNextWith = GameServer.Server.NotEnough;
 
             Click("BuyStandardPack1");

@@ -3,6 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests
 {
@@ -176,11 +177,76 @@ namespace Game.Tests
             Assert.Matches(@"^Or Wait 1 in (09:5\d|10:00) min$", TextOf("numberText"));
         }
 
+        private void SpendTheLastSlam()
+        {
+            StartSolo();
+            ServerPlayer.Slams = 1;
+            Slam(0);
+            // Its Close button comes back once the server has said whether the video is available.
+            Until(() => Sent("placement_available") == 1 && Object.FindObjectsOfType<OutOfSlamsPopup>().Single().GetComponentsInChildren<Button>(false).First(b => b.name == "CloseButton").interactable, "the out-of-slams popup's answers");
+        }
+
+        public override void Dispose()
+        {
+            Billing.BillingClient.AnswerPaid = false;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void OutOfSlamsVideoPaysTheServersRewardToTheTopPanel()
+        {
+            SpendTheLastSlam();
+            Assert.Equal("Watch Video for 1 slams?", TextOf("videoAdsText"));
+
+            Click("WatchButton");
+            Until(() => User.Slams == 5 && ServerPlayer.Slams == 5, "the video's reward");
+            Until(() => TextOf("SlamText") == "5", "the slam counter");
+        }
+
+        [Fact]
+        public void PlacementErrorReplyLeavesTheVideoOff()
+        {
+            Server.FailNextAction = "placement_available";
+            Server.FailNextWith = GameServer.Server.BadRequest;
+            SpendTheLastSlam();
+
+            Assert.Equal("", TextOf("videoAdsText"));
+            Assert.Equal(0, Sent("placement_viewed"));
+        }
+
+        [Fact]
+        public void UnpaidRefillFailsCreditsNothingAndLeavesTheRefillHandlerClean()
+        {
+            SpendTheLastSlam();
+
+            Click("BuyPriceButton");
+            Until(() => !Shows("EmptyPopup(Clone)"), "the failed purchase");
+            Assert.False(MainScene.Instance.IsOutOfSlamPurchase);
+            Assert.Equal(0, Sent("buy_product"));
+            Assert.Equal(0, User.Slams);
+        }
+
+        [Fact]
+        public void PaidRefillIsCreditedByTheServerAndShowsTheSlamsBeforeAndAfter()
+        {
+            SpendTheLastSlam();
+            Billing.BillingClient.AnswerPaid = true;
+
+            Click("BuyPriceButton");
+            Until(() => Shows("PurchaseConfirmationForOutOfSlamPopup(Clone)"), "the refill's confirmation");
+            Engine.Step(Player.Player.FrameTime);
+            Assert.Equal(1, Sent("buy_product"));
+            Assert.Equal(10, ServerPlayer.Slams);
+            Assert.Equal("0", TextOf("slamsBeforeText"));
+            Assert.Equal("10", TextOf("slamsAfterText"));
+        }
+
         [Fact]
         public void UseSlamsErrorReplyChangesNothingAndTheNextSlamGoesThrough()
         {
             StartSolo();
             int coins = User.Coins;
+            Server.FailNextAction = "use_slams";
             Server.FailNextWith = GameServer.Server.NoSlams;
 
             Slam(1);
@@ -197,6 +263,7 @@ namespace Game.Tests
         {
             StartSolo();
             bool called = false;
+            Server.FailNextAction = "refresh_slammer";
             Server.FailNextWith = GameServer.Server.BadRequest;
 
             User.RefreshSlammer((slams, lastRefill, serverTime) => called = true);
