@@ -199,8 +199,8 @@ namespace Game.Tests
             Assert.Equal("Watch Video for 1 slams?", TextOf("videoAdsText"));
 
             Click("WatchButton");
-            Until(() => User.Slams == 5 && ServerPlayer.Slams == 5, "the video's reward");
-            Until(() => TextOf("SlamText") == "5", "the slam counter");
+            Until(() => User.Slams == 1 && ServerPlayer.Slams == 1, "the video's reward");
+            Until(() => TextOf("SlamText") == "1", "the slam counter");
         }
 
         [Fact]
