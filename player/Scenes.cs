@@ -21,6 +21,7 @@ namespace Player
         public static void Register(string host, int port)
         {
             Dictionary<string, GameObject> prefabs = Prefabs.Load();
+            Trophy.Build(prefabs);
             Engine.RegisterScene("LoaderScene", () => LoaderScene(host, port, prefabs));
             Engine.RegisterScene("WelcomeScene", WelcomeScene);
             Engine.RegisterScene("MainScene", () => MainScene(prefabs));

@@ -1,10 +1,11 @@
 using System;
+using GooglePlayGames;
 using UnityEngine;
 
 /// <summary>
-/// The project's class over Google Play Games sign-in and achievements. That sign-in service is
-/// absent here, so every sign-in answers not signed in, nothing waits for a sign-in popup, and
-/// achievements are neither shown nor unlocked. Getinstance is null until Init has run.
+/// The project's class over Google Play Games sign-in and achievements (PlayGamesPlatform). Sign-in
+/// answers at once, so nothing waits for a sign-in popup; achievements are shown and unlocked only
+/// while signed in. Getinstance is null until Init has run.
 /// </summary>
 public class GooglePlayServiceManager
 {
@@ -15,7 +16,7 @@ public class GooglePlayServiceManager
 
     public bool IsSignin
     {
-        get { return false; }
+        get { return PlayGamesPlatform.Instance.IsAuthenticated(); }
     }
 
     public static void Init()
@@ -29,20 +30,24 @@ public class GooglePlayServiceManager
     }
 
     /// <summary>
-    /// The attempt fails at once: the login callback, if one is set, gets false.
+    /// The login callback, if one is set, gets whether the player is signed in.
     /// </summary>
     public void SignIn()
     {
-        Debug.Log("GooglePlayServiceManager:SignIn no sign-in service, not signed in");
-        if (loginCallback != null)
+        PlayGamesPlatform.Instance.Authenticate(success =>
         {
-            loginCallback(false);
-        }
+            Debug.Log("GooglePlayServiceManager:SignIn " + (success ? "signed in " + PlayGamesPlatform.Instance.UserId : "not signed in"));
+            if (loginCallback != null)
+            {
+                loginCallback(success);
+            }
+        });
     }
 
     public void SignOut()
     {
         Debug.Log("GooglePlayServiceManager:SignOut");
+        PlayGamesPlatform.Instance.SignOut();
         if (logoutCallback != null)
         {
             logoutCallback();
@@ -65,11 +70,17 @@ public class GooglePlayServiceManager
 
     public void ShowAchievementUI()
     {
-        Debug.Log("GooglePlayServiceManager:ShowAchievementUI not signed in, nothing to show");
+        if (!IsSignin)
+        {
+            Debug.Log("GooglePlayServiceManager:ShowAchievementUI not signed in, nothing to show");
+            return;
+        }
+        PlayGamesPlatform.Instance.ShowAchievementsUI();
     }
 
     public void UnlockAchievement(string id)
     {
-        Debug.Log("GooglePlayServiceManager:UnlockAchievement " + id + " not signed in, not unlocked");
+        PlayGamesPlatform.Instance.ReportProgress(id, 100.0, success =>
+            Debug.Log("GooglePlayServiceManager:UnlockAchievement " + id + (success ? " unlocked" : " not signed in, not unlocked")));
     }
 }

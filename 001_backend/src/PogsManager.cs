@@ -219,6 +219,7 @@ public partial class PogsManager : NetworkBehaviour
         bool fullStackFlipped = stackFlipped && untouchedStack;
 
         User user = UserManager.Instance.User;
+        user.Missions.OnFlipCap(pogIds.Count, stackFlipped, fullStackFlipped);
         CoinsController.PogsValues = pogIds.Select(PogsDatabase.Instance.GetPogValue).ToArray();
         CoinsController.PogsFlipped = pogIds.Count;
         CoinsController.IsFullStackFlip = fullStackFlipped;

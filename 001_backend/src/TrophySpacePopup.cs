@@ -17,7 +17,7 @@ public class TrophySpacePopup : BasePopup
 		// This handler is removed in OnDestroy, so a destroyed popup is not called on later
 		// claims.
 		UserManager.Instance.User.Missions.OnClaimFinished += handleOnClaimMission;
-		// The missions badge shows only if a mission is claimable when the popup opens.
+		// The missions badge shows while a mission is claimable: when the popup opens and after each claim.
 		missionsNotification.gameObject.SetActive (UserManager.Instance.User.Missions.IsClaimableMission ());
 	}
 
@@ -31,7 +31,7 @@ public class TrophySpacePopup : BasePopup
 
 	private void handleOnClaimMission ()
 	{
-		missionsNotification.gameObject.SetActive (false);
+		missionsNotification.gameObject.SetActive (UserManager.Instance.User.Missions.IsClaimableMission ());
 	}
 
 	public override void SetupButtons ()

@@ -1,6 +1,7 @@
 // Stand-in for the game's server: plain, players in memory, answers the client's wire protocol. This is its game data file.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -122,6 +123,13 @@ namespace GameServer
                 }
             }
             return 1f;
+        }
+
+        /// <summary>The mission_condition of a mission, or 0 for a mission the data does not list.</summary>
+        public int MissionGoal(int missionId)
+        {
+            JToken mission = Find("mission", "mission_id", missionId.ToString(CultureInfo.InvariantCulture));
+            return mission == null ? 0 : (int)mission["mission_condition"];
         }
 
         /// <summary>The first item of a data array whose field, as text, is that value; else null.</summary>

@@ -69,7 +69,7 @@ namespace GameServer
         /// A new player: the values of the data's "new_player" (coins, bills, xp, level, tier,
         /// slammer_id, free_pack_amount), slams = max_slam_refillable, the caps of starter_caps_1 (a
         /// repeated id adds to its amount), the equipped slammer, and the first three missions of the
-        /// data in slots 1 to 3, unlocked.
+        /// data in slots 1 to 3, slot 3 locked (unlock_mission opens it).
         /// </summary>
         public static Player Create(GameData data, string playerId, string fbId, string displayName, string region)
         {
@@ -109,7 +109,7 @@ namespace GameServer
                     MissionId = (int)mission["mission_id"],
                     MissionType = (string)mission["mission_type"],
                     Slot = slot,
-                    Locked = false,
+                    Locked = slot == 3,
                     ConditionValue = 0,
                     RenewTimestamp = p.CreatedAt
                 });
@@ -247,15 +247,7 @@ namespace GameServer
             JArray missions = new JArray();
             foreach (MissionSlot m in Missions)
             {
-                missions.Add(new JObject
-                {
-                    ["mission_id"] = m.MissionId,
-                    ["locked"] = m.Locked,
-                    ["condition_value"] = m.ConditionValue,
-                    ["renew_timestamp"] = Iso(m.RenewTimestamp),
-                    ["slot"] = m.Slot,
-                    ["mission_type"] = m.MissionType
-                });
+                missions.Add(MissionEntry(m));
             }
 
             return new JObject
@@ -273,6 +265,82 @@ namespace GameServer
                 ["slammers"] = SlammersBlock(),
                 ["rewards"] = RewardsBlock()
             };
+        }
+
+        /// <summary>A mission slot as MissionData (user block, claim_mission, renew_mission).</summary>
+        public static JObject MissionEntry(MissionSlot m)
+        {
+            return new JObject
+            {
+                ["mission_id"] = m.MissionId,
+                ["locked"] = m.Locked,
+                ["condition_value"] = m.ConditionValue,
+                ["renew_timestamp"] = Iso(m.RenewTimestamp),
+                ["slot"] = m.Slot,
+                ["mission_type"] = m.MissionType
+            };
+        }
+
+        /// <summary>The slot holding that mission, or null.</summary>
+        public MissionSlot FindMission(int missionId)
+        {
+            return Missions.Find(m => m.MissionId == missionId);
+        }
+
+        /// <summary>
+        /// Adds amount to the progress (condition_value) of each unlocked slot whose mission is of
+        /// that type, up to the mission's goal (mission_condition), and returns the ids of the
+        /// missions that reach the goal now.
+        /// </summary>
+        public List<int> CountMission(GameData data, string type, int amount)
+        {
+            List<int> reached = new List<int>();
+            foreach (MissionSlot m in Missions)
+            {
+                int goal = data.MissionGoal(m.MissionId);
+                if (m.Locked || m.MissionType != type || amount <= 0 || m.ConditionValue >= goal)
+                {
+                    continue;
+                }
+                m.ConditionValue = Math.Min(goal, m.ConditionValue + amount);
+                if (m.ConditionValue >= goal)
+                {
+                    reached.Add(m.MissionId);
+                }
+            }
+            return reached;
+        }
+
+        /// <summary>
+        /// Puts a new mission in the slot: the first mission of the data after the slot's one
+        /// (going round) that no slot holds, with no progress and renewed now.
+        /// </summary>
+        public void NextMission(GameData data, MissionSlot slot, DateTime now)
+        {
+            List<JToken> all = new List<JToken>(data.Items("mission"));
+            int at = all.FindIndex(m => (int)m["mission_id"] == slot.MissionId);
+            for (int i = 1; i <= all.Count; i++)
+            {
+                JToken mission = all[(at + i) % all.Count];
+                if (FindMission((int)mission["mission_id"]) == null)
+                {
+                    slot.MissionId = (int)mission["mission_id"];
+                    slot.MissionType = (string)mission["mission_type"];
+                    break;
+                }
+            }
+            slot.ConditionValue = 0;
+            slot.RenewTimestamp = new DateTime(now.Ticks - now.Ticks % TimeSpan.TicksPerMillisecond, DateTimeKind.Utc);
+        }
+
+        /// <summary>
+        /// The leaderboard score: game_config score_initial + total_win × score_multiplier_wins −
+        /// total_lose × score_multiplier_loses + total_draw × score_multiplier_draws.
+        /// </summary>
+        public int Score(GameData data)
+        {
+            return data.ConfigInt("score_initial", 0) + TotalWin * data.ConfigInt("score_multiplier_wins", 0)
+                - TotalLose * data.ConfigInt("score_multiplier_loses", 0) + TotalDraw * data.ConfigInt("score_multiplier_draws", 0);
         }
 
         /// <summary>The reward packs as RewardPacksData (user block, claim_pack).</summary>
@@ -369,7 +437,7 @@ namespace GameServer
         }
 
         /// <summary>UTC, ISO 8601 with milliseconds, e.g. "2024-05-01T12:00:00.123Z".</summary>
-        private static string Iso(DateTime time)
+        public static string Iso(DateTime time)
         {
             return time.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'", CultureInfo.InvariantCulture);
         }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.IO.Compression;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -19,7 +20,8 @@ namespace GameServer
     /// stripped) and answers each with exactly one line, in order, in one write ending "\r\n", ASCII
     /// only: {"action":..,"result":"Base64(gzip(UTF-8 JSON))","server_time":ms} or
     /// {"action":..,"error":{"error_code":N,"message":".."}}. Players are kept in memory, shared by
-    /// all connections of this instance. The passwd parameter is not checked.
+    /// all connections of this instance. The passwd parameter is not checked. A server event a
+    /// request raises (MISSION_COMPLETE) follows its reply, on the connections of its player.
     /// </summary>
     public class Server
     {
@@ -36,13 +38,16 @@ namespace GameServer
         /// <summary>
         /// Not in the player's state: a reward pack not ready, a set not complete (add_slammer), a
         /// slammer not Locked (unlock_slammer) or not Available/Equipped (equip_slammer), a
-        /// placement not available (placement_viewed).
+        /// placement not available (placement_viewed), a mission not complete (claim_mission), not
+        /// renewable yet or locked (renew_mission), or not locked (unlock_mission).
         /// </summary>
         public const int NotAllowed = 405;
 
         private readonly GameData data;
         private readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
         private readonly List<Connection> connections = new List<Connection>();
+        /// <summary>Server events raised while handling a request (player id, line), sent after its reply.</summary>
+        private readonly List<KeyValuePair<string, string>> events = new List<KeyValuePair<string, string>>();
         private TcpListener listener;
         private int nextPlayer;
         private volatile bool stopped;
@@ -107,6 +112,21 @@ namespace GameServer
             foreach (Connection c in Connections())
             {
                 c.Send(line);
+            }
+        }
+
+        /// <summary>
+        /// Writes a server event line to the connections of that player (those whose last request
+        /// carrying a player_id carried this one).
+        /// </summary>
+        public void PushTo(string playerId, string line)
+        {
+            foreach (Connection c in Connections())
+            {
+                if (c.PlayerId == playerId)
+                {
+                    c.Send(line);
+                }
             }
         }
 
@@ -195,9 +215,15 @@ namespace GameServer
                         }
                         if (text.Length > 0)
                         {
-                            string reply = Answer(text);
+                            List<KeyValuePair<string, string>> raised = new List<KeyValuePair<string, string>>();
+                            string reply = Answer(c, text, raised);
                             Write("<- " + (reply.Length > 200 ? reply.Substring(0, 200) : reply));
                             c.Send(reply);
+                            foreach (KeyValuePair<string, string> e in raised)
+                            {
+                                Write("<- " + e.Value);
+                                PushTo(e.Key, e.Value);
+                            }
                         }
                     }
                 }
@@ -216,8 +242,8 @@ namespace GameServer
             }
         }
 
-        /// <summary>The one reply line to one request line.</summary>
-        private string Answer(string text)
+        /// <summary>The one reply line to one request line; the server events it raises go to raised.</summary>
+        private string Answer(Connection c, string text, List<KeyValuePair<string, string>> raised)
         {
             string action = "";
             JObject args;
@@ -239,9 +265,13 @@ namespace GameServer
             {
                 return Error(action, fail, FailNextMessage);
             }
+            c.PlayerId = Param(args, "player_id") ?? c.PlayerId;
             lock (players)
             {
-                return Handle(action, args);
+                events.Clear();
+                string reply = Handle(action, args);
+                raised.AddRange(events);
+                return reply;
             }
         }
 
@@ -340,8 +370,16 @@ namespace GameServer
                         }
                         p.Slams--;
                     }
-                    return Result(action, p.Slam(data, GameData.IdList(Param(args, "caps_flipped")), Param(args, "full_stack") == "1",
-                        Param(args, "stack_flipped") == "1", !tutorial || Param(args, "add_coins") == "1", !tutorial || Param(args, "add_xp") == "1", now));
+                    List<int> flipped = GameData.IdList(Param(args, "caps_flipped"));
+                    JObject slam = p.Slam(data, flipped, Param(args, "full_stack") == "1",
+                        Param(args, "stack_flipped") == "1", !tutorial || Param(args, "add_coins") == "1", !tutorial || Param(args, "add_xp") == "1", now);
+                    if (!tutorial)
+                    {
+                        Count(p, "mission_flip_cap", flipped.Count);
+                        Count(p, "mission_stack_clear", Param(args, "stack_flipped") == "1" ? 1 : 0);
+                        Count(p, "mission_full_stack_flip", Param(args, "full_stack") == "1" ? 1 : 0);
+                    }
+                    return Result(action, slam);
 
                 case "refresh_slammer":
                     p = GetPlayer(playerId);
@@ -369,6 +407,52 @@ namespace GameServer
                 case "buy_product":
                     p = GetPlayer(playerId);
                     return p == null ? Error(action, NotFound, "no such player") : Reward(action, args, p);
+
+                case "claim_mission":
+                case "renew_mission":
+                case "unlock_mission":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : MissionAction(action, args, p);
+
+                case "get_leaderboard":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : Leaderboard(action, Param(args, "leaderboard_name"), p);
+
+                case "save_achievement":
+                    p = GetPlayer(playerId);
+                    if (p == null)
+                    {
+                        return Error(action, NotFound, "no such player");
+                    }
+                    string achievementId = Param(args, "achievement_id");
+                    int goal, current, finish;
+                    if (data.Find("achievement", "achievement_id", achievementId) == null)
+                    {
+                        return Error(action, BadRequest, "unknown achievement_id");
+                    }
+                    if (!int.TryParse(Param(args, "goal_point"), NumberStyles.Integer, CultureInfo.InvariantCulture, out goal)
+                        || !int.TryParse(Param(args, "current_point"), NumberStyles.Integer, CultureInfo.InvariantCulture, out current)
+                        || !int.TryParse(Param(args, "finish_update"), NumberStyles.Integer, CultureInfo.InvariantCulture, out finish))
+                    {
+                        return Error(action, BadRequest, "goal_point, current_point or finish_update missing");
+                    }
+                    JObject achievement = new JObject
+                    {
+                        ["achievement_id"] = achievementId,
+                        ["goal_point"] = goal,
+                        ["current_point"] = current,
+                        ["finish_update"] = finish
+                    };
+                    JToken saved = p.Achievements.FirstOrDefault(a => (string)a["achievement_id"] == achievementId);
+                    if (saved != null)
+                    {
+                        saved.Replace(achievement);
+                    }
+                    else
+                    {
+                        p.Achievements.Add(achievement);
+                    }
+                    return Result(action, new JObject { ["achievements"] = p.Achievements.DeepClone() });
 
                 default:
                     return Error(action, BadRequest, "unknown action: " + action);
@@ -483,6 +567,7 @@ namespace GameServer
                     {
                         packs.Add(p.AddCaps(data, data.DrawPack((string)product["pack_type"], sets, Rng)));
                     }
+                    Count(p, (string)product["pack_type"] == "mvp_premium_pack" ? "mission_premium_pack" : "mission_normal_pack", (int)product["pack_amount"]);
                     return Result(action, new JObject { ["user"] = Wallet(p), ["packs"] = packs });
 
                 case "open_tutorial_booster":
@@ -567,6 +652,7 @@ namespace GameServer
                     }
                     p.Slammers[slammerId] = "Available";
                     p.UpdateTier(data);
+                    Count(p, "mission_unlock_slammer", 1);
                     return Result(action, new JObject());
 
                 case "equip_slammer":
@@ -597,6 +683,120 @@ namespace GameServer
                     }
                     p.NewCaps.RemoveWhere(cap => data.CapSet(cap) == setId);
                     return Result(action, new JObject());
+            }
+        }
+
+        /// <summary>
+        /// The missions, by the mission_id of one of the player's slots (else 400). claim_mission:
+        /// the slot's progress must have reached the mission's goal (else 405); pays its
+        /// reward_coin, reward_slam and reward_coupon (bills) after the slam refills and puts the
+        /// next mission in the slot (Player.NextMission), renewed now; answers "user" {coins,
+        /// slams, bills} and "mission". renew_mission: the slot must be unlocked and its
+        /// renew_timestamp at least mission_refill_time seconds old (else 405); puts the next
+        /// mission in it and answers "mission". unlock_mission: the slot must be locked (else 405);
+        /// unlocks it, renewed now, and answers {unlocked: true, renew_timestamp}.
+        /// </summary>
+        private string MissionAction(string action, JObject args, Player p)
+        {
+            int missionId;
+            Player.MissionSlot slot = int.TryParse(Param(args, "mission_id"), NumberStyles.Integer, CultureInfo.InvariantCulture, out missionId)
+                ? p.FindMission(missionId) : null;
+            if (slot == null)
+            {
+                return Error(action, BadRequest, "unknown mission_id");
+            }
+            DateTime now = DateTime.UtcNow;
+            JToken mission = data.Find("mission", "mission_id", Param(args, "mission_id"));
+            switch (action)
+            {
+                case "claim_mission":
+                    if (slot.Locked || mission == null || slot.ConditionValue < (int)mission["mission_condition"])
+                    {
+                        return Error(action, NotAllowed, "the mission is not complete");
+                    }
+                    p.Refill(data, new DateTimeOffset(now).ToUnixTimeMilliseconds());
+                    p.Coins += (int)mission["reward_coin"];
+                    p.Slams += (int)mission["reward_slam"];
+                    p.Bills += (int)mission["reward_coupon"];
+                    p.NextMission(data, slot, now);
+                    return Result(action, new JObject { ["user"] = Totals(p), ["mission"] = Player.MissionEntry(slot) });
+
+                case "renew_mission":
+                    if (slot.Locked || now < slot.RenewTimestamp.AddSeconds(data.ConfigInt("mission_refill_time", 0)))
+                    {
+                        return Error(action, NotAllowed, "the mission cannot be changed yet");
+                    }
+                    p.NextMission(data, slot, now);
+                    return Result(action, new JObject { ["mission"] = Player.MissionEntry(slot) });
+
+                default: // unlock_mission
+                    if (!slot.Locked)
+                    {
+                        return Error(action, NotAllowed, "the mission is not locked");
+                    }
+                    slot.Locked = false;
+                    slot.RenewTimestamp = new DateTime(now.Ticks - now.Ticks % TimeSpan.TicksPerMillisecond, DateTimeKind.Utc);
+                    return Result(action, new JObject { ["unlocked"] = true, ["renew_timestamp"] = Player.Iso(slot.RenewTimestamp) });
+            }
+        }
+
+        /// <summary>
+        /// get_leaderboard: the players of the board by score (Player.Score), highest first, ties in
+        /// registration order, ranked from 1. global: every player; region: the players of the
+        /// user's region; friend: the user and, when the user is linked to Facebook, the other
+        /// linked players (the stand-in has no friend lists). Answers "leaders" (the first
+        /// leaderboard_player_limit) and "player" [the user's own entry], each entry {fb_id,
+        /// player_id, display_name, rank, score}.
+        /// </summary>
+        private string Leaderboard(string action, string name, Player user)
+        {
+            Func<Player, bool> onBoard;
+            switch (name)
+            {
+                case "global":
+                    onBoard = q => true;
+                    break;
+                case "region":
+                    onBoard = q => q.Region == user.Region;
+                    break;
+                case "friend":
+                    onBoard = q => q == user || (user.FbId != null && q.FbId != null);
+                    break;
+                default:
+                    return Error(action, BadRequest, "unknown leaderboard_name");
+            }
+            List<Player> board = players.Values.Where(onBoard).OrderByDescending(q => q.Score(data)).ToList();
+            JArray leaders = new JArray();
+            JArray own = new JArray();
+            for (int i = 0; i < board.Count; i++)
+            {
+                JObject entry = new JObject
+                {
+                    ["fb_id"] = board[i].FbId,
+                    ["player_id"] = board[i].PlayerId,
+                    ["display_name"] = board[i].DisplayName,
+                    ["rank"] = i + 1,
+                    ["score"] = board[i].Score(data)
+                };
+                if (i < data.ConfigInt("leaderboard_player_limit", 50))
+                {
+                    leaders.Add(entry);
+                }
+                if (board[i] == user)
+                {
+                    own.Add(entry.DeepClone());
+                }
+            }
+            return Result(action, new JObject { ["leaders"] = leaders, ["player"] = own });
+        }
+
+        /// <summary>Counts mission progress (Player.CountMission) and raises MISSION_COMPLETE {mission_id} for each mission that reaches its goal.</summary>
+        private void Count(Player p, string type, int amount)
+        {
+            foreach (int id in p.CountMission(data, type, amount))
+            {
+                events.Add(new KeyValuePair<string, string>(p.PlayerId,
+                    Ascii(new JObject { ["action"] = "MISSION_COMPLETE", ["mission_id"] = id })));
             }
         }
 
@@ -708,6 +908,9 @@ namespace GameServer
             }
 
             public TcpClient Client { get; private set; }
+
+            /// <summary>The player_id of the last request that carried one: the player its server events go to.</summary>
+            public volatile string PlayerId;
 
             public void Send(string line)
             {

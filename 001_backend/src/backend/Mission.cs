@@ -142,7 +142,6 @@ namespace backend
                 data.renew_timestamp = timestamp;
                 finished(true);
             });
-            finished(false);
         }
 
         GlobalData.Mission GlobalData()
