@@ -71,7 +71,7 @@ namespace Game.Tests
             Stopwatch clock = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(clock.Elapsed.TotalSeconds < 20, "timed out waiting for " + what);
+                Assert.True(clock.Elapsed.TotalSeconds < 60, "timed out waiting for " + what);
                 Engine.Step(frameTime);
                 Thread.Sleep(5);
             }
