@@ -13,6 +13,7 @@ using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
+using static Player.Scenes;
 
 namespace Player
 {
@@ -173,20 +174,6 @@ namespace Player
             button.onClick.AddListener(action);
             button.gameObject.SetActive(false);
             return button.gameObject;
-        }
-
-        private static RectTransform Panel(Transform parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return (RectTransform)go.transform;
-        }
-
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
         }
 
         // Stands in for the taps on the open stack's caps and slammer (PogStack.GetSelectedPog and

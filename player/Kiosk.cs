@@ -1,12 +1,11 @@
 // The start: the kiosk space's objects, which Unity keeps in the main scene: the StoreManager with
 // its vending rig, the rate-us check it runs after a pack, and the world canvas whose kiosk buttons
 // are the pack offers (KioskItemController), each with its price.
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Scenes;
 
 namespace Player
 {
@@ -70,29 +69,5 @@ namespace Player
             return rig;
         }
 
-        private static RectTransform Panel(Transform parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return (RectTransform)go.transform;
-        }
-
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        // Serialized fields the code keeps private, set as the scene file would.
-        private static void Set(object target, string field, object value)
-        {
-            FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f == null)
-            {
-                throw new MissingFieldException(target.GetType().Name, field);
-            }
-            f.SetValue(target, value);
-        }
     }
 }

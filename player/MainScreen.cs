@@ -1,10 +1,9 @@
 // The start: the main screen's UI objects, which Unity keeps in the main scene: the top panel
 // (level, EXP, coins, coupons, slams and refill countdown, menu button), the bottom tab bar with its
 // badges, and the scene objects they read (UserDataHelper, ProfilePicFactory, SlamUpdator).
-using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
+using static Player.Scenes;
 
 namespace Player
 {
@@ -100,13 +99,6 @@ namespace Player
             return counterText;
         }
 
-        private static RectTransform Panel(Transform parent, string name)
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return (RectTransform)go.transform;
-        }
-
         // A badge starts hidden.
         private static RectTransform Badge(Transform parent, string name)
         {
@@ -115,26 +107,5 @@ namespace Player
             return badge;
         }
 
-        private static T Child<T>(Transform parent, string name) where T : Component
-        {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        // Serialized fields the code keeps private, set as the scene file would.
-        private static void Set(object target, string field, object value)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(target.GetType().Name, field);
-        }
     }
 }

@@ -200,11 +200,33 @@ namespace Player
             };
         }
 
-        private static T Child<T>(Transform parent) where T : Component
+        // The builders' helpers: an object under the parent, named after its component unless named.
+        internal static T Child<T>(Transform parent, string name = null) where T : Component
         {
-            GameObject go = new GameObject(typeof(T).Name);
+            return Panel(parent, name ?? typeof(T).Name).gameObject.AddComponent<T>();
+        }
+
+        internal static RectTransform Panel(Transform parent, string name)
+        {
+            GameObject go = new GameObject(name);
             go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
+            return (RectTransform)go.transform;
+        }
+
+        // Serialized fields the code keeps private, set as the scene file would.
+        internal static void Set(object target, string field, object value)
+        {
+            for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                System.Reflection.FieldInfo f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
+                    | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
+                if (f != null)
+                {
+                    f.SetValue(target, value);
+                    return;
+                }
+            }
+            throw new System.MissingFieldException(target.GetType().Name, field);
         }
 
         private static Camera Camera()
