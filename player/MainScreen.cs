@@ -1,6 +1,8 @@
 // The start: the main screen's UI objects, which Unity keeps in the main scene: the top panel
 // (level, EXP, coins, coupons, slams and refill countdown, menu button), the bottom tab bar with its
 // badges, and the scene objects they read (UserDataHelper, ProfilePicFactory, SlamUpdator).
+using System;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using static Player.Scenes;
@@ -107,5 +109,20 @@ namespace Player
             return badge;
         }
 
+        // ShareManager, with the follow-us links its Inspector holds (browser links only, no app links).
+        public static void Share()
+        {
+            ShareManager share = new GameObject("ShareManager").AddComponent<ShareManager>();
+            Type setting = typeof(ShareManager).GetNestedType("FollowUsSetting", BindingFlags.NonPublic);
+            Array links = Array.CreateInstance(setting, 3);
+            foreach (ShareManager.SocialType type in Enum.GetValues(typeof(ShareManager.SocialType)))
+            {
+                object link = Activator.CreateInstance(setting);
+                Set(link, "socialType", type);
+                Set(link, "url", "https://" + type.ToString().ToLower() + ".example/caps");
+                links.SetValue(link, (int)type);
+            }
+            Set(share, "followUsSettings", links);
+        }
     }
 }

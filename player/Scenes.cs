@@ -58,6 +58,7 @@ namespace Player
             new GameObject("DDNAManager").AddComponent<DDNAManager>();
             new GameObject("AppsFlyerManager").AddComponent<AppsFlyerManager>();
             new GameObject("ATManager").AddComponent<ATManager>();
+            MainScreen.Share();
             // A restart keeps the store object (SceneManager.keepObjects), so it is made once.
             if (IAPManager.Instance == null)
             {

@@ -29,12 +29,14 @@ public class MenuPopup : BasePopup {
 
 	public override void Start() {
 		base.Start();
+		// The Facebook texts are set while both buttons are still shown: GetComponentInChildren
+		// skips the one setLoginLogoutButtons hides.
+		setFacebookText();
 		setLoginLogoutButtons();
 
 		setMusicButtonText(SoundManager.Instance.BGMMuted);
 		setSoundButtonText(SoundManager.Instance.SFXMuted);
 
-		setFacebookText();
 		setVersionText();
 
 		// The toggle states must be set before the handlers are attached. The handlers flip the
@@ -510,7 +512,8 @@ public class MenuPopup : BasePopup {
 	}
 
 	/// <summary>
-	/// Switches to the signed-in set: Logout and Achievement shown, Login hidden. Nothing changes
+	/// Switches to the signed-in set: Logout and Achievement shown, Login hidden (the signed-out set
+	/// when the sign-in failed). Nothing changes
 	/// unless all three buttons are registered and non-null.
 	/// </summary>
 	private void googlePlayLoginCallback(bool success) {
@@ -527,9 +530,9 @@ public class MenuPopup : BasePopup {
 			return;
 		}
 
-		popupButtons["GooglePlay_Login"].gameObject.SetActive(false);
-		popupButtons["GooglePlay_Logout"].gameObject.SetActive(true);
-		popupButtons["GooglePlay_Achievement"].gameObject.SetActive(true);
+		popupButtons["GooglePlay_Login"].gameObject.SetActive(!success);
+		popupButtons["GooglePlay_Logout"].gameObject.SetActive(success);
+		popupButtons["GooglePlay_Achievement"].gameObject.SetActive(success);
 	}
 
 	/// <summary>

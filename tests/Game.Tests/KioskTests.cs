@@ -85,9 +85,9 @@ namespace Game.Tests
             Server.FailNextAction = "open_booster_pack";
             Server.FailNextWith = GameServer.Server.NotEnough;
 
+            // The buy turns PvP off until its answer; the refusal turns it back on.
             Click("BuyStandardPack1");
-            Until(() => Sent("open_booster_pack") == 1, "the refused purchase");
-            Engine.Step(Player.Player.FrameTime);
+            Until(() => Sent("open_booster_pack") == 1 && User.PVP.IsAvailable, "the refused purchase");
             Assert.Equal(500, User.Coins);
 
             Click("BuyStandardPack1");
