@@ -66,11 +66,11 @@ namespace Player
         // Stands for what physics would do to a slammed stack: the top caps still in play land face up.
         public static string Flip(int count)
         {
-            if (PogsSpawner.Instance == null)
+            if (PogsManager.Instance == null || PogsSpawner.Instance == null)
             {
                 return "no stack";
             }
-            Transform[] caps = InPlay().OrderByDescending(cap => cap.position.y).Take(count).ToArray();
+            Transform[] caps = PogsManager.Instance.pogsInPlay().Select(cap => cap.transform).OrderByDescending(cap => cap.position.y).Take(count).ToArray();
             foreach (Transform cap in caps)
             {
                 cap.rotation = Quaternion.identity;
@@ -87,9 +87,9 @@ namespace Player
             {
                 text.Append("space ").Append(SpaceManager.Instance.CurrentSpace.SpaceId).Append('\n');
             }
-            if (PogsSpawner.Instance != null)
+            if (PogsManager.Instance != null && PogsSpawner.Instance != null)
             {
-                text.Append("stack ").Append(InPlay().Count(cap => !PogsSpawner.IsFaceUp(cap))).Append(" caps\n");
+                text.Append("stack ").Append(PogsManager.Instance.pogsInPlay().Count(cap => !PogsSpawner.IsFaceUp(cap.transform))).Append(" caps\n");
             }
             foreach (GameObject go in Active())
             {
@@ -106,12 +106,6 @@ namespace Player
                 }
             }
             return text.ToString().TrimEnd();
-        }
-
-        // The caps not yet flipped by a slam.
-        private static Transform[] InPlay()
-        {
-            return PogsSpawner.Instance.Pogs.Where(cap => cap != null && !cap.GetComponent<PogBehaviour>().IsFlipped()).ToArray();
         }
 
         private static GameObject[] Active()

@@ -4,7 +4,6 @@
 // listeners would.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -17,9 +16,7 @@ namespace Player
         public static void Build(Dictionary<string, GameObject> prefabs)
         {
             GameObject missions = prefabs["MissionPopup"];
-            typeof(MissionPopup).GetField("slots", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(
-                missions.GetComponent<MissionPopup>(),
-                Enumerable.Range(1, SlotCount).Select(i => Slot(missions.transform, i)).ToArray());
+            Scenes.Set(missions.GetComponent<MissionPopup>(), "slots", Enumerable.Range(1, SlotCount).Select(i => Slot(missions.transform, i)).ToArray());
             missions.AddComponent<MissionCalls>();
         }
 

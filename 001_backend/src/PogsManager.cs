@@ -198,10 +198,17 @@ public partial class PogsManager : NetworkBehaviour
         IsSlamming = false;
     }
 
-    List<PogBehaviour> pogsInPlay()
+    static IEnumerable<PogBehaviour> pogs()
     {
-        return PogsSpawner.Instance.Pogs.Where(pog => pog != null).Select(pog => pog.GetComponent<PogBehaviour>())
-            .Where(pog => !pog.IsFlipped()).ToList();
+        return PogsSpawner.Instance.Pogs.Where(pog => pog != null).Select(pog => pog.GetComponent<PogBehaviour>());
+    }
+
+    /// <summary>
+    /// The caps no slam has flipped yet.
+    /// </summary>
+    internal List<PogBehaviour> pogsInPlay()
+    {
+        return pogs().Where(pog => !pog.IsFlipped()).ToList();
     }
 
     void countFlippedPogs()
@@ -296,7 +303,6 @@ public partial class PogsManager : NetworkBehaviour
     /// </summary>
     public static List<string> GetPogsWon(int playerIndex)
     {
-        return PogsSpawner.Instance.Pogs.Where(pog => pog != null).Select(pog => pog.GetComponent<PogBehaviour>())
-            .Where(pog => pog.GetFlippedBy() == playerIndex).Select(pog => pog.PogId).ToList();
+        return pogs().Where(pog => pog.GetFlippedBy() == playerIndex).Select(pog => pog.PogId).ToList();
     }
 }

@@ -9,11 +9,6 @@ namespace Game.Tests
     // place, has twelve caps, of which the guest owns four.
     public class CollectionTests : GameTest
     {
-        private void UntilMainScreen()
-        {
-            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the main screen");
-        }
-
         private void OpenCollection()
         {
             UntilMainScreen();
@@ -25,11 +20,6 @@ namespace Game.Tests
         {
             Click("PogStackUI0");
             Until(() => Shows("UnlockSlammerButton") && !CollectionController.Instance.IsSelectedStackAnimationBusy, "the open stack");
-        }
-
-        private static string TextOf(string name)
-        {
-            return Object.FindObjectsOfType<Text>().Last(t => t.name == name).text;
         }
 
         [Fact]

@@ -84,6 +84,27 @@ namespace Game.Tests
             Assert.Equal("clicked " + name, Player.Player.Click(name));
         }
 
+        protected void UntilMainScreen()
+        {
+            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the main screen");
+        }
+
+        // The text of the last active Text of that name.
+        protected static string TextOf(string name)
+        {
+            return UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>().Last(t => t.name == name).text;
+        }
+
+        // The person's finger, pressed and lifted at a screen point, one frame each.
+        protected static void Touch(float x, float y)
+        {
+            foreach (Action step in Player.Player.Touch(new[] { new Vector3(x, y) }))
+            {
+                step();
+                Engine.Step(Player.Player.FrameTime);
+            }
+        }
+
         protected bool Shows(string name)
         {
             return UnityEngine.Object.FindObjectsOfType<GameObject>().Any(o => o.name == name);

@@ -12,7 +12,7 @@ namespace Game.Tests
         private void StartInKiosk()
         {
             RegisterGuest();
-            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the main screen");
+            UntilMainScreen();
             Click("ButtonKiosk");
             Until(() => !SpaceManager.Instance.IsCameraMoving(), "the camera");
         }

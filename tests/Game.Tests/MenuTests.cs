@@ -10,7 +10,7 @@ namespace Game.Tests
     {
         private void OpenMenu()
         {
-            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the main screen");
+            UntilMainScreen();
             Click("MenuButton");
             Until(() => Shows("ToggleMusic"), "the menu");
             Engine.Step(Player.Player.FrameTime);

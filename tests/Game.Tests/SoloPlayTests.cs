@@ -16,22 +16,7 @@ namespace Game.Tests
         private void StartSolo()
         {
             RegisterGuest();
-            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the solo stack");
-        }
-
-        private static string TextOf(string name)
-        {
-            return UnityEngine.Object.FindObjectsOfType<Text>().Last(t => t.name == name).text;
-        }
-
-        // The person's finger, pressed and lifted at a screen point, one frame each.
-        private static void Touch(float x, float y)
-        {
-            foreach (Action step in Player.Player.Touch(new[] { new Vector3(x, y) }))
-            {
-                step();
-                Engine.Step(Player.Player.FrameTime);
-            }
+            UntilMainScreen();
         }
 
         // Turns caps face up, slams at the screen's centre, over the stack, and waits for the answer.

@@ -21,21 +21,11 @@ namespace Game.Tests
 
         private GameServer.Player ServerPlayer { get { return Server.GetPlayer(User.PlayerID); } }
 
-        private void UntilMainScreen()
-        {
-            Until(() => PogsManager.Instance != null && PogsManager.Instance.MatchStarted && MainSceneUIManager.Instance.Inited, "the main screen");
-        }
-
         private void OpenTrophySpace()
         {
             UntilMainScreen();
             Click("ButtonTrophy");
             Until(() => Shows("TrophySpacePopup(Clone)") && !SpaceManager.Instance.IsCameraMoving(), "the trophy space");
-        }
-
-        private static string TextOf(string name)
-        {
-            return Object.FindObjectsOfType<Text>().Last(t => t.name == name).text;
         }
 
         [Fact]
@@ -63,11 +53,7 @@ namespace Game.Tests
             ServerPlayer.Missions.First(slot => slot.MissionId == 1).ConditionValue = 9;
 
             Player.Player.Flip(1);
-            foreach (Action step in Player.Player.Touch(new[] { new Vector3(540, 960) }))
-            {
-                step();
-                Engine.Step(Player.Player.FrameTime);
-            }
+            Touch(540, 960);
             Until(() => Shows("MissionBadge"), "the trophy badge");
         }
 
