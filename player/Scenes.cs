@@ -54,6 +54,7 @@ namespace Player
             scenes.CoverUpLoaderCameraPrefab = prefabs["CoverUpLoaderCamera"].GetComponent<Camera>();
             new GameObject("PopupManager").AddComponent<PopupManager>().popupPrefabs = prefabs.Values
                 .Where(p => p.GetComponent<BasePopup>() != null).Select(p => (RectTransform)p.transform).ToArray();
+            Start.LoaderScene(game, prefabs);
             new GameObject("MiniLoaderController").AddComponent<MiniLoaderController>();
             new GameObject("DDNAManager").AddComponent<DDNAManager>();
             new GameObject("AppsFlyerManager").AddComponent<AppsFlyerManager>();
@@ -101,7 +102,7 @@ namespace Player
             // The tutorial's Animator controller is an engine asset that is not here: starting
             // solo play enters the state after the tutorial.
             Child<TutorialManager>(root).gameObject.AddComponent<Animator>()
-                .AddState("StartSinglePlayer", new SetTutorialComplete { ToSet = true });
+                .AddState("StartSinglePlayer", new SetTutorialComplete { ToSet = true }, new SetTutorialCheckPoint { CheckPoint = "OnboardingFinished" });
             Child<PogsDatabase>(root);
             // Each cap keeps its rarity at least this often (percent), else drops one or two.
             Child<SingleplayerStackData>(root).ChanceData = new float[] { 100, 100, 90, 90, 80, 80, 70 };

@@ -167,6 +167,10 @@ public class AssetBundleManager : MonoBehaviour
 
         yield return www;
 
+        // The progress coroutine stops once www is set back to null below, which can come before
+        // it sees the end, so the end is reported here.
+        downloadProgress(www.progress);
+
         if (www.error != null) {
 			throw new Exception("WWW download:" + www.error);
         }

@@ -44,29 +44,11 @@ public partial class PogsManager : NetworkBehaviour
     public void WantRematch() { throw new NotImplementedException("pending"); }
 }
 
-public class NewConsole : MonoBehaviour
-{
-    public event Action<string> OnUpdateLogDisplay;
-
-    public void SetShowLog(LogType type, bool show) { throw new NotImplementedException("pending"); }
-    public void SetFilterText(string filter) { throw new NotImplementedException("pending"); }
-    public void SetCollapse(bool collapse) { throw new NotImplementedException("pending"); }
-    public void SetRecord(bool record) { throw new NotImplementedException("pending"); }
-    public void SetAutoCopyToClipboard(bool value) { throw new NotImplementedException("pending"); }
-    public void CopyLogToClipboard() { throw new NotImplementedException("pending"); }
-    public void ClearLogs() { throw new NotImplementedException("pending"); }
-}
-
 public class FBInviteElement : MonoBehaviour
 {
     public event Action<bool> OnSelectValueChanged;
 
     public void SetData(backend.InvitableFriend friend, int index) { throw new NotImplementedException("pending"); }
-}
-
-public class SimpleLoadingBar : MonoBehaviour
-{
-    public float progress;
 }
 
 public class InvitePopup : BasePopup

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 public class TutorialUIHandler : StateMachineBehaviour
@@ -114,10 +116,16 @@ public class TutorialUIHandler : StateMachineBehaviour
 		button.onClick.RemoveAllListeners();
 	}
 
+	// The action added for each event, so that the next entry removes it (a new lambda removes nothing).
+	private readonly Dictionary<string, UnityAction> triggers = new Dictionary<string, UnityAction>();
+
 	private void addListener( string uiPanel, string buttonName, string eventName )
 	{
 		Button button = MainSceneUIManager.Instance.GetButtonByButtonName( uiPanel, buttonName );
-		button.onClick.RemoveListener( () => { TutorialManager.Instance.TriggerEvent( eventName );} );
-		button.onClick.AddListener( () => { TutorialManager.Instance.TriggerEvent( eventName );} );
+		UnityAction trigger;
+		if( !triggers.TryGetValue( eventName, out trigger ) )
+			triggers[eventName] = trigger = () => { TutorialManager.Instance.TriggerEvent( eventName );};
+		button.onClick.RemoveListener( trigger );
+		button.onClick.AddListener( trigger );
 	}
 }

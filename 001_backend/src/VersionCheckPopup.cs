@@ -8,8 +8,28 @@ public static class CheckVersion
     public static bool MaintenanceBreak;
     public static string StoreURL;
 
+    /// <summary>
+    /// Compares the app's version with the newest that the game data's current_version lists: an
+    /// older app needs the update from the store; a newer one is not served yet, a maintenance
+    /// break. Needs the game data.
+    /// </summary>
     public static void Check()
     {
+        System.Version app = new System.Version(Application.version);
+        System.Version newest = null;
+        foreach (string version in backend.GlobalDataManager.Data.Config.current_version)
+        {
+            System.Version served = new System.Version(version.Trim());
+            if (newest == null || served > newest)
+                newest = served;
+        }
+
+        // With no version listed, every app is served.
+        NeedUpdate = newest != null && app < newest;
+        MaintenanceBreak = newest != null && app > newest;
+        // The app's store page, as RateUsPopup links it.
+        StoreURL = "market://details?id=com.example.slamgame";
+        Checked = true;
     }
 }
 

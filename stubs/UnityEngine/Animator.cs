@@ -40,6 +40,7 @@ namespace UnityEngine
         internal Dictionary<string, object> values = new Dictionary<string, object>();
         internal Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         internal string state;
+        private string entered;
         // The controller asset's part that the start gives: the behaviours of the state each trigger enters.
         internal Dictionary<string, StateMachineBehaviour[]> states = new Dictionary<string, StateMachineBehaviour[]>();
 
@@ -60,6 +61,15 @@ namespace UnityEngine
             StateMachineBehaviour[] behaviours;
             if (states.TryGetValue(name, out behaviours))
             {
+                // Entering a state of the start's exits the one entered before it.
+                if (entered != null)
+                {
+                    foreach (StateMachineBehaviour behaviour in states[entered])
+                    {
+                        behaviour.OnStateExit(this, new AnimatorStateInfo(entered), 0);
+                    }
+                }
+                entered = name;
                 foreach (StateMachineBehaviour behaviour in behaviours)
                 {
                     behaviour.OnStateEnter(this, new AnimatorStateInfo(name), 0);

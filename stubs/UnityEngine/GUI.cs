@@ -1,8 +1,14 @@
-// Stand-in for the Unity engine (UnityEngine): immediate-mode GUI that draws nothing and is never clicked.
+// Stand-in for the Unity engine (UnityEngine): immediate-mode GUI that draws nothing and is never clicked; the
+// clipboard (GUIUtility.systemCopyBuffer) is kept in this process.
 using System;
 
 namespace UnityEngine
 {
+    public class GUIUtility
+    {
+        public static string systemCopyBuffer { get; set; } = "";
+    }
+
     public class GUIStyle
     {
         private int fontSizeValue;

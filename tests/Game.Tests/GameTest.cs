@@ -13,11 +13,21 @@ namespace Game.Tests
     // The game as the player starts it, against the game server stand-in on a free port.
     public abstract class GameTest : EngineTest
     {
-        protected readonly GameServer.Server Server = new GameServer.Server();
+        protected readonly GameServer.Server Server;
         protected readonly List<string> Requests = new List<string>();
 
-        protected GameTest()
+        protected GameTest() : this(null)
         {
+        }
+
+        // The game server with that game data file (null: the stand-in's own), which it reads and deletes.
+        protected GameTest(string gameData)
+        {
+            Server = new GameServer.Server(gameData);
+            if (gameData != null)
+            {
+                System.IO.File.Delete(gameData);
+            }
             Server.Log = line =>
             {
                 lock (Requests)

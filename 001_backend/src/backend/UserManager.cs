@@ -53,7 +53,17 @@ namespace backend
                 if (connected)
                 {
                     SendForceLogout(() => GlobalDataManager.Instance.Initialize(() =>
-                        FacebookManager.Instance.Initialize(initialized => Login(onInitialized))));
+                    {
+                        // An app the game data does not serve stops here: VersionCheckPopup offers
+                        // the update or reports the maintenance break.
+                        CheckVersion.Check();
+                        if (CheckVersion.NeedUpdate || CheckVersion.MaintenanceBreak)
+                        {
+                            PopupManager.Instance.SpawnPopup("VersionCheckPopup");
+                            return;
+                        }
+                        FacebookManager.Instance.Initialize(initialized => Login(onInitialized));
+                    }));
                 }
             });
         }

@@ -1,0 +1,71 @@
+using System.IO;
+using System.Linq;
+using backend;
+using UnityEngine;
+using VoxelBusters.NativePlugins;
+using Xunit;
+
+namespace Game.Tests
+{
+    // Local notifications: scheduled on pause and quit, cancelled on resume, and a start from one.
+    public class NotificationTests : GameTest
+    {
+        private void StartSolo()
+        {
+            UntilMainScreen();
+            // The quit's invite reminder reads InviteManager, which the social part puts in the scene.
+            if (InviteManager.Instance == null)
+            {
+                new GameObject("InviteManager").AddComponent<InviteManager>();
+            }
+        }
+
+        private int Events(string name)
+        {
+            string file = Path.Combine(DataPath, "deltadna-events.jsonl");
+            return File.Exists(file) ? File.ReadAllLines(file).Count(line => line.Contains("\"eventName\":\"" + name + "\"")) : 0;
+        }
+
+        public override void Dispose()
+        {
+            NotificationService.LaunchNotificationID = null;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void QuittingSchedulesTheNotificationsAndAStartFromOneOpensItsSpace()
+        {
+            RegisterGuest();
+            StartSolo();
+            Application.Quit();
+            Engine.Step(Player.Player.FrameTime);
+
+            CrossPlatformNotification[] scheduled = NPBinding.NotificationService.GetScheduledLocalNotifications();
+            Assert.Equal(7, scheduled.Length);
+            CrossPlatformNotification streets = scheduled.First(n => (string)n.UserInfo["pushTargetSpace"] == "Streets");
+
+            NotificationService.LaunchNotificationID = streets.GetNotificationID();
+            StartGame();
+            Until(() => SpaceController.Instance != null && SpaceController.Instance.IsReady, "the solo start");
+            Assert.Equal("Streets", SpaceManager.Instance.CurrentSpace.SpaceId);
+            Until(() => Events("localPushOpened") == 1, "the opened notification's record");
+        }
+
+        [Fact]
+        public void PauseSchedulesTheNotificationsAndResumeCancelsThem()
+        {
+            // A start that logs in starts the analytics session that the records need.
+            RegisterGuest();
+            StartGame();
+            StartSolo();
+            Until(() => ATManager.Instance.HasSessionStarted, "the session");
+            Engine.Pause(true);
+            Assert.Equal(7, NPBinding.NotificationService.GetScheduledLocalNotifications().Length);
+            Assert.Equal(7, Events("localPushScheduled"));
+
+            Engine.Pause(false);
+            Assert.Empty(NPBinding.NotificationService.GetScheduledLocalNotifications());
+            Until(() => Events("localPushCancelled") == 7, "the cancellations' records");
+        }
+    }
+}
