@@ -123,6 +123,7 @@ namespace Player
                 links.SetValue(link, (int)type);
             }
             Set(share, "followUsSettings", links);
+            Social.Share(share);
         }
     }
 }

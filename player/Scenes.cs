@@ -22,6 +22,7 @@ namespace Player
         {
             Dictionary<string, GameObject> prefabs = Prefabs.Load();
             Trophy.Build(prefabs);
+            Social.Prefabs(prefabs);
             Engine.RegisterScene("LoaderScene", () => LoaderScene(host, port, prefabs));
             Engine.RegisterScene("WelcomeScene", WelcomeScene);
             Engine.RegisterScene("MainScene", () => MainScene(prefabs));
@@ -111,6 +112,7 @@ namespace Player
             Child<RewardPacksManager>(root);
             Collection.Build(root, prefabs);
             MainScreen.Build(root);
+            Social.Build(root);
             Kiosk.Build(root, prefabs);
         }
 

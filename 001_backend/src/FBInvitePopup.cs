@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using System.Linq;
+using backend;
 
 public class FBInvitePopup : BasePopup
 {
@@ -30,8 +32,17 @@ public class FBInvitePopup : BasePopup
         selectedCount = len;
     }
 
+    /// <summary>
+    /// The selected friends get the invite for slams; with none selected the popup stays open.
+    /// </summary>
     public void SendInvite()
     {
+        var selected = inviteElements.Where(element => element.IsSelected).Select(element => element.Friend).ToArray();
+        if (selected.Length > 0)
+        {
+            UserManager.Instance.User.InviteFriend(selected);
+            ClosePopup();
+        }
     }
 
     void CreateElement(int index)

@@ -35,6 +35,25 @@ public class InviteForSlamsPopup : BasePopup
         listScrollRect = transform.FindChild("ListPanel").GetComponent<ScrollRect>();
         loading = false;
         setStartUpValues();
+        registerMainButtons();
+        FacebookManager.Instance.LoadInvitableFriends(showFriends);
+    }
+
+    /// <summary>
+    /// The template row shows the first friend and the clones the others. A failed load leaves
+    /// the list empty.
+    /// </summary>
+    private void showFriends(InvitableFriendList friendList)
+    {
+        if (friendList == null || this == null)
+        {
+            return;
+        }
+        invitableFriendList = friendList;
+        invitableFriends.AddRange(friendList.invitableFriends);
+        contentsList[0].gameObject.SetActive(invitableFriends.Count > 0);
+        updateContentItems();
+        loading = false;
     }
 
     void Update()

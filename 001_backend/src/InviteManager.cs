@@ -101,15 +101,17 @@ public class InviteManager : MonoBehaviour {
 	/// <summary>
 	/// Matchmaking stays off while the picker is open. It is turned back on as soon as the picker
 	/// result is handled, before the server answers SendFBInvite. OnFinished is never called when
-	/// the picker returns null.
+	/// the picker returns null. With recipients given (to), the request goes to them instead of
+	/// the picker.
 	/// </summary>
-	public void InviteForSlams(Action<bool> OnFinished, string placementID)
+	public void InviteForSlams(Action<bool> OnFinished, string placementID, IEnumerable<string> to = null)
 	{
 		//Disable matchmaking (never selected friend as opponents...)
 		UserManager.Instance.User.PVP.IsAvailable = false;
 		string title = fbInviteMessage;
 		var filter = new List<object>() { "app_non_users" };
 		ShowNativeFacebookInvitePopup(title,
+			to: to,
 			callback: (result) => {
 				if (result != null && result.Count > 0)
 				{
@@ -202,8 +204,8 @@ public class InviteManager : MonoBehaviour {
 
 	/// <summary>
 	/// Waits until a user exists and Facebook is logged in, plus 2 s. It then resends every 10 s
-	/// until the server reports success. The stored key is removed on the first reply, success or
-	/// not, and later loops resend the in-memory string.
+	/// until the server reports success, and shows InviteSentPopup on that success. The stored key
+	/// is removed on the first reply, success or not, and later loops resend the in-memory string.
 	/// </summary>
 	IEnumerator CheckAndResendFailedFBInviteRoutine()
 	{
@@ -230,8 +232,11 @@ public class InviteManager : MonoBehaviour {
 					PlayerPrefs.DeleteKey(key);
 					//break
 					success = result;
-					Debug.Log("Successfully resend invite: " + receiverIDsString);
-					ShowInviteSentPopup(GetTotalSlamReward(receiverList.Count));
+					if (success)
+					{
+						Debug.Log("Successfully resend invite: " + receiverIDsString);
+						ShowInviteSentPopup(GetTotalSlamReward(receiverList.Count));
+					}
 					waitingResult = false;
 				});
 
@@ -282,6 +287,7 @@ public class InviteManager : MonoBehaviour {
 		// inviter.
 		Facebook.Unity.FB.AppRequest(
 			  actionType,
+			  to: to,
 			  filters: filter,
 			  data: UserManager.Instance.User.PlayerID,
 			  title: "Super Slam!",

@@ -44,33 +44,9 @@ public partial class PogsManager : NetworkBehaviour
     public void WantRematch() { throw new NotImplementedException("pending"); }
 }
 
-public class FBInviteElement : MonoBehaviour
-{
-    public event Action<bool> OnSelectValueChanged;
-
-    public void SetData(backend.InvitableFriend friend, int index) { throw new NotImplementedException("pending"); }
-}
-
-public class InvitePopup : BasePopup
-{
-    public static bool DidShow;
-}
-
 public class IncomingMatchPopup : BasePopup
 {
     public void SetMatchData(backend.PVPInvitation invitation) { throw new NotImplementedException("pending"); }
-}
-
-public class ReferralInstallPopup : BasePopup
-{
-    public event Action OnPopupClosed;
-
-    public void SetupTexts(int rewardAmount) { throw new NotImplementedException("pending"); }
-}
-
-public class InvitationSentPopup : BasePopup
-{
-    public void SetText(int slams) { throw new NotImplementedException("pending"); }
 }
 
 namespace backend

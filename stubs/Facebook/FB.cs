@@ -1,4 +1,5 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity): plain sign-in from settings FB_USER_ID / FB_USER_NAME.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity): plain sign-in from settings FB_USER_ID / FB_USER_NAME,
+// the user's friends not yet playing from FB_FRIENDS ("id:Name,id:Name"); requests and shares are logged.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,6 +22,7 @@ namespace Facebook.Unity
     public static class FB
     {
         private static bool initialized;
+        private static HideUnityDelegate hideUnity;
 
         public static bool IsInitialized
         {
@@ -35,6 +37,7 @@ namespace Facebook.Unity
         public static void Init(InitDelegate onInitComplete = null, HideUnityDelegate onHideUnity = null, string authResponse = null)
         {
             initialized = true;
+            hideUnity = onHideUnity;
             if (onInitComplete != null)
             {
                 onInitComplete();
@@ -48,6 +51,7 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             string userId = Environment.GetEnvironmentVariable("FB_USER_ID");
+            Dialog();
             Result result;
             if (string.IsNullOrEmpty(userId))
             {
@@ -85,7 +89,10 @@ namespace Facebook.Unity
 
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null, int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            List<string> recipients = to == null ? new List<string>() : to.ToList();
+            // With no recipients given, the friend picker: the person picks every friend listed.
+            Dialog();
+            List<string> recipients = to != null ? to.ToList() : InvitableFriends().Select(f => (string)f["id"]).ToList();
+            Debug.Log("FB.AppRequest \"" + message + "\" to " + string.Join(",", recipients));
             Result result = new Result(new Dictionary<string, object>
             {
                 { "request", DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture) },
@@ -100,7 +107,9 @@ namespace Facebook.Unity
 
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
+            Dialog();
             string poster = IsLoggedIn ? AccessToken.CurrentAccessToken.UserId : "0";
+            Debug.Log("FB.ShareLink " + contentURL + " \"" + contentTitle + "\" \"" + contentDescription + "\" " + photoURL);
             Result result = new Result(new Dictionary<string, object>
             {
                 { "postId", poster + "_" + DateTime.UtcNow.Ticks.ToString(CultureInfo.InvariantCulture) }
@@ -130,6 +139,16 @@ namespace Facebook.Unity
                 {
                     callback(result);
                 }
+            }
+        }
+
+        // The SDK's dialog covers the game and is closed at once: the game is hidden, then shown.
+        private static void Dialog()
+        {
+            if (hideUnity != null)
+            {
+                hideUnity(false);
+                hideUnity(true);
             }
         }
 
@@ -211,8 +230,20 @@ namespace Facebook.Unity
                 { "timezone", 0L },
                 { "updated_time", "2017-01-01T00:00:00+0000" },
                 { "friends", Friends() },
-                { "invitable_friends", new Dictionary<string, object> { { "data", new List<object>() }, { "paging", new Dictionary<string, object>() } } }
+                { "invitable_friends", new Dictionary<string, object> { { "data", InvitableFriends().Cast<object>().ToList() }, { "paging", new Dictionary<string, object>() } } }
             };
+        }
+
+        // The friends of FB_FRIENDS, each with a default (silhouette) picture.
+        private static List<Dictionary<string, object>> InvitableFriends()
+        {
+            string friends = Environment.GetEnvironmentVariable("FB_FRIENDS") ?? string.Empty;
+            return friends.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(friend => new Dictionary<string, object>
+            {
+                { "id", friend.Split(':')[0] },
+                { "name", friend.Contains(':') ? friend.Substring(friend.IndexOf(':') + 1) : friend },
+                { "picture", new Dictionary<string, object> { { "data", new Dictionary<string, object> { { "is_silhouette", true }, { "url", string.Empty } } } } }
+            }).ToList();
         }
 
         private static Dictionary<string, object> Friends()

@@ -23,7 +23,7 @@ namespace GameServer
     /// all connections of this instance. The passwd parameter is not checked. A server event a
     /// request raises (MISSION_COMPLETE) follows its reply, on the connections of its player.
     /// </summary>
-    public class Server
+    public partial class Server
     {
         /// <summary>No player with that player_id or fb_id: not fatal, the client registers or links.</summary>
         public const int NotFound = 404;
@@ -294,6 +294,7 @@ namespace GameServer
                     nextPlayer++;
                     p = Player.Create(data, "p" + nextPlayer, fbId, Param(args, "display_name") ?? "Player", Param(args, "region"));
                     players[p.PlayerId] = p;
+                    Referred(p);
                     return Result(action, p.UserBlock(data));
 
                 case "get_user":
@@ -314,12 +315,15 @@ namespace GameServer
                     {
                         return Error(action, BadRequest, "fb_id missing");
                     }
+                    // The fb_id of another player moves to this one: the guest's progress was chosen
+                    // over that account's (ReplaceAccountsPopup).
                     Player owner = FindByFb(fbId);
                     if (owner != null && owner != p)
                     {
-                        return Error(action, Conflict, "fb_id belongs to another player");
+                        owner.FbId = null;
                     }
                     p.FbId = fbId;
+                    Referred(p);
                     p.DisplayName = Param(args, "display_name") ?? p.DisplayName;
                     return Result(action, new JObject());
 
@@ -417,6 +421,11 @@ namespace GameServer
                 case "get_leaderboard":
                     p = GetPlayer(playerId);
                     return p == null ? Error(action, NotFound, "no such player") : Leaderboard(action, Param(args, "leaderboard_name"), p);
+
+                case "send_facebook_invite":
+                case "claim_coin_reward":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : Social(action, args, p);
 
                 case "save_achievement":
                     p = GetPlayer(playerId);

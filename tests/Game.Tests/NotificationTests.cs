@@ -10,16 +10,6 @@ namespace Game.Tests
     // Local notifications: scheduled on pause and quit, cancelled on resume, and a start from one.
     public class NotificationTests : GameTest
     {
-        private void StartSolo()
-        {
-            UntilMainScreen();
-            // The quit's invite reminder reads InviteManager, which the social part puts in the scene.
-            if (InviteManager.Instance == null)
-            {
-                new GameObject("InviteManager").AddComponent<InviteManager>();
-            }
-        }
-
         private int Events(string name)
         {
             string file = Path.Combine(DataPath, "deltadna-events.jsonl");
@@ -36,7 +26,7 @@ namespace Game.Tests
         public void QuittingSchedulesTheNotificationsAndAStartFromOneOpensItsSpace()
         {
             RegisterGuest();
-            StartSolo();
+            UntilMainScreen();
             Application.Quit();
             Engine.Step(Player.Player.FrameTime);
 
@@ -57,7 +47,7 @@ namespace Game.Tests
             // A start that logs in starts the analytics session that the records need.
             RegisterGuest();
             StartGame();
-            StartSolo();
+            UntilMainScreen();
             Until(() => ATManager.Instance.HasSessionStarted, "the session");
             Engine.Pause(true);
             Assert.Equal(7, NPBinding.NotificationService.GetScheduledLocalNotifications().Length);

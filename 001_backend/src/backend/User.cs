@@ -876,8 +876,13 @@ namespace backend
             return amount;
         }
 
+        /// <summary>
+        /// The chosen friends get the app request InviteManager sends for slams, which the server
+        /// then pays.
+        /// </summary>
         public void InviteFriend(InvitableFriend[] invitingFriends)
         {
+            InviteManager.Instance.InviteForSlams(null, "InviteForSlamsPopup", invitingFriends.Select(friend => friend.id).ToList());
         }
 
         public void AddRandomCap(int amount)
