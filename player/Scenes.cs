@@ -23,6 +23,7 @@ namespace Player
             Dictionary<string, GameObject> prefabs = Prefabs.Load();
             Trophy.Build(prefabs);
             Social.Prefabs(prefabs);
+            Battle.Build(prefabs);
             Engine.RegisterScene("LoaderScene", () => LoaderScene(host, port, prefabs));
             Engine.RegisterScene("WelcomeScene", WelcomeScene);
             Engine.RegisterScene("MainScene", () => MainScene(prefabs));
@@ -114,6 +115,7 @@ namespace Player
             MainScreen.Build(root);
             Social.Build(root);
             Kiosk.Build(root, prefabs);
+            Battle.Scene(root);
         }
 
         // Each space's camera spot looks down at the table from above its own place; the stack stands

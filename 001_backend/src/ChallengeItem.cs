@@ -192,7 +192,8 @@ public class ChallengeItem : MonoBehaviour
 			{
 				return;
 			}
-			this.hasPlayers = (members.Count > 0);
+			// An error reply gives null: no members.
+			this.hasPlayers = (members != null && members.Count > 0);
 			this.ProfilePictures.gameObject.SetActive(this.hasPlayers);
 			this.setupInviteButton();
 			if (!this.hasPlayers)

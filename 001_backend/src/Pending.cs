@@ -44,11 +44,6 @@ public partial class PogsManager : NetworkBehaviour
     public void WantRematch() { throw new NotImplementedException("pending"); }
 }
 
-public class IncomingMatchPopup : BasePopup
-{
-    public void SetMatchData(backend.PVPInvitation invitation) { throw new NotImplementedException("pending"); }
-}
-
 namespace backend
 {
 }

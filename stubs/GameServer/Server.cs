@@ -427,6 +427,18 @@ namespace GameServer
                     p = GetPlayer(playerId);
                     return p == null ? Error(action, NotFound, "no such player") : Social(action, args, p);
 
+                case "subscribe_pvp_match":
+                case "send_pvp_invite":
+                case "accept_pvp_invite":
+                case "decline_pvp_invite":
+                case "cancel_pvp_invite":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : PvpInvite(action, args, p);
+
+                case "get_street_members":
+                    p = GetPlayer(playerId);
+                    return p == null ? Error(action, NotFound, "no such player") : StreetMembers(action, args, p);
+
                 case "save_achievement":
                     p = GetPlayer(playerId);
                     if (p == null)

@@ -205,7 +205,11 @@ namespace UnityEngine
 
         private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
-            if (value == null || value is string || value.GetType().IsValueType || value is Delegate)
+            // A serializable struct of the project's is copied field by field, as a class is, so that
+            // its references to the original's objects go to the clone's.
+            Type valueType = value == null ? null : value.GetType();
+            if (value == null || value is string || (valueType.IsValueType && (valueType.IsPrimitive || valueType.IsEnum
+                || valueType.Assembly == typeof(object).Assembly || valueType.Assembly == typeof(Object).Assembly)) || value is Delegate)
             {
                 return value;
             }
@@ -243,7 +247,7 @@ namespace UnityEngine
                 }
                 return copy;
             }
-            if (type.IsDefined(typeof(SerializableAttribute), false) && depth < 7 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            if (type.IsDefined(typeof(SerializableAttribute), false) && depth < 7 && (type.IsValueType || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null))
             {
                 object copy = Activator.CreateInstance(type, true);
                 CopyFields(value, copy, map, depth + 1);
