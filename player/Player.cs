@@ -78,6 +78,18 @@ namespace Player
             return "turned " + caps.Length + " caps face up";
         }
 
+        // The tutorial's Animator controller is not here: enters the state of that trigger as the
+        // controller would (e.g. OnboardingBattleTrue, the battle step that turns the computer on).
+        public static string Tutorial(string trigger)
+        {
+            if (TutorialManager.Instance == null)
+            {
+                return "no tutorial";
+            }
+            TutorialManager.Instance.TriggerEvent(trigger);
+            return "tutorial " + trigger;
+        }
+
         // The scene, the space, the stack, the open popups, and the active buttons, toggles, texts,
         // input fields and badges.
         public static string Show()
@@ -90,6 +102,10 @@ namespace Player
             if (PogsManager.Instance != null && PogsSpawner.Instance != null)
             {
                 text.Append("stack ").Append(PogsManager.Instance.pogsInPlay().Count(cap => !PogsSpawner.IsFaceUp(cap.transform))).Append(" caps\n");
+                if (PogsManager.Instance.IsMultiplayer && PogsManager.Instance.MatchStarted)
+                {
+                    text.Append("turn ").Append(PogsManager.Instance.CurrentPlayer.DisplayName).Append('\n');
+                }
             }
             foreach (GameObject go in Active())
             {

@@ -90,6 +90,9 @@ namespace Player
                 case "show":
                     Say(Player.Show());
                     break;
+                case "tutorial":
+                    Say(words.Length > 1 ? Player.Tutorial(words[1]) : "tutorial TRIGGER");
+                    break;
                 case "wait":
                     return words.Length > 1 ? double.Parse(words[1], CultureInfo.InvariantCulture) : 1;
                 case "pause":
@@ -102,7 +105,7 @@ namespace Player
                 case "":
                     break;
                 default:
-                    Say("commands: click NAME, type NAME TEXT, touch X Y [X Y ...], flip COUNT, show, wait SECONDS, pause, resume, quit");
+                    Say("commands: click NAME, type NAME TEXT, touch X Y [X Y ...], flip COUNT, show, tutorial TRIGGER, wait SECONDS, pause, resume, quit");
                     break;
             }
             return 0;

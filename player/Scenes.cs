@@ -116,6 +116,7 @@ namespace Player
             Social.Build(root);
             Kiosk.Build(root, prefabs);
             Battle.Scene(root);
+            Match.Build(root, prefabs);
         }
 
         // Each space's camera spot looks down at the table from above its own place; the stack stands
@@ -204,6 +205,7 @@ namespace Player
                     FlippedPogsLocations = new[] { new Vector3(2f, 0f, 0f) }
                 }
             };
+            Match.Gameplay();
         }
 
         // The builders' helpers: an object under the parent, named after its component unless named.

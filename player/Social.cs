@@ -1,4 +1,4 @@
-// The start: the main scene's social objects (InviteManager with its invite texts, RateUsController),
+// The start: the main scene's social objects (InviteManager with its invite texts),
 // ShareManager's level-up share settings, and the inspector values of the invite popups and
 // LevelUpPopup's share button that prefabs.json cannot hold.
 using System.Collections.Generic;
@@ -42,7 +42,6 @@ namespace Player
             InviteManager invites = Child<InviteManager>(root);
             invites.fbInviteTitle = "Free slams";
             invites.fbInviteMessage = "Come slam caps with me!";
-            Child<RateUsController>(root);
         }
 
         // The level-up share: a page and a picture per level ("{lv}").

@@ -197,7 +197,8 @@ public class MainScene : MonoBehaviour {
 		}
 
 		// Player ids are cleared only after the result popup that shows them has closed.
-		if(popupName == "ResultPopup(Clone)") {
+		// PopupIsClosed gives the trimmed popup name.
+		if(popupName == "ResultPopup") {
 			resetPlayersInfo();
 			UserDataHelper.Instance.ResetStoredPlayerAvatar();
 		}

@@ -9,8 +9,8 @@ using backend;
 
 /// <summary>
 /// Runs a match on the host: lays the stack of caps, takes each slam and decides which caps it
-/// flipped, then pays them through the server. Solo play is here; the two-player half is declared
-/// apart.
+/// flipped, then pays them through the server. Solo play is here; the two-player half is in
+/// PogsManager.Multiplayer.cs.
 /// </summary>
 public partial class PogsManager : NetworkBehaviour
 {
@@ -99,6 +99,7 @@ public partial class PogsManager : NetworkBehaviour
         else
         {
             OnClientStart.Invoke();
+            CmdClientReady(UserManager.Instance.User.PlayerID);
         }
 
         StartCoroutine(waitForData());
@@ -129,12 +130,7 @@ public partial class PogsManager : NetworkBehaviour
         Players = new[] { player };
         currentPlayerIndex = 0;
 
-        SlammerBehaviour slammer = Instantiate(SlammerPrefab);
-        slammer.PlayerId = player.Id;
-        slammer.SlammerId = player.SlammerId;
-        NetworkServer.Spawn(slammer.gameObject);
-        PogSlammer.Instance.AddSlammer(player.Id, slammer.transform);
-
+        spawnSlammer(player);
         layStack(player);
         MatchStarted = true;
     }
@@ -152,12 +148,7 @@ public partial class PogsManager : NetworkBehaviour
             if (pogId == null)
                 continue;
 
-            Vector3 position = PogsSpawner.Instance.transform.position + Vector3.up * (index++ * PogThickness);
-            PogBehaviour pog = Instantiate(PogPrefab, position, FaceDown);
-            pog.PogId = pogId;
-            pog.OwnerId = player.Id;
-            NetworkServer.Spawn(pog.gameObject);
-            PogsSpawner.Instance.AddPog(pog.transform);
+            layPog(new GameplayStats.PogDetail(pogId, player.Id), PogsSpawner.Instance.transform.position + Vector3.up * (index++ * PogThickness), FaceDown);
         }
     }
 
@@ -169,6 +160,17 @@ public partial class PogsManager : NetworkBehaviour
     {
         if (IsSlamming || pogsInPlay().Count == 0)
             return;
+
+        // In a match of two only the player whose turn it is slams, and the host takes the slam.
+        if (IsMultiplayer)
+        {
+            if (CurrentPlayer.Id == localId)
+            {
+                ClientWaitingForNotifyFlip = !isServer;
+                CmdSlam(position, strength);
+            }
+            return;
+        }
 
         if (MainScene.Instance.AllowDeductSlam && UserManager.Instance.User.Slams <= 0)
         {
@@ -213,6 +215,12 @@ public partial class PogsManager : NetworkBehaviour
 
     void countFlippedPogs()
     {
+        if (IsMultiplayer)
+        {
+            countMultiplayerFlip();
+            return;
+        }
+
         List<PogBehaviour> inPlay = pogsInPlay();
         bool untouchedStack = inPlay.Count == PogsSpawner.Instance.Pogs.Count;
         List<PogBehaviour> flipped = inPlay.Where(pog => PogsSpawner.IsFaceUp(pog.transform)).ToList();

@@ -67,6 +67,7 @@ public class ResultPopup : BasePopup {
 
     private bool buyRematchPack = false;
     private bool notEnoughCapsToRematch = false;
+    private bool rematchStarted = false;
 
     public override void Start () {
         base.Start ();
@@ -157,12 +158,11 @@ public class ResultPopup : BasePopup {
         displayCaps();
         setWonCapsText();
 
-        // RateUs SetWaitToSpawnPopup is called again right after this with the tutorial and
-        // total-win condition.
+        // Either a new cap of the top rarity or the total-win condition makes rate-us wait.
         setShouldRateUs();
 
-        RateUsController.Instance.SetWaitToSpawnPopup(TutorialManager.Instance.IsTutorialComplete 
-        && RateUsController.Instance.CheckTotalWinCondition ());
+        RateUsController.Instance.SetWaitToSpawnPopup(RateUsController.Instance.NewCapCondition
+        || (TutorialManager.Instance.IsTutorialComplete && RateUsController.Instance.CheckTotalWinCondition ()));
     }
 
     private bool HasEnoughPogsForRematch() {
@@ -196,14 +196,15 @@ public class ResultPopup : BasePopup {
                 RematchText.SetParameterValue ("_D_P_", OpponentWaitToRematch, true);
             }
 
-            if (PogsManager.Instance.RematchRequestSent && PogsManager.Instance.RematchRequestReceived) {
-                // Runs as soon as both sides have asked, whichever side asked last.
+            if (PogsManager.Instance.RematchRequestSent && PogsManager.Instance.RematchRequestReceived && !rematchStarted) {
+                // Runs once, as soon as both sides have asked, whichever side asked last.
                 StartRematch ();
             }
         }
     }
 
     void StartRematch () {
+        rematchStarted = true;
         if (buyRematchPack) {
             // Coupons are spent only on the buy-and-rematch path. The result callback is ignored.
             UserManager.Instance.User.OpenRematchPack(GameplayStats.Instance.CurrentMatch.MatchType,(bool finished) => {});

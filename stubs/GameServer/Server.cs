@@ -475,6 +475,14 @@ namespace GameServer
                     }
                     return Result(action, new JObject { ["achievements"] = p.Achievements.DeepClone() });
 
+                case "start_pvp_match":
+                case "flip_pvp_mode":
+                case "end_pvp_match":
+                case "end_pvp_match_take_all_caps":
+                case "reconnect_pvp":
+                case "get_opponent":
+                    return PvpAction(action, args);
+
                 default:
                     return Error(action, BadRequest, "unknown action: " + action);
             }

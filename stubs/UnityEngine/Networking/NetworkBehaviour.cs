@@ -41,4 +41,15 @@ namespace UnityEngine.Networking
     public class SyncVarAttribute : Attribute
     {
     }
+
+    // Commands and client RPCs are plain calls here: the one process is the server and every client.
+    [AttributeUsage(AttributeTargets.Method)]
+    public class CommandAttribute : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Method)]
+    public class ClientRpcAttribute : Attribute
+    {
+    }
 }
