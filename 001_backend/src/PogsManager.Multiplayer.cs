@@ -300,12 +300,12 @@ public partial class PogsManager
         OnReceiveOpponentId.Invoke();
     }
 
+    /// <summary>
+    /// The turn starts on the host and on every client.
+    /// </summary>
     [ClientRpc]
     void RpcStartTurn(int playerIndex)
     {
-        if (isServer)
-            return;
-
         currentPlayerIndex = playerIndex;
         turnTimeLeft = TurnTimeout;
         MatchStarted = true;
@@ -314,10 +314,6 @@ public partial class PogsManager
 
     void startTurn(int playerIndex)
     {
-        currentPlayerIndex = playerIndex;
-        turnTimeLeft = TurnTimeout;
-        MatchStarted = true;
-        OnStartTurn.Invoke();
         RpcStartTurn(playerIndex);
         if (CurrentPlayer.IsAI)
         {
@@ -353,13 +349,10 @@ public partial class PogsManager
     /// The caps the slam turned go to the slammer, then the turn passes, or the match ends with
     /// the stack.
     /// </summary>
-    void countMultiplayerFlip()
+    void countMultiplayerFlip(List<PogBehaviour> inPlay, List<PogBehaviour> flipped, bool untouchedStack)
     {
         PogPlayer player = CurrentPlayer;
         PogPlayer opponent = Players[1 - currentPlayerIndex];
-        List<PogBehaviour> inPlay = pogsInPlay();
-        bool untouchedStack = inPlay.Count == PogsSpawner.Instance.Pogs.Count;
-        List<PogBehaviour> flipped = inPlay.Where(pog => PogsSpawner.IsFaceUp(pog.transform)).ToList();
         foreach (PogBehaviour pog in flipped)
         {
             pog.transform.position = pilePosition(currentPlayerIndex);

@@ -215,15 +215,15 @@ public partial class PogsManager : NetworkBehaviour
 
     void countFlippedPogs()
     {
-        if (IsMultiplayer)
-        {
-            countMultiplayerFlip();
-            return;
-        }
-
         List<PogBehaviour> inPlay = pogsInPlay();
         bool untouchedStack = inPlay.Count == PogsSpawner.Instance.Pogs.Count;
         List<PogBehaviour> flipped = inPlay.Where(pog => PogsSpawner.IsFaceUp(pog.transform)).ToList();
+        if (IsMultiplayer)
+        {
+            countMultiplayerFlip(inPlay, flipped, untouchedStack);
+            return;
+        }
+
         foreach (PogBehaviour pog in flipped)
         {
             pog.SetFlipped(currentPlayerIndex);
