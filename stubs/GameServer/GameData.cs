@@ -88,6 +88,13 @@ namespace GameServer
             return cap == null ? 0 : (int)cap["set_id"];
         }
 
+        /// <summary>The rarity of a cap, or 0 for a cap the data does not list.</summary>
+        public int CapRarity(int capId)
+        {
+            JToken cap = Cap(capId);
+            return cap == null ? 0 : (int)cap["rarity"];
+        }
+
         /// <summary>
         /// The coins a cap is worth, as the client's PogsDatabase reads them: its ovr_value when
         /// above 0, else the cap_value of its rarity; 0 for a cap the data does not list.

@@ -145,10 +145,12 @@ namespace GameServer
         /// <summary>The player owns, of each rarity, at least as many caps as the street's cap_r of it.</summary>
         private bool HasStreetCaps(Player q, JToken street)
         {
+            Dictionary<int, int> owned = q.Caps.GroupBy(cap => data.CapRarity(cap.Key)).ToDictionary(caps => caps.Key, caps => caps.Sum(cap => cap.Value));
             for (int rarity = 1; rarity <= 7; rarity++)
             {
-                int owned = q.Caps.Where(cap => { JToken c = data.Find("caps", "cap_id", cap.Key.ToString()); return c != null && (int)c["rarity"] == rarity; }).Sum(cap => cap.Value);
-                if (street["cap_r" + rarity] != null && owned < (int)street["cap_r" + rarity])
+                int count;
+                owned.TryGetValue(rarity, out count);
+                if (street["cap_r" + rarity] != null && count < (int)street["cap_r" + rarity])
                 {
                     return false;
                 }
