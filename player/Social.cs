@@ -1,5 +1,5 @@
 // The start: the main scene's social objects (InviteManager with its invite texts),
-// ShareManager's level-up share settings, and the inspector values of the invite popups and
+// ShareManager's level-up share settings, and the inspector values of the invite popup and
 // LevelUpPopup's share button that prefabs.json cannot hold.
 using System.Collections.Generic;
 using UnityEngine;
@@ -13,28 +13,11 @@ namespace Player
         {
             // The friend list counts the selected friends out of this many (its text starts "0/350").
             Set(prefabs["InviteForSlamsPopup"].GetComponent<InviteForSlamsPopup>(), "MaximumFriends", 350);
-            // A friend's row is a prefab of its own, not a child of the popup.
-            FBInvitePopup invite = prefabs["FBInvitePopup"].GetComponent<FBInvitePopup>();
-            UnityEngine.Object.Destroy(invite.inviteElementPrefab.gameObject);
-            invite.inviteElementPrefab = prefabs["FBInviteElement"].GetComponent<FBInviteElement>();
-            invite.gameObject.AddComponent<FBInviteCalls>();
             // LevelUpPopup's share button field is the ShareButton it wires and hides.
             LevelUpPopup levelUp = prefabs["LevelUpPopup"].GetComponent<LevelUpPopup>();
             Transform blank = levelUp.transform.Find("shareButton");
             Set(levelUp, "shareButton", levelUp.transform.Find("ShareButton").GetComponent<UnityEngine.UI.Button>());
             UnityEngine.Object.Destroy(blank.gameObject);
-        }
-
-        // A clone's events start empty, so the buttons are wired when it wakes, as the prefab's
-        // inspector listeners would.
-        private class FBInviteCalls : MonoBehaviour
-        {
-            private void Awake()
-            {
-                FBInvitePopup popup = GetComponent<FBInvitePopup>();
-                transform.Find("InviteButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(popup.SendInvite);
-                transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(popup.ClosePopup);
-            }
         }
 
         public static void Build(Transform root)
