@@ -57,6 +57,12 @@ namespace Player
                 collection.PogStacksUI[i].gameObject.AddComponent<Button>().onClick.AddListener(() => collection.SelectStack(stack));
             }
 
+            // The counts of new caps and of sets ready to unlock light the Collections tab's badges.
+            collection.OnUpdateTotalNotification = new UnityEvent();
+            collection.OnUpdateTotalNotification.AddListener(() => BottomNavigationController.Instance.SetNotification("ButtonCollections", BottomNavigationController.ButtonNotification.NewCaps, collection.TotalNotificationCount > 0));
+            collection.OnUpdateTotalSlamerReadyToUnlock = new UnityEvent();
+            collection.OnUpdateTotalSlamerReadyToUnlock.AddListener(() => BottomNavigationController.Instance.SetNotification("ButtonCollections", BottomNavigationController.ButtonNotification.NewUnlock, collection.TotalReadyToUnlockSlamer > 0));
+
             // The page dots: the indicator clones the first one for each page.
             collection.DotsIndicator = Child<PageIndicator>(collection.transform, "DotsIndicator");
             Button dot = Child<Button>(collection.DotsIndicator.transform, "Dot");

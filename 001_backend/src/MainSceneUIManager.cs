@@ -7,9 +7,9 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The main screen's panels: the top panel shows level, EXP, coins, coupons and slams with the
-/// refill countdown, kept current from MainScene's events; the menu button opens MenuPopup; the
-/// tabs of the bottom panel change space. Also the tutorial's hooks on the panels' buttons and
-/// elements, and the two player avatars of a multiplayer match.
+/// refill countdown, kept current from MainScene's events; the menu button opens MenuPopup and the
+/// counters' + buttons StorePopup; the tabs of the bottom panel change space. Also the tutorial's
+/// hooks on the panels' buttons and elements, and the two player avatars of a multiplayer match.
 /// </summary>
 public class MainSceneUIManager : BaseUIManager
 {
@@ -150,7 +150,7 @@ public class MainSceneUIManager : BaseUIManager
     }
 
     /// <summary>
-    /// Space changes clear the buttons' listeners (see BaseUIManager), so the menu and tab
+    /// Space changes clear the buttons' listeners (see BaseUIManager), so the menu, + and tab
     /// callbacks are attached again, and the tab of the new space is highlighted.
     /// </summary>
     public override void HandleOnSpaceChanged()
@@ -419,6 +419,9 @@ public class MainSceneUIManager : BaseUIManager
     private void attachButtonCallbacks()
     {
         setupOnClickEventforButton(topUIButtons, MenuButtonName, handleMenuButton);
+        setupOnClickEventforButton(topUIButtons, "CoinCounterAddCoinButton", StoreManager.Instance.OpenBuyCoinPopup);
+        setupOnClickEventforButton(topUIButtons, "CouponDisplayAddCouponButton", StoreManager.Instance.OpenBuyCouponPopup);
+        setupOnClickEventforButton(topUIButtons, "SlamCounterAddSlamButton", StoreManager.Instance.OpenBuySlamPopup);
 
         // A tab's Button is on the NavigationButton's object or on a child of it.
         foreach (Button button in bottomUIButtons.Values)

@@ -31,7 +31,7 @@ namespace GameServer
         public int TotalLose;
         public int Combo;
         public float TotalUsdSpent;
-        /// <summary>How many slams in a row, up to the last one, flipped at least one cap.</summary>
+        /// <summary>How many slams in a row since the log-in (get_user), up to the last one, flipped at least one cap.</summary>
         public int Streak;
         /// <summary>The UTC day of the last stack clear that paid bill_first_daily_stack.</summary>
         public DateTime DailyStackDay;

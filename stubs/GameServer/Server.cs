@@ -299,6 +299,11 @@ namespace GameServer
 
                 case "get_user":
                     p = playerId != null ? GetPlayer(playerId) : FindByFb(fbId);
+                    // A log-in starts a session, whose streak starts at 0 as the client's does (PogsManager).
+                    if (p != null)
+                    {
+                        p.Streak = 0;
+                    }
                     return p == null ? Error(action, NotFound, "no such player") : Result(action, p.UserBlock(data));
 
                 case "get_facebook_user":

@@ -107,6 +107,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void StreakStartsAgainAfterARestartOnTheServerAsOnTheCounter()
+        {
+            StartSolo();
+            Slam(1);
+            StartGame();
+            UntilMainScreen();
+            int coins = User.Coins;
+
+            // The session's first slam has no streak: 2 * (1 + 2 * 1.5) = 8.
+            Slam(2);
+            Assert.Equal(coins + 8, ServerPlayer.Coins);
+            Until(() => TextOf("CoinText") == (coins + 8).ToString(), "the coin counter");
+        }
+
+        [Fact]
         public void ClearingTheStackPlaysTheRewardAndLaysANewStack()
         {
             StartSolo();

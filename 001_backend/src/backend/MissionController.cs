@@ -62,8 +62,8 @@ namespace backend
                     this.user.SetBills(newCoupon, "claimMission");
                     this.Missions[slot] = new Mission(responseRequest.JsonData["mission"].ToObject<MissionData>(), this);
 
-                    // The caller is told of success before analytics, the trophy badge and
-                    // OnClaimFinished run.
+                    // The caller is told of success before analytics, the trophy badge, the top
+                    // panel and OnClaimFinished run.
                     finished(true);
 
                     if (ATManager.Instance != null)
@@ -73,6 +73,7 @@ namespace backend
                     }
 
                     MainSceneUIManager.Instance.UpdateTrophyNotification(this.IsClaimableMission());
+                    MainSceneUIManager.Instance.UpdateAllUIElements(false);
                     if (OnClaimFinished != null)
                     {
                        OnClaimFinished();
