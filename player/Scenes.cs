@@ -98,6 +98,9 @@ namespace Player
             manager.SlammerPrefab = prefabs["Slammer"].GetComponent<SlammerBehaviour>();
             loader.PogSlammerPrefab.MaxDistanceFromStack = 1f;
             loader.PogSlammerPrefab.SlamStrength = 1f;
+            // The tutorial's hand slams the middle of the stack; PlayDemoSlam shows it.
+            loader.PogSlammerPrefab.DemoHand.SlamStrength = 1f;
+            loader.PogSlammerPrefab.DemoHand.gameObject.SetActive(false);
             Child<CoinsManager>(root);
             Child<CouponsManager>(root);
             Child<ClearStackManager>(root).ClearStackAnimPrefab = RewardRig(prefabs["RewardCoinManager"]);

@@ -17,6 +17,11 @@ public class PogSlammer : MonoBehaviour
     public float HoldHeight = 2f;
     public bool IsAlreadyCollided;
     public bool IsDragging;
+    /// <summary>
+    /// The tutorial's hand, hidden until PlayDemoSlam shows it; its animation drags the slammer to
+    /// the stack and slams.
+    /// </summary>
+    public DemoHand DemoHand;
 
     /// <summary>
     /// Each player's slammer, by player id.
@@ -78,6 +83,18 @@ public class PogSlammer : MonoBehaviour
 
     void Update()
     {
+        if (PlayDemoSlam)
+        {
+            PlayDemoSlam = false;
+            DemoHand.gameObject.SetActive(true);
+        }
+
+        if (DemoHand.IsDragging)
+        {
+            slammers[PogsManager.Instance.CurrentPlayer.Id].position = DemoHand.DragPosition;
+            return;
+        }
+
         if (!canSlam())
         {
             IsDragging = false;

@@ -58,10 +58,17 @@ namespace VoxelBusters.NativePlugins
             remove { }
         }
 
+        private Saved launch;
+
+        // Read as the plugin is made, at the app's start: the game's start cancels the scheduled ones.
+        private void Awake()
+        {
+            launch = Load().FirstOrDefault(n => n.ID == LaunchNotificationID);
+        }
+
         // Raised once the plugin has started, to the handlers of objects still alive (a finished start's are gone).
         private void Start()
         {
-            Saved launch = Load().FirstOrDefault(n => n.ID == LaunchNotificationID);
             if (launch == null)
             {
                 return;

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests
 {
-    // Local notifications: scheduled on pause and quit, cancelled on resume, and a start from one.
+    // Local notifications: scheduled on pause and quit, cancelled on resume and at a start, and a start from one.
     public class NotificationTests : GameTest
     {
         private int Events(string name)
@@ -56,6 +56,20 @@ namespace Game.Tests
             Engine.Pause(false);
             Assert.Empty(NPBinding.NotificationService.GetScheduledLocalNotifications());
             Until(() => Events("localPushCancelled") == 7, "the cancellations' records");
+        }
+
+        [Fact]
+        public void APauseOnTheWelcomeScreenSchedulesTheNotificationsAndTheNextStartCancelsThem()
+        {
+            // A new process has no InviteManager, which only the main scene makes.
+            typeof(InviteManager).GetProperty("Instance").SetValue(null, null);
+            for (int start = 0; start < 2; start++)
+            {
+                StartGame();
+                Until(() => Shows("GuestButton"), "the welcome popup");
+                Engine.Pause(true);
+                Assert.Equal(7, NPBinding.NotificationService.GetScheduledLocalNotifications().Length);
+            }
         }
     }
 }

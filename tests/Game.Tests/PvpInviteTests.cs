@@ -195,6 +195,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterAnAcceptedInvitesRoomTimesOutTheNextInviteIsShown()
+        {
+            StartWithCaps();
+            other = new OtherPlayer(Server, "Ann");
+            Until(() => SpaceController.Instance.IsReady, "the solo start");
+            other.Send("send_pvp_invite", new JObject { ["street_id"] = "1" });
+            Until(() => Incoming != null, "the incoming invite");
+            Click("AcceptButton");
+            UntilTaken("ACCEPT_MATCH");
+            // The other player's game hosts no room: the game gives up looking for it.
+            Until(() => Shows("PrematchPopup(Clone)"), "the search for the room");
+            Until(() => !Shows("PrematchPopup(Clone)"), "the room's timeout", 0.1f);
+
+            other.Send("send_pvp_invite", new JObject { ["street_id"] = "1" });
+            Until(() => Incoming != null, "the next invite");
+        }
+
+        [Fact]
         public void StreetCardsShowTheFriendsSearchingThemAndAnErrorReplyLeavesACardUsable()
         {
             RegisterGuest();

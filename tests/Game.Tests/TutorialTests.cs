@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -40,7 +41,7 @@ namespace Game.Tests
             };
             Entries kioskTapped = new Entries();
             Animator animator = TutorialManager.Instance.GetComponent<Animator>();
-            animator.AddState("KioskStep", ui, text, new SetTutorialCheckPoint { CheckPoint = "Kiosk" }, new PlayDemoSlam(), new EnableTutorialPurchase());
+            animator.AddState("KioskStep", ui, text, new SetTutorialCheckPoint { CheckPoint = "Kiosk" }, new EnableTutorialPurchase());
             animator.AddState("KioskTapped", new TutorialUIHandler { RefreshUI = true }, kioskTapped, new ResetTutorialData());
 
             // Entered twice, as a step the tutorial comes back to.
@@ -53,7 +54,6 @@ namespace Game.Tests
             Assert.False(Shows("LevelDisplay"));
             Assert.Equal("Tap the kiosk", TextOf("Text"));
             Assert.Equal("Kiosk", TutorialManager.GetCheckPoint());
-            Assert.True(PogSlammer.Instance.PlayDemoSlam);
             Assert.True(StoreManager.Instance.EnableTutorialPurchase);
 
             Click("ButtonKiosk");
@@ -63,6 +63,27 @@ namespace Game.Tests
             Assert.True(Shows("LevelDisplay"));
             Assert.Null(TutorialManager.GetCheckPoint());
             Assert.False(TutorialManager.Instance.IsTutorialComplete);
+        }
+
+        [Fact]
+        public void TheDemoSlamStepShowsTheHandWhichTheSlammerFollowsToItsSlam()
+        {
+            RegisterGuest();
+            UntilMainScreen();
+            TutorialManager.Instance.GetComponent<Animator>().AddState("DemoSlam", new PlayDemoSlam());
+            TutorialManager.Instance.TriggerEvent("DemoSlam");
+            Engine.Step(Player.Player.FrameTime);
+            DemoHand hand = PogSlammer.Instance.DemoHand;
+            Assert.True(hand.gameObject.activeInHierarchy);
+
+            // The hand's animation events, as its animation would raise them.
+            hand.StartDrag();
+            hand.transform.position = new Vector3(1f, 3f, 0f);
+            Engine.Step(Player.Player.FrameTime);
+            Assert.Equal(hand.transform.position, UnityEngine.Object.FindObjectsOfType<SlammerBehaviour>().Single(s => s.PlayerId == User.PlayerID).transform.position);
+            hand.Slam();
+            Assert.True(PogsManager.Instance.IsSlamming);
+            Until(() => hand == null && !PogsManager.Instance.IsSlamming, "the slam and the hand's end");
         }
     }
 }

@@ -275,7 +275,7 @@ namespace backend
         bool TrySendFBInviteReminder()
         {
             if(InvitePopup.DidShow) return false; // 초대 처리가 이루어졌다면, 하지 않음
-			if (!InviteManager.Instance.CanSendFBInvite) return false;
+			if (InviteManager.Instance == null || !InviteManager.Instance.CanSendFBInvite) return false;
 			if( UserManager.Instance == null ) return false;
 			if( UserManager.Instance.User == null ) return false;
 			if( UserManager.Instance.User.Slams > 0 ) return false;

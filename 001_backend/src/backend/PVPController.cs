@@ -616,6 +616,7 @@ namespace backend
 			} else {
 				commands.Finish (true);
 				invitedPlayerID = null;
+				invitation = null;
 				this.status = Status.Idle;
 			}
 		}

@@ -106,6 +106,11 @@ namespace UnityEngine
                 {
                     mb.started = true;
                     Send(mb, "Start");
+                    // As in Unity, each behaviour hears OnApplicationPause(false) once as it starts.
+                    if (Live(mb))
+                    {
+                        Send(mb, "OnApplicationPause", false);
+                    }
                 }
             }
             // As in Unity, FixedUpdate comes before Update, once for each whole fixed step of
