@@ -32,10 +32,10 @@ namespace Player
             detail.RarityDisplays = Slots(detail.transform).Select(s => new DetailStreetViewPopup.RarityDisplay { Icon = s.Key, Amount = s.Value }).ToArray();
         }
 
-        // The main scene's tier table, which the cards read for a locked street's text, and the
-        // Battle space's street signs: each opens its street's detail, and entering the space strikes
-        // through those the player cannot play.
-        public static void Scene(Transform root)
+        // The main scene's tier table, which the cards read for a locked street's text; the Battle
+        // space's street signs (each opens its street's detail, and entering the space strikes
+        // through those the player cannot play) and its buttons that open the free and prize packs.
+        public static void Scene(Transform root, Dictionary<string, GameObject> prefabs)
         {
             Child<TierData>(root).TierNames = new[] { "Tier1", "Tier2", "Tier3" };
             StreetSigns signs = Child<StreetSigns>(root);
@@ -47,6 +47,37 @@ namespace Player
             }).ToArray();
             SpaceManager spaces = root.GetComponentInChildren<SpaceManager>();
             spaces.Spaces.First(space => space.SpaceId == "Streets").OnEnterSpace.AddListener(signs.SetupSigns);
+            RewardPacksManager packs = root.GetComponentInChildren<RewardPacksManager>();
+            packs.freePackButton = PackButton(signs.transform, "FreePackButton", packs.OpenFreePack);
+            packs.prizePackButton = PackButton(signs.transform, "PrizePackButton", packs.OpenPrizePack);
+            packs.lootRig = LootRig(prefabs);
+        }
+
+        // A pack's button is hidden until the pack is ready.
+        private static GameObject PackButton(Transform parent, string name, UnityEngine.Events.UnityAction open)
+        {
+            Button button = Child<Button>(parent, name);
+            button.onClick.AddListener(open);
+            button.gameObject.SetActive(false);
+            return button.gameObject;
+        }
+
+        // The rig is made for each pack, as it destroys itself once it has shown one: it flies the
+        // pack in along straight curves and shows the kiosk rig's caps, whose second (edge) material
+        // it keeps, with a material per rarity. The pack's "Explode" clip shows the caps by its
+        // event, then ends.
+        private static GameObject LootRig(Dictionary<string, GameObject> prefabs)
+        {
+            LootRig rig = prefabs["LootRig"].GetComponent<LootRig>();
+            rig.StartToShowAnimCurve = rig.ShowToOpenAnimCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+            rig.RarityMats = rig.RarityFXMats = Enumerable.Range(0, Rarities).Select(i => new Material()).ToArray();
+            rig.UnpackingCapsRef = prefabs["UnpackingCaps"];
+            foreach (UnpackingCapsData.CapObjs cap in rig.UnpackingCapsRef.GetComponent<UnpackingCapsData>().CapObjects)
+            {
+                cap.CapObject.GetComponent<MeshRenderer>().sharedMaterials = new[] { new Material(), new Material() };
+            }
+            rig.PackRef.GetComponent<Animator>().AddState("Explode", new Collection.ClipEvents { Length = 1f, Events = new[] { "Exploded" }, Next = "Exploded" });
+            return rig.gameObject;
         }
 
         // The game data's streets.

@@ -213,12 +213,14 @@ namespace Player
         }
 
         // Stands in for a stack's animation clip events, which Unity keeps in the clip asset: entering
-        // the state calls each named method on the stack's scripts once the clip has played. The
-        // controller runs the clip, so a stack left on a hidden page (ExitCollection) still ends it.
+        // the state calls each named method on the stack's scripts once the clip has played, then
+        // enters the Next state, if any, as the controller's transition would. The controller runs
+        // the clip, so a stack left on a hidden page (ExitCollection) still ends it.
         public class ClipEvents : StateMachineBehaviour
         {
             public float Length;
             public string[] Events;
+            public string Next;
 
             public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
             {
@@ -238,6 +240,10 @@ namespace Player
                             method.Invoke(script, null);
                         }
                     }
+                }
+                if (Next != null)
+                {
+                    animator.SetTrigger(Next);
                 }
             }
         }

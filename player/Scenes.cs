@@ -118,7 +118,7 @@ namespace Player
             MainScreen.Build(root);
             Social.Build(root);
             Kiosk.Build(root, prefabs);
-            Battle.Scene(root);
+            Battle.Scene(root, prefabs);
             Match.Build(root, prefabs);
         }
 
@@ -131,7 +131,7 @@ namespace Player
             CameraMovement camera = UnityEngine.Camera.main.gameObject.AddComponent<CameraMovement>();
             camera.DefaultLocation = "Solo";
             camera.DefaultTransitionCurve = new CameraMovement.TransitionCurve { Id = "Default", Speed = 1f, Curve = AnimationCurve.Linear(0f, 0f, 1f, 1f) };
-            camera.CameraLocations = SpaceIds.Concat(new[] { "Multi", "Clear1", "Clear2", "Clear3", "Clear4" })
+            camera.CameraLocations = SpaceIds.Concat(new[] { "Multi", "Clear1", "Clear2", "Clear3", "Clear4", "Loot" })
                 .Select((id, i) => CameraLocation(camera.transform.parent, id, i)).ToArray();
 
             spaces.DefaultSpace = "Solo";

@@ -4,7 +4,8 @@ using UnityEngine.Events;
 
 /// <summary>
 /// Works out when free and prize packs can be opened and raises events for the UI. While the
-/// tutorial is running, the status events report false.
+/// tutorial is running, the status events report false. The Battle space's pack buttons open a
+/// ready pack.
 /// </summary>
 public class RewardPacksManager : MonoBehaviour 
 {
@@ -13,6 +14,10 @@ public class RewardPacksManager : MonoBehaviour
     public RefillTimeUpdator freePackRefillTimeUpdator;
     public RefillTimeUpdator prizePackRefillTimeUpdator;
     public UnityEvent OnPackReady;
+    // The Battle space's buttons that open the ready packs, and the rig made to show a pack's caps.
+    public GameObject freePackButton;
+    public GameObject prizePackButton;
+    public GameObject lootRig;
 
     private bool isTutorial;
 
@@ -28,9 +33,9 @@ public class RewardPacksManager : MonoBehaviour
 
     public void Initialize()
     {        
-        // Negative times are not passed on, so a timer that has already run out is not started.
-        SetRemainingTime(CalculateFreePackRemainingTime(), GlobalDataManager.Data.Config.freepack_refill_time, freePackRefillTimeUpdator);
-        SetRemainingTime(CalculatePrizePackRemainingTime(), GlobalDataManager.Data.Config.lootpack_refill_time, prizePackRefillTimeUpdator);
+        OnFreePackStatusUpdated += freePackButton.SetActive;
+        OnPrizePackStatusUpdated += prizePackButton.SetActive;
+        StartTimers();
 
         isTutorial = TutorialManager.Instance != null && !TutorialManager.Instance.IsTutorialComplete;
         CheckForReadyToOpenPacks();
@@ -39,6 +44,49 @@ public class RewardPacksManager : MonoBehaviour
         // every check twice.
         freePackRefillTimeUpdator.OnRefill += CheckForReadyToOpenPacks;
         prizePackRefillTimeUpdator.OnRefill += CheckForReadyToOpenPacks;
+        // A claim changes the claim times, so the timers start again from them.
+        OnRewardDataChanged += StartTimers;
+    }
+
+    void StartTimers()
+    {
+        // Negative times are not passed on, so a timer that has already run out is not started.
+        SetRemainingTime(CalculateFreePackRemainingTime(), GlobalDataManager.Data.Config.freepack_refill_time, freePackRefillTimeUpdator);
+        SetRemainingTime(CalculatePrizePackRemainingTime(), GlobalDataManager.Data.Config.lootpack_refill_time, prizePackRefillTimeUpdator);
+    }
+
+    public void OpenFreePack()
+    {
+        OpenPack(GlobalDataManager.Data.Config.freepack_product_id, StoreManager.PACK_TYPE_NORMAL, () => ATManager.Instance.RecordFreePackOpened());
+    }
+
+    public void OpenPrizePack()
+    {
+        OpenPack(GlobalDataManager.Data.Config.lootpack_product_id, StoreManager.PACK_TYPE_PREMIUM, () => ATManager.Instance.RecordPrizePackOpened());
+    }
+
+    /// <summary>
+    /// Claims the pack. Its caps are then shown by a new LootRig, whose pack type is the product id
+    /// ("free_pack" gets the plain look), the collection is reloaded, the opening recorded and the
+    /// packs checked again. An error reply changes nothing, so the pack stays ready.
+    /// </summary>
+    void OpenPack(string productId, string packType, System.Action record)
+    {
+        UserManager.Instance.User.ClaimPack(productId, packType, (claimed, packs) =>
+        {
+            if (!claimed)
+            {
+                return;
+            }
+
+            Instantiate(lootRig).GetComponent<LootRig>().Show(productId, packs[0]);
+            CollectionController.Instance.RefreshData();
+            if (ATManager.Instance != null)
+            {
+                record();
+            }
+            NotifyDataChanged();
+        });
     }
 
     void OnDestroy()

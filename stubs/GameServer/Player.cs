@@ -263,7 +263,7 @@ namespace GameServer
                 ["caps"] = CapsBlock(data),
                 ["achievements"] = Achievements.DeepClone(),
                 ["slammers"] = SlammersBlock(),
-                ["rewards"] = RewardsBlock()
+                ["rewards"] = RewardsBlock(data)
             };
         }
 
@@ -343,9 +343,19 @@ namespace GameServer
                 - TotalLose * data.ConfigInt("score_multiplier_loses", 0) + TotalDraw * data.ConfigInt("score_multiplier_draws", 0);
         }
 
-        /// <summary>The reward packs as RewardPacksData (user block, claim_pack).</summary>
-        public JObject RewardsBlock()
+        /// <summary>
+        /// The reward packs as RewardPacksData (user block, claim_pack). The loot packs are stocked
+        /// first: their amount is raised to the whole lootpack_refill_time periods since the last
+        /// loot claim, at most lootpack_max_refillable (a player who never claimed one has that many).
+        /// </summary>
+        public JObject RewardsBlock(GameData data)
         {
+            long period = data.ConfigInt("lootpack_refill_time", 0) * 1000L;
+            if (period > 0)
+            {
+                LootPackAmount = (int)Math.Max(LootPackAmount, Math.Min(data.ConfigInt("lootpack_max_refillable", 1),
+                    (DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() - LastLootPackClaimTime) / period));
+            }
             return new JObject
             {
                 ["free_pack_amount"] = FreePackAmount,

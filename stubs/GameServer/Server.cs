@@ -654,7 +654,7 @@ namespace GameServer
                         return Error(action, BadRequest, "unknown product_id");
                     }
                     JArray pack = p.AddCaps(data, data.DrawPack(Param(args, "pack_type") ?? "mvp_normal_pack", new List<int>(), Rng));
-                    return Result(action, new JObject { ["rewards"] = p.RewardsBlock(), ["pack"] = new JArray { pack } });
+                    return Result(action, new JObject { ["rewards"] = p.RewardsBlock(data), ["pack"] = new JArray { pack } });
 
                 case "refresh_collection":
                     return Result(action, new JObject { ["collection"] = p.CapsBlock(data) });

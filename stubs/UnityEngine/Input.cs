@@ -13,7 +13,8 @@ namespace UnityEngine
 
     public static class Input
     {
-        public static bool anyKeyDown { get { return false; } }
+        // As in Unity, a mouse button, which a finger's touch is, counts as a key.
+        public static bool anyKeyDown { get { return pressed; } }
 
         public static Gyroscope gyro { get; } = new Gyroscope();
 
