@@ -479,18 +479,27 @@ public class ATManager : MonoBehaviour
             yield break;
         }
 
-        locationData.Ip = geoPosObject["ip"].ToString();
-        locationData.ConnectionType = ATManager.ConnectionType;
-        locationData.CountryCode = geoPosObject["country_code"].ToString();
-        locationData.CountryName = geoPosObject["country_name"].ToString();
-        locationData.RegionCode = geoPosObject["region_code"].ToString();
-        locationData.RegionName = geoPosObject["region_name"].ToString();
-        locationData.City = geoPosObject["city"].ToString();
-        locationData.ZipCode = geoPosObject["zip_code"].ToString();
-        locationData.TimeZone = geoPosObject["time_zone"].ToString();
-        locationData.Latitude = float.Parse(geoPosObject["latitude"].ToString());
-        locationData.Longitude = float.Parse(geoPosObject["longitude"].ToString());
-        locationData.MetroCode = int.Parse(geoPosObject["metro_code"].ToString());
+        try
+        {
+            locationData.Ip = geoPosObject["ip"].ToString();
+            locationData.ConnectionType = ATManager.ConnectionType;
+            locationData.CountryCode = geoPosObject["country_code"].ToString();
+            locationData.CountryName = geoPosObject["country_name"].ToString();
+            locationData.RegionCode = geoPosObject["region_code"].ToString();
+            locationData.RegionName = geoPosObject["region_name"].ToString();
+            locationData.City = geoPosObject["city"].ToString();
+            locationData.ZipCode = geoPosObject["zip_code"].ToString();
+            locationData.TimeZone = geoPosObject["time_zone"].ToString();
+            locationData.Latitude = float.Parse(geoPosObject["latitude"].ToString());
+            locationData.Longitude = float.Parse(geoPosObject["longitude"].ToString());
+            locationData.MetroCode = int.Parse(geoPosObject["metro_code"].ToString());
+        }
+        catch
+        {
+            locationData.Status = ATMDataLoadingStatus.FAILED;
+            if (callback != null) callback(false, string.Format("Failed to read geoip response! Response: {0}", responseBody));
+            yield break;
+        }
 
         locationData.Status = ATMDataLoadingStatus.LOADED;
 
