@@ -172,7 +172,12 @@ public class AssetBundleManager : MonoBehaviour
         downloadProgress(www.progress);
 
         if (www.error != null) {
-			throw new Exception("WWW download:" + www.error);
+            var error = www.error;
+            www.Dispose();
+            www = null;
+            downloadQueue.Remove(bundleId);
+            IsDownloadingBundle = false;
+			throw new Exception("WWW download:" + error);
         }
 
         // Add throws if this id is already loaded.
@@ -260,6 +265,11 @@ public class AssetBundleManager : MonoBehaviour
             obj = request.asset as T;
         }
 
+        if (obj == null) {
+            IsLoadingAsset = false;
+            throw new Exception("Asset not found: " + assetName);
+        }
+
         // A fresh load always starts its count at 1.
         referenceCounter.AddNewReference(assetName, obj);
 
@@ -281,7 +291,7 @@ public class AssetBundleManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Only decrements the count. The object is found by its name, so it must have been handed out
+    /// Only decrements the count. The object is found by its instance id, so it must have been handed out
     /// by this manager.
     /// </summary>
     public void UnloadAsset(UnityEngine.Object obj) {
@@ -289,7 +299,7 @@ public class AssetBundleManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Keeps three maps: count per asset name, loaded object's name to asset name, and asset name
+    /// Keeps three maps: count per asset name, loaded object's instance id to asset name, and asset name
     /// to object. The second map lets RemoveReference work from the object alone.
     /// </summary>
     private class ReferenceCounter
@@ -311,7 +321,7 @@ public class AssetBundleManager : MonoBehaviour
         }
 
         public bool HasReference(UnityEngine.Object assetObject) {
-            return assetNameLookup.ContainsKey(assetObject.name);
+            return assetNameLookup.ContainsKey(assetObject.GetInstanceID().ToString());
         }
 
         public UnityEngine.Object GetObjectAndIncreaseReference(string assetName) {
@@ -323,14 +333,14 @@ public class AssetBundleManager : MonoBehaviour
 
         public void AddNewReference(string assetName, UnityEngine.Object assetObject) {
             referenceCount[assetName] = 1;
-            // Keyed by the loaded object's name, which can differ from the requested asset name,
-            // for example when that is a path.
-            assetNameLookup[assetObject.name] = assetName;
+            // Keyed by the loaded object's instance id, so loaded objects that share a name stay
+            // apart.
+            assetNameLookup[assetObject.GetInstanceID().ToString()] = assetName;
             assetObjectLookup[assetName] = assetObject;
         }
 
         public int RemoveReference(UnityEngine.Object assetObject) {
-            var assetName = assetNameLookup[assetObject.name];
+            var assetName = assetNameLookup[assetObject.GetInstanceID().ToString()];
             // No lower bound. Removing more often than loading takes the count below zero.
             referenceCount[assetName] -= 1;
 

@@ -60,6 +60,15 @@ namespace Game.Tests
             Assert.True(AssetBundleManager.Instance.HasAssetBundle(Bundle("caps")) && AssetBundleManager.Instance.HasAssetBundle(Bundle("slammers")));
             Assert.False(AssetBundleLoader.Instance.LoadingDialog.gameObject.activeInHierarchy);
         }
+
+        [Fact]
+        public void ABundleThatFailsToDownloadLeavesTheNextToDownload()
+        {
+            File.Delete(Path.Combine(Folder, "caps"));
+            RegisterGuest();
+            Until(() => AssetBundleManager.Instance.HasAssetBundle(Bundle("slammers")), "the second bundle");
+            Assert.False(AssetBundleManager.Instance.HasAssetBundle(Bundle("caps")));
+        }
     }
 
     public class VersionCheckTests : GameTest

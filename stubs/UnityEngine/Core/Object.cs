@@ -12,6 +12,13 @@ namespace UnityEngine
     {
         internal bool destroyed;
         private string objectName = "";
+        private static int lastInstanceId;
+        private readonly int instanceId = System.Threading.Interlocked.Increment(ref lastInstanceId);
+
+        public int GetInstanceID()
+        {
+            return instanceId;
+        }
 
         public virtual string name
         {
