@@ -65,6 +65,7 @@ public class BGMController : MonoBehaviour
 		}
 
 		currentBGM = bgmName;
+		isPaused = false;
 		SoundManager.Instance.PlayDelayed(bgmName, delayInSeconds);
 	}
 
