@@ -105,8 +105,8 @@ public class BaseUIManager : MonoBehaviour
         //Handle specific ClickSoundSettings for some buttons	
         //Add any other UI elements in with other if statements
         setupClickSoundSettings<Button>(buttonSoundSettings, topUIButtons);
-        // Dictionary.Add throws if one Button is in both groups. That happens when uiElements has
-        // two entries, because top and bottom then both read index 0.
+        // Dictionary.Add throws if one Button is in both groups. That happens when
+        // uiElements[0] and uiElements[1] share a button, such as when one panel is nested in the other.
         setupClickSoundSettings<Button>(buttonSoundSettings, bottomUIButtons);
     }
 
@@ -195,17 +195,18 @@ public class BaseUIManager : MonoBehaviour
             // The other-element dictionaries are never cleared, so a second call throws on Add for
             // repeated names.
             topUIButtons = getButtonsFromUIPanel(uiElements[0]);
-            bottomUIButtons = getButtonsFromUIPanel(uiElements[uiElements.Length-2]); //Bottom UI is always on the second to the last element
+            if (uiElements.Length > 1)
+                bottomUIButtons = getButtonsFromUIPanel(uiElements[1]); //Bottom UI is always on index 1
         }
     }
     /// <summary>
-    /// A panel that is neither uiElements[0] nor uiElements[Length-2] is ignored. Two items with
+    /// A panel that is neither uiElements[0] nor uiElements[1] is ignored. Two items with
     /// the same name under one panel make Add throw.
     /// </summary>
     public virtual void SetOtherUIElement(RectTransform panel, RectTransform item) {
         if (panel == uiElements [0]) {
             otherTopUIElements.Add (item.name, item);
-        } else if (panel == uiElements [uiElements.Length-2]) {
+        } else if (uiElements.Length > 1 && panel == uiElements [1]) {
             otherBottomUIElements.Add (item.name, item);
         } 
     }
