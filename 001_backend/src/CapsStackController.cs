@@ -105,7 +105,7 @@ public class CapsStackController : MonoBehaviour
         }
         if (capsNumberUIEnabled)
         {
-            for (int i = 0; i < capsNumberUI.Length; i++)
+            for (int i = 0; i < UICaps.Length; i++)
             {
                 var controller2 = Mathf.Clamp01(NumberUIController);
                 capsNumberUI[i].GetComponent<Text>().color = new Color(1, 1, 1, controller2);
