@@ -25,6 +25,9 @@ public class CoinFlipController : MonoBehaviour
     private Texture one;
     private Texture two;
 
+    private RenderTexture lastFaceOneTex;
+    private RenderTexture lastFaceTwoTex;
+
     /// <summary>
     /// Counts running sequences, so IsAnimateing stays true until every overlapping sequence has
     /// finished.
@@ -38,6 +41,12 @@ public class CoinFlipController : MonoBehaviour
     private void Awake()
     {
         Instance = this;
+    }
+
+    private void OnDestroy()
+    {
+        if (lastFaceOneTex != null) Destroy(lastFaceOneTex);
+        if (lastFaceTwoTex != null) Destroy(lastFaceTwoTex);
     }
     // Use this for initialization
     void Start()
@@ -72,8 +81,13 @@ public class CoinFlipController : MonoBehaviour
     {
         animateing++;
 
+        if (lastFaceOneTex != null) Destroy(lastFaceOneTex);
+        if (lastFaceTwoTex != null) Destroy(lastFaceTwoTex);
+
         var faceOneTex = new RenderTexture(256, 256, 0);
         var faceTwoTex = new RenderTexture(256, 256, 0);
+        lastFaceOneTex = faceOneTex;
+        lastFaceTwoTex = faceTwoTex;
 
         // Faces is one shared material, so each tint must be set right before its own Blit or the
         // second colour would overwrite the first.
