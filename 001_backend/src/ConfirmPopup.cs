@@ -14,20 +14,23 @@ public class ConfirmPopup : BasePopup
 	public Button noButton;
 	public LocalizationParamsManager noButtonText;
 	protected PopupStyle style;
+	private bool headlineSet;
 
 	public override void Start()
 	{
 		base.Start ();
 
 		// The headline stays hidden until SetHeadlineText shows it. A headline set before Start is
-		// hidden again here.
-		headlineText.gameObject.SetActive(false);	
+		// left visible here.
+		if (!headlineSet)
+			headlineText.gameObject.SetActive(false);	
 	}
 
 
   
 	public void SetHeadlineText(string headline)
 	{
+		headlineSet = true;
 		headlineText.gameObject.SetActive (true);
 		// All four texts fill the "_D_P_" parameter. Passing true makes I2 treat the value as a
 		// term to localize, so "Yes", "No" and "OK" are translated.
