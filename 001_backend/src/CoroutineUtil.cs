@@ -55,5 +55,6 @@ public static class CoroutineUtil
             t += Time.deltaTime;
             yield return null;
         }
+        image.color = targetColor;
     }
 }
