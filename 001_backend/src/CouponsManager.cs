@@ -84,12 +84,14 @@ public class CouponsManager : MonoBehaviour {
 
 	public void HandleUpdateCouponCount()
 	{
-		CouponReachedDestination();
+		if (CouponReachedDestination != null)
+			CouponReachedDestination();
 	}
 
 	public void UpdateAmountAndRemove()
 	{
-		CouponReachedDestination();
+		if (CouponReachedDestination != null)
+			CouponReachedDestination();
 		RemoveFlyingCoupon();
 	}
 
