@@ -15,6 +15,7 @@ public class FacebookProfilePicHelper : MonoBehaviour
 
     private bool profileIsLoaded = false;
     private GameObject stillAlive;
+    private GameObject currentProfilePic;
 
     private List<Texture2D> textureToDelete = new List<Texture2D>();
 
@@ -28,8 +29,8 @@ public class FacebookProfilePicHelper : MonoBehaviour
     void OnDestroy()
     {
         stillAlive = null;
-        // Textures passed to setupProfilePic are owned here and destroyed together with this
-        // object. The shared default face sprite is never added to this list.
+        // Opponent textures passed to setupProfilePic are owned here and destroyed together with this
+        // object. The shared player texture and default face sprite are never added to this list.
         foreach (Texture2D texture in textureToDelete)
         {
             if (texture != null)
@@ -131,7 +132,7 @@ public class FacebookProfilePicHelper : MonoBehaviour
     private void setupProfilePic(Texture2D profileTexture, string userId = "")
     {
         // Each call adds a new child placed first among its siblings, so it draws behind the other
-        // children. Earlier pictures stay in place.
+        // children. The earlier picture is removed.
         GameObject profileObj = new GameObject("ProfilePic");
         profileObj.AddComponent<Image>();
 
@@ -144,7 +145,8 @@ public class FacebookProfilePicHelper : MonoBehaviour
             Sprite img = Sprite.Create(profileTexture, new Rect(0f, 0f, profileTexture.width, profileTexture.height), new Vector2(.5f, .5f), 1f);
             img.name = "UserImage";
             profileSprite.sprite = img;
-            textureToDelete.Add(profileTexture);
+            if (!isPlayer)
+                textureToDelete.Add(profileTexture);
         }
         else
         {
@@ -156,6 +158,9 @@ public class FacebookProfilePicHelper : MonoBehaviour
             profileSprite.material = ProfilePicFactory.Instance.FaceMaterial;
         }
 
+        if (currentProfilePic != null)
+            Destroy(currentProfilePic);
+        currentProfilePic = profileObj;
         profileObj.transform.SetParent(profileObject.transform);
         profileObj.transform.SetAsFirstSibling();
         profileObj.transform.localPosition = Vector3.zero;
