@@ -628,13 +628,15 @@ public class GameplayStats : MonoBehaviour
 
     public void SendTaunt(string slammerId, int tauntId)
     {
-        ATManager.Instance.RecordChallengeTauntEmoticonSubmit(CurrentMatch.MatchId, TauntManager.GetTauntText(slammerId, tauntId), openChatPanelCount);
+        if (ATManager.Instance != null)
+            ATManager.Instance.RecordChallengeTauntEmoticonSubmit(CurrentMatch.MatchId, TauntManager.GetTauntText(slammerId, tauntId), openChatPanelCount);
         // The count is reset so each taunt reports only the openings that led to it.
         openChatPanelCount = 0;
     }
 
     public void ReceiveTaunt(string slammerId, int tauntId)
     {
+        if (ATManager.Instance == null) return;
         ATManager.Instance.RecordChallengeTauntEmoticonReceive(CurrentMatch.MatchId, TauntManager.GetTauntText(slammerId, tauntId));
     }
 }
