@@ -19,7 +19,7 @@ public class GetCurrentSlammer : StateMachineBehaviour
 
 	override public void OnStateEnter( Animator animator, AnimatorStateInfo stateInfo, int layerIndex )
 	{
-		if( UserManager.Instance == null )
+		if( UserManager.Instance == null || UserManager.Instance.User == null )
 		{
 			TutorialManager.Instance.TriggerEvent( OnNullTrigger );
 			isTriggered = true;
@@ -48,7 +48,7 @@ public class GetCurrentSlammer : StateMachineBehaviour
 		if( isTriggered )
 			return;
 
-		if( UserManager.Instance == null )
+		if( UserManager.Instance == null || UserManager.Instance.User == null )
 		{
 			TutorialManager.Instance.TriggerEvent( OnNullTrigger );
 			isTriggered = true;
