@@ -62,13 +62,15 @@ public class GuestAccountPopup : BasePopup {
 		MiniLoaderController.Instance.SpawnInGameLoader (true);
 		backend.AnalyticsHelper.Instance.StartTimer (backend.AnalyticsHelper.TimerReason.Welcome);
 		backend.UserManager.Instance.User.RegisterGuest (result => {
-			// On success, the account login is marked and the main scene loads. Failure is only
-			// logged.
+			// On success, the account login is marked and the main scene loads. Failure is
+			// logged and the player returns to the welcome screen.
 			if (result == backend.User.LoginResult.Success) {
 				Main.Instance.AccountLogin = true;
 				SceneManager.Instance.LoadScene (SceneManager.SceneToLoad.MainScene, true);
 			} else {
 				Debug.LogWarning("Cannot log in as guest!");
+				MiniLoaderController.Instance.HandleDestroyMiniLoader ();
+				PopupManager.Instance.SpawnPopup ("WelcomeGUI", false, true, false);
 			}
 		});
 	}

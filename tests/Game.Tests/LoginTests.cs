@@ -32,6 +32,21 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void RefusedGuestRegistrationReturnsToTheWelcomePopup()
+        {
+            StartGame();
+            Until(() => Shows("GuestButton"), "the welcome popup");
+            Click("GuestButton");
+            Until(() => Shows("ContinueButton"), "the guest account popup");
+            Server.FailNextAction = "register_user";
+            Server.FailNextWith = GameServer.Server.BadRequest;
+
+            Click("ContinueButton");
+            Until(() => Shows("GuestButton"), "the welcome popup again");
+            Assert.False(LoggedIn);
+        }
+
+        [Fact]
         public void FacebookUserRegistersThenLogsInAgain()
         {
             Environment.SetEnvironmentVariable("FB_USER_ID", "fb42");
