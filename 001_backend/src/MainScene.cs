@@ -65,8 +65,8 @@ public class MainScene : MonoBehaviour {
 	private int requiredExp = int.MaxValue;
 
 	/// <summary>
-	/// Written only by handlePause and restored by handleUnpause, so pause and unpause are expected
-	/// to come in pairs.
+	/// Taken from the current time scale in Awake, written by handlePause and restored by
+	/// handleUnpause, so pause and unpause are expected to come in pairs.
 	/// </summary>
 	private float defaultTimeScale;
 
@@ -84,6 +84,8 @@ public class MainScene : MonoBehaviour {
 	//REGION: Unity Methods.
 	void Awake() {
 		Instance = this;
+
+		defaultTimeScale = Time.timeScale;
 
 		MultiplayerIdIsReady	= false;
 
@@ -223,7 +225,7 @@ public class MainScene : MonoBehaviour {
 
 	void setRequireExp() {
 		if(backend.UserManager.Instance == null || backend.UserManager.Instance.User == null) {
-			if(!UserDataHelper.Instance.EXPTableIsReady) { return; }
+			return;
 		}
 
 		// Level + 1 is the next level; for example, a user at level 4 gets the exp needed for
