@@ -121,8 +121,8 @@ public class MatchFinder : MonoBehaviour
         };
 
         activity.Start(Activity.ListMatch);
-        // Unlike FindPrivateMatch and CreateMatch, this does not set baseUri, so it lists on
-        // whatever server was set last. region is used only if a match has to be created.
+        // Lists on the region's server, the same one CreateMatch uses if no match is found.
+        manager.matchMaker.baseUri = new Uri(regionMap[region]);
         manager.matchMaker.ListMatches(req, (ListMatchResponse response) =>
         {
             // Match List Retrieved
@@ -220,6 +220,10 @@ public class MatchFinder : MonoBehaviour
             FindPrivateMatch(roomName, region, (match) =>
             {
                 waiting = false;
+                if (activity.DidTimedOut())
+                {
+                    return;
+                }
                 matchFound = match != null;
                 if (!matchFound)
                 {
