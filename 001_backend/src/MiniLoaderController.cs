@@ -87,10 +87,11 @@ public class MiniLoaderController : MonoBehaviour {
             }
         }
 
-        // Added on every call, so z keeps growing; for example, an offset of 10 gives camera z
-        // plus 10, then 20, then 30.
-        miniLoaderPos.z += miniLoaderZPosition;
-        miniLoader = Instantiate(miniLoaderPrefab, miniLoaderPos, Quaternion.identity) as Transform;
+        // Applied to a copy on every call; for example, an offset of 10 always gives camera z
+        // plus 10.
+        Vector3 spawnPos = miniLoaderPos;
+        spawnPos.z += miniLoaderZPosition;
+        miniLoader = Instantiate(miniLoaderPrefab, spawnPos, Quaternion.identity) as Transform;
         miniLoader.name = "AppLoader";
         latestSpawnedMiniLoader = miniLoader.name;
 
