@@ -277,6 +277,7 @@ public class MissionPopup : BasePopup
     private void OnVideoAvailable(bool isAvaliable)
     {
         videoAvailable = isAvaliable;
+        RefreshSlots();
     }
 
     /// <summary>
