@@ -188,7 +188,7 @@ public class MultiplayerStackData : MonoBehaviour
         // Tracks how many copies of each owned pog are already assigned to a requirement, so no
         // copy counts twice across rarities.
         Dictionary<string, int> pogToCount = new Dictionary<string, int>();
-        foreach (var id in UserManager.Instance.User.Caps)
+        foreach (var id in user.Caps)
         {
             pogToCount.Add(id.Key, 0);
         }
@@ -206,7 +206,7 @@ public class MultiplayerStackData : MonoBehaviour
             int count = requiredPogs.Count;
 
             //first going for pog on same level
-            foreach (var pogId in UserManager.Instance.User.Caps)
+            foreach (var pogId in user.Caps)
             {
                 // Throws if an owned pog id is missing from PogDataLookup.
                 PogData data = PogsDatabase.Instance.PogDataLookup[pogId.Key];
@@ -217,7 +217,7 @@ public class MultiplayerStackData : MonoBehaviour
                 }
 
                 //check if we have required number of same rarity pog and they are not been already used
-                while (count > 0 && UserManager.Instance.User.Caps[pogId.Key].Amount > pogToCount[pogId.Key])
+                while (count > 0 && user.Caps[pogId.Key].Amount > pogToCount[pogId.Key])
                 {
                     pogToCount[pogId.Key]++;
                     count--;
@@ -238,8 +238,8 @@ public class MultiplayerStackData : MonoBehaviour
             // The out flag can be true even when the method returns false. It only says that a
             // substitution was attempted.
             requireHigerLevelPogs = true;
-            //going through higher rarity pogs now
-            foreach (var pogId in UserManager.Instance.User.Caps)
+            //going through higher rarity pogs now, lowest rarity first
+            foreach (var pogId in user.Caps.OrderBy(c => PogsDatabase.Instance.PogDataLookup[c.Key].Rarity))
             {
                 PogData data = PogsDatabase.Instance.PogDataLookup[pogId.Key];
                 //if pog is not of a higher rarity then skip it
@@ -249,7 +249,7 @@ public class MultiplayerStackData : MonoBehaviour
                 }
 
                 //check if we have required number of higher rarity pog and they are not been already used
-                while (count > 0 && UserManager.Instance.User.Caps[pogId.Key].Amount > pogToCount[pogId.Key])
+                while (count > 0 && user.Caps[pogId.Key].Amount > pogToCount[pogId.Key])
                 {
                     pogToCount[pogId.Key]++;
                     count--;
