@@ -244,7 +244,7 @@ public class ObjectMovement : MonoBehaviour
 
         // The reversal also swaps the start and end entries, so they are rewritten to keep leaving
         // from startPosition and landing on endPosition.
-        if (!reverseCarousel)
+        if (reverseCarousel)
         {
             Array.Reverse(pts);
             pts[0] = startPosition;
