@@ -19,6 +19,7 @@ public class PermissionCheck : MonoBehaviour
 	static PermissionCheck()
 	{
 		var go = new GameObject("AndroidPermissionCheck");
+		DontDestroyOnLoad(go);
 		inst = go.AddComponent<PermissionCheck>();
 	}
 
