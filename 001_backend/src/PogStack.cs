@@ -222,6 +222,13 @@ public class PogStack : MonoBehaviour
         }
         slammerTextures.Add(artworkTexture);
         slammerTextures.Add(normalMapTexture);
+        // A load for a set that has since been replaced keeps its textures for the next clear,
+        // but leaves the newer set's slammer in place.
+        if (slammerData.Id != stackData.SlammerId)
+        {
+            loading--;
+            yield break;
+        }
 
         // With no user, every slammer counts as owned, so nothing is greyed out.
         User user = UserManager.Instance ? UserManager.Instance.User : null;
@@ -289,6 +296,10 @@ public class PogStack : MonoBehaviour
                     yield return null;
                 }
                 pogTextures.Add(artworkTexture);
+                if (setData.Id != stackData.Id)
+                {
+                    break;
+                }
             }
 
             // The cap's effect name picks the material by name. If no material matches, the cap
@@ -525,7 +536,7 @@ public class PogStack : MonoBehaviour
     /// </summary>
     public bool IsSlammerEquipped()
     {
-        if (UserManager.Instance == null)
+        if (UserManager.Instance == null || UserManager.Instance.User == null)
         {
             return false;
         }
@@ -639,7 +650,7 @@ public class PogStack : MonoBehaviour
 
     public bool HasSlammer()
     {
-        if (UserManager.Instance == null)
+        if (UserManager.Instance == null || UserManager.Instance.User == null)
         {
             return false;
         }
@@ -833,7 +844,7 @@ public class PogStack : MonoBehaviour
     /// </summary>
     public void RecordSetTapped()
     {
-        if (ATManager.Instance == null || UserManager.Instance == null)
+        if (ATManager.Instance == null || UserManager.Instance == null || UserManager.Instance.User == null)
         {
             return;
         }
