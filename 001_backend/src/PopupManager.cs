@@ -39,6 +39,9 @@ public class PopupManager : MonoBehaviour {
 	/// These are already out of openedPopup. Each is destroyed once IsAnimationBusy is false.
 	/// </summary>
 	private List<RectTransform> waitForDestroyPopup = new List<RectTransform>();
+
+	// Set while a covered tutorial text popup is closed, so the popup below it stays hidden.
+	private bool skipActivateOnClose = false;
 	
 	//Use when game resume
 	public event Action<string, bool> PopupIsSpawned;
@@ -296,8 +299,9 @@ public class PopupManager : MonoBehaviour {
 		if (PopupIsClosed != null)
 			PopupIsClosed(popupName, shouldPause);
 
-		// The new top is shown again and PopupIsSpawned fires for it.
-		if (openedPopup.Count != 0)
+		// Unless a covered tutorial text popup is being closed, the new top is shown again and
+		// PopupIsSpawned fires for it.
+		if (openedPopup.Count != 0 && !skipActivateOnClose)
 		{
 			//Activate popup that is at the top of stack
 			handleActivatePopup(openedPopup[openedPopup.Count - 1].name);
@@ -315,7 +319,12 @@ public class PopupManager : MonoBehaviour {
 			return;
 		// Tutorial text popups are closed instead of hidden when something covers them.
 		if (popupName.Contains("TutorialText")) {
-			SpecialClosePopup (popupName);
+			skipActivateOnClose = true;
+			try {
+				SpecialClosePopup (popupName);
+			} finally {
+				skipActivateOnClose = false;
+			}
 		} else {
 			// With alwaysDisplayOnHide the popup stays drawn at alpha 1 but takes no input.
 			if (!basePopp.alwaysDisplayOnHide) {
