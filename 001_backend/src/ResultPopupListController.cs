@@ -22,8 +22,11 @@ public class ResultPopupListController : MonoBehaviour {
     /// the same list.
     /// </summary>
     public void Init(List<TextureRimColor> texRims) {
+        for (int i = 0; i < capsList.Count; i++) {
+            Destroy (capsList[i].gameObject);
+        }
         capsList.Clear ();
-        capTexRim.Clear ();
+        capTexRim = new List<TextureRimColor> ();
         buttons.Clear ();
         spawnCaps(texRims.Count);
         setCapTextures (texRims);
