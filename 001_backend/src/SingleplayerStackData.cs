@@ -147,7 +147,7 @@ public class SingleplayerStackData : MonoBehaviour  {
     int arraySize = ChanceData.Length;
     // Walks from the highest slot down. Each pog keeps slot i if the first roll is at most
     // ChanceData[i]. Otherwise an independent second roll against ChanceData[i]+ChanceData[i-1]
-    // drops it one slot, else two. With 20 and 30, that gives 20%, 40% and 40%.
+    // drops it one slot, else two, never below slot 0. With 20 and 30, that gives 20%, 40% and 40%.
     for(int i = arraySize - 1; i >= 0; i --)
     {
       int rarePogCount = stackData.PogsCount[i];
@@ -158,13 +158,13 @@ public class SingleplayerStackData : MonoBehaviour  {
         {
           rarity = i;
         }
-        else if(UnityEngine.Random.Range(0f, 100f) <= ChanceData[i] + ChanceData[i - 1])
+        else if(i > 0 && UnityEngine.Random.Range(0f, 100f) <= ChanceData[i] + ChanceData[i - 1])
         {
           rarity = i - 1;
         }
         else
         {
-          rarity = i - 2;
+          rarity = Math.Max(i - 2, 0);
         }
         // Yielded rarities are 1-based.
         yield return rarity + 1;
