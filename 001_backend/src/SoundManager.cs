@@ -219,8 +219,8 @@ public class SoundManager : MonoBehaviour
             yield return new WaitForEndOfFrame();
             sound.remainingLoopTime -= Time.deltaTime;
         }
-        // A negative value makes UpdateFading fade the sound out over fadeOutTime seconds.
-        sound.fadeSpeed = -sound.fadeOutTime;
+        // Stop fades the sound out over fadeOutTime seconds, or stops it at once without one.
+        Stop(sound.name);
     }
 
     private void SetAudioClipToSource(Sound sound, AudioSource source, bool escalate)
