@@ -1,3 +1,4 @@
+using System.Collections;
 using UnityEngine;
 
 public class StreamingAssetsTextureLoader : MonoBehaviour
@@ -17,8 +18,15 @@ public class StreamingAssetsTextureLoader : MonoBehaviour
 	/// </summary>
 	public void TexLoad(string path)
     {
+        StartCoroutine(TexLoadRoutine(path));
+    }
+
+    private IEnumerator TexLoadRoutine(string path)
+    {
         WWW wWw = new WWW(path);
         WWW wWw2 = new WWW(path.Replace(".png", "_FX.png"));
+        yield return wWw;
+        yield return wWw2;
         Renderer component = base.GetComponent<Renderer>();
         component.sharedMaterials[1].mainTexture = wWw.texture;
         Texture2D texture2D = wWw2.texture;
