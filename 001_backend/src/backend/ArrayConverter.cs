@@ -16,6 +16,10 @@ namespace backend
         }
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+            {
+                return null;
+            }
             string value = reader.Value.ToString();
             string[] split = value.Split(new char[] { '[', ',', ']' });
             List<T> values = new List<T>(split.Length);
