@@ -369,9 +369,10 @@ namespace backend
 
                         // Birthday format: "MM/dd/yyyy".
                         Analytics.data.Birthday = GetObjectFromDic("birthday", dic, string.Empty).ToString();
-                        if (!string.IsNullOrEmpty(Analytics.data.Birthday))
+                        DateTime bday;
+                        if (!string.IsNullOrEmpty(Analytics.data.Birthday)
+                            && DateTime.TryParseExact(Analytics.data.Birthday, "MM/dd/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out bday))
                         {
-                            var bday = DateTime.ParseExact(Analytics.data.Birthday, "MM/dd/yyyy", CultureInfo.InvariantCulture);
                             // The cast applies to TotalDays, so this is integer division by 365.
                             // Example: 9131 days gives 25. With 365-day years the count runs ahead
                             // by about one day every four years.
@@ -383,7 +384,11 @@ namespace backend
                         Analytics.data.Gender = GetObjectFromDic("gender", dic, string.Empty).ToString();
                         Analytics.data.Locale = GetObjectFromDic("locale", dic, string.Empty).ToString();
                         Analytics.data.ThirdPartyID = GetObjectFromDic("third_party_id", dic, string.Empty).ToString();
-                        Analytics.data.TimeZone = float.Parse(GetObjectFromDic("timezone", dic, string.Empty).ToString());
+                        float timeZone;
+                        if (float.TryParse(GetObjectFromDic("timezone", dic, string.Empty).ToString(), out timeZone))
+                        {
+                            Analytics.data.TimeZone = timeZone;
+                        }
                         Analytics.data.TokenForBusiness = GetObjectFromDic("token_for_business", dic, string.Empty).ToString();
                         Analytics.data.UpdatedTime = GetObjectFromDic("updated_time", dic, string.Empty).ToString();
 
