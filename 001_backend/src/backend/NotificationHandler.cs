@@ -46,7 +46,10 @@ namespace backend
                     {
                         ATMLocalPush pushData = JsonConvert.DeserializeObject<ATMLocalPush>(x.Value.ToString());
 
-                        System.DateTime dt = System.DateTime.ParseExact(pushData.pushTriggerAt, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                        System.DateTime dt;
+                        if(!System.DateTime.TryParseExact(pushData.pushTriggerAt, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt)
+                            && !System.DateTime.TryParseExact(pushData.pushTriggerAt, "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt))
+                            continue;
                         if(dt > System.DateTime.Now)
                             push_data.Add(pushData);
                     }
