@@ -127,9 +127,8 @@ namespace Game.Tests
             Assert.Equal(User.PlayerID, state.hostId);
             Assert.Equal(PogsManager.AIPlayerId, state.clientId);
             Assert.Equal(2, state.hostFlippedPogs.Count);
-            // A cap id flipped leaves the stack with all its copies.
-            Assert.InRange(state.remainingPogs.Count, 1, 8);
-            Assert.DoesNotContain(state.remainingPogs, pog => state.hostFlippedPogs.Any(flipped => flipped.PogId == pog.PogId));
+            // Each cap flipped leaves the stack, and only that copy: two of the ten are gone.
+            Assert.Equal(8, state.remainingPogs.Count);
             Assert.Empty(state.clientFlippedPogs);
             Assert.True(state.clientStart);
 
@@ -171,8 +170,8 @@ namespace Game.Tests
             Assert.Equal(new[] { "1/a" }, data.FlippedCaps["a"].Select(c => c.id + "/" + c.owner));
             // b flipped a's cap 2; a count of 0 adds nothing.
             Assert.Equal(new[] { "2/a" }, data.FlippedCaps["b"].Select(c => c.id + "/" + c.owner));
-            // Both of a's 1s go with the one flipped.
-            Assert.Equal(new[] { "3/b", "4/b" }, data.RemainingCaps.Select(c => c.id + "/" + c.owner));
+            // Only one of a's 1s goes with the one flipped.
+            Assert.Equal(new[] { "1/a", "3/b", "4/b" }, data.RemainingCaps.Select(c => c.id + "/" + c.owner));
         }
     }
 }

@@ -73,12 +73,12 @@ namespace backend
             ret.FlippedCaps[id0] = flipped0;
             ret.FlippedCaps[id1] = flipped1;
             ret.RemainingCaps = new List<Cap>();
+            var flippedLeft = flipped0.Concat(flipped1).GroupBy(c => c).ToDictionary(g => g.Key, g => g.Count());
             foreach (var cap in remaining0)
             {
-                // An id flipped by either player drops every remaining entry with that id, because
-                // the match is on id alone, not on count. So one flipped "a" hides all unflipped
-                // "a" caps.
-                if (flipped0.All(c => c.id != cap) && flipped1.All(c => c.id != cap))
+                // Each flipped cap drops one remaining entry with the same id and owner, so the
+                // match is on count. So one flipped "a" hides only one "a" cap of that owner.
+                if (!TakeFlipped(flippedLeft, new Cap(){id=cap, owner=id0}))
                 {
                     // The owner is the player whose match_state list held the id. Duplicate ids in
                     // that list are kept.
@@ -87,12 +87,23 @@ namespace backend
             }
             foreach (var cap in remaining1)
             {
-                if (flipped0.All(c => c.id != cap) && flipped1.All(c => c.id != cap))
+                if (!TakeFlipped(flippedLeft, new Cap(){id=cap, owner=id1}))
                 {
                     ret.RemainingCaps.Add(new Cap(){id=cap, owner=id1});
                 }
             }
             return ret;
+        }
+
+        private static bool TakeFlipped(Dictionary<Cap, int> left, Cap cap)
+        {
+            int n;
+            if (!left.TryGetValue(cap, out n) || n <= 0)
+            {
+                return false;
+            }
+            left[cap] = n - 1;
+            return true;
         }
     }
 }
