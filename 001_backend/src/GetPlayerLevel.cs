@@ -23,9 +23,9 @@ public class GetPlayerLevel : StateMachineBehaviour
 
 	override public void OnStateEnter( Animator animator, AnimatorStateInfo stateInfo, int layerIndex )
 	{
-		// On entry, a missing UserManager counts as level 0 instead of firing OnNullTrigger. Only
-		// OnStateUpdate fires OnNullTrigger.
-		int level = UserManager.Instance ? UserManager.Instance.User.Level : 0;
+		// On entry, a missing UserManager or user counts as level 0 instead of firing OnNullTrigger.
+		// Only OnStateUpdate fires OnNullTrigger.
+		int level = UserManager.Instance && UserManager.Instance.User != null ? UserManager.Instance.User.Level : 0;
 		
 		if( level == LevelToCheck && !string.IsNullOrEmpty(OnEqualTrigger) )
 		{
