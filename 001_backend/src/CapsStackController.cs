@@ -107,10 +107,10 @@ public class CapsStackController : MonoBehaviour
         {
             for (int i = 0; i < UICaps.Length; i++)
             {
-                var controller2 = Mathf.Clamp01(NumberUIController);
-                capsNumberUI[i].GetComponent<Text>().color = new Color(1, 1, 1, controller2);
-                Image img2 = capsNumberUI[i].transform.GetChild(0).GetComponent<Image>();
-                img2.color = new Color(1, 1, 1, controller2);
+                var numberAlpha = Mathf.Clamp01(NumberUIController);
+                capsNumberUI[i].GetComponent<Text>().color = new Color(1, 1, 1, numberAlpha);
+                Image numberBackground = capsNumberUI[i].transform.GetChild(0).GetComponent<Image>();
+                numberBackground.color = new Color(1, 1, 1, numberAlpha);
             }
         }
     }

@@ -313,9 +313,9 @@ public class PopupManager : MonoBehaviour {
 		popupName = TrimPopupName(popupName);
 
 		RectTransform popup = getPopup(popupName);
-		BasePopup basePopp = popup != null ? popup.GetComponent<BasePopup>() : null;
+		BasePopup basePopup = popup != null ? popup.GetComponent<BasePopup>() : null;
 
-		if (popup == null || basePopp == null)
+		if (popup == null || basePopup == null)
 			return;
 		// Tutorial text popups are closed instead of hidden when something covers them.
 		if (popupName.Contains("TutorialText")) {
@@ -327,7 +327,7 @@ public class PopupManager : MonoBehaviour {
 			}
 		} else {
 			// With alwaysDisplayOnHide the popup stays drawn at alpha 1 but takes no input.
-			if (!basePopp.alwaysDisplayOnHide) {
+			if (!basePopup.alwaysDisplayOnHide) {
 				//Hide popup
 				setCanvasGroupConfig (popup, alpha: 0f, interactable: false, blockRaycasts: false);
 			} else {
@@ -417,9 +417,9 @@ public class PopupManager : MonoBehaviour {
 		Image img = filter.GetComponent<Image>();
 		img.color = filterColor;
 		// The alpha always comes from alphaColor, whatever alpha filterColor has.
-		Color __color = img.color;
-		__color.a = alphaColor;
-		img.color = __color;
+		Color color = img.color;
+		color.a = alphaColor;
+		img.color = color;
 		img.raycastTarget = false;
 		
 		// On a 1080×1920 screen the localScale is 1620×2880.

@@ -23,14 +23,14 @@ public class StreamingAssetsTextureLoader : MonoBehaviour
 
     private IEnumerator TexLoadRoutine(string path)
     {
-        WWW wWw = new WWW(path);
-        WWW wWw2 = new WWW(path.Replace(".png", "_FX.png"));
-        yield return wWw;
-        yield return wWw2;
-        Renderer component = base.GetComponent<Renderer>();
-        component.sharedMaterials[1].mainTexture = wWw.texture;
-        Texture2D texture2D = wWw2.texture;
-        texture2D.filterMode = FilterMode.Point;
-        component.sharedMaterials[1].SetTexture("_FXMask", texture2D);
+        WWW mainTextureRequest = new WWW(path);
+        WWW fxMaskRequest = new WWW(path.Replace(".png", "_FX.png"));
+        yield return mainTextureRequest;
+        yield return fxMaskRequest;
+        Renderer targetRenderer = base.GetComponent<Renderer>();
+        targetRenderer.sharedMaterials[1].mainTexture = mainTextureRequest.texture;
+        Texture2D fxMask = fxMaskRequest.texture;
+        fxMask.filterMode = FilterMode.Point;
+        targetRenderer.sharedMaterials[1].SetTexture("_FXMask", fxMask);
     }
 }
