@@ -84,19 +84,19 @@ public class ChallengeItem : MonoBehaviour
 		else
 		{
 			this.BadInternetWarning.gameObject.SetActive(false);
-			bool flag = this.hidePlayButtonDelay <= 0f;
-			if (!flag)
+			bool delayOver = this.hidePlayButtonDelay <= 0f;
+			if (!delayOver)
 			{
 				this.hidePlayButtonDelay -= Time.deltaTime;
 			}
 			// Play or Cancel can only appear when the card is neither short of pogs nor locked.
-			bool flag2 = !this.NotEnoughCapsButton.gameObject.activeInHierarchy && !this.ChallengeLockedPanel.gameObject.activeInHierarchy;
-			this.CancelButton.gameObject.SetActive(flag2 && flag && this.IsLookingForPvPMatch());
+			bool cardPlayable = !this.NotEnoughCapsButton.gameObject.activeInHierarchy && !this.ChallengeLockedPanel.gameObject.activeInHierarchy;
+			this.CancelButton.gameObject.SetActive(cardPlayable && delayOver && this.IsLookingForPvPMatch());
 			// Before the tutorial is complete, Play is left as the setup code set it. Cancel is
 			// still driven here.
 			if (TutorialManager.Instance.IsTutorialComplete)
 			{
-				this.PlayButton.gameObject.SetActive(flag2 && flag && !this.IsLookingForPvPMatch());
+				this.PlayButton.gameObject.SetActive(cardPlayable && delayOver && !this.IsLookingForPvPMatch());
 			}
 		}
 	}
@@ -114,15 +114,15 @@ public class ChallengeItem : MonoBehaviour
 			rarityDisplay.Icon.gameObject.SetActive(false);
 		}
 		int i = 0;
-		int num = 0;
+		int shownSlot = 0;
 		while (i < matchData.PogsNeeded.Length)
 		{
 			if (matchData.PogsNeeded[i].Count != 0)
 			{
-				this.RarityDisplays[num].Icon.gameObject.SetActive(true);
-				this.RarityDisplays[num].Icon.color = PogsDatabase.Instance.GetColorFromRarity(matchData.PogsNeeded[i].Rarity);
-				this.RarityDisplays[num].Amount.text = matchData.PogsNeeded[i].Count.ToString();
-				num++;
+				this.RarityDisplays[shownSlot].Icon.gameObject.SetActive(true);
+				this.RarityDisplays[shownSlot].Icon.color = PogsDatabase.Instance.GetColorFromRarity(matchData.PogsNeeded[i].Rarity);
+				this.RarityDisplays[shownSlot].Amount.text = matchData.PogsNeeded[i].Count.ToString();
+				shownSlot++;
 			}
 			i++;
 		}
@@ -214,13 +214,13 @@ public class ChallengeItem : MonoBehaviour
 	{
 		// The clone is initialised only if it is active in the hierarchy.
 		Transform child = this.ProfilePictures.GetChild(0);
-		Transform transform = UnityEngine.Object.Instantiate<Transform>(child);
-		transform.SetParent(child.parent);
-		transform.localScale = Vector3.one;
-		if (transform.gameObject.activeInHierarchy)
+		Transform clone = UnityEngine.Object.Instantiate<Transform>(child);
+		clone.SetParent(child.parent);
+		clone.localScale = Vector3.one;
+		if (clone.gameObject.activeInHierarchy)
 		{
-			FacebookProfilePicHelper component = transform.GetComponent<FacebookProfilePicHelper>();
-			component.Init(member);
+			FacebookProfilePicHelper profilePic = clone.GetComponent<FacebookProfilePicHelper>();
+			profilePic.Init(member);
 		}
 	}
 
@@ -358,20 +358,20 @@ public class ChallengeItem : MonoBehaviour
 			if (result == User.LoginResult.SwitchAccount)
 			{
 				RectTransform rectTransform = PopupManager.Instance.SpawnPopup("ReplaceAccountsPopup", false, true, false);
-				ReplaceAccountsPopup component = rectTransform.GetComponent<ReplaceAccountsPopup>();
-				component.SetUsers(UserManager.Instance.User, user);
-				component.FacebookNameText.text = user.DisplayName;
-				component.FacebookLevelAmount.text = user.Level.ToString();
-				component.FacebookCoinAmount.text = user.Coins.ToString();
-				component.FacebookCouponAmount.text = user.Bills.ToString();
-				component.FacebookCapsAmount.text = user.CapsSum.ToString();
-				component.OldPlayerId = user.PlayerID;
+				ReplaceAccountsPopup replaceAccountsPopup = rectTransform.GetComponent<ReplaceAccountsPopup>();
+				replaceAccountsPopup.SetUsers(UserManager.Instance.User, user);
+				replaceAccountsPopup.FacebookNameText.text = user.DisplayName;
+				replaceAccountsPopup.FacebookLevelAmount.text = user.Level.ToString();
+				replaceAccountsPopup.FacebookCoinAmount.text = user.Coins.ToString();
+				replaceAccountsPopup.FacebookCouponAmount.text = user.Bills.ToString();
+				replaceAccountsPopup.FacebookCapsAmount.text = user.CapsSum.ToString();
+				replaceAccountsPopup.OldPlayerId = user.PlayerID;
 				int coins = UserManager.Instance.User.Coins;
 				Debug.Log(coins.ToString());
-				component.GuestCapsAmount.text = UserManager.Instance.User.CapsSum.ToString();
-				component.GuestCoinAmount.text = UserManager.Instance.User.Coins.ToString();
-				component.GuestCouponAmount.text = UserManager.Instance.User.Bills.ToString();
-				component.GuestLevelAmount.text = UserManager.Instance.User.Level.ToString();
+				replaceAccountsPopup.GuestCapsAmount.text = UserManager.Instance.User.CapsSum.ToString();
+				replaceAccountsPopup.GuestCoinAmount.text = UserManager.Instance.User.Coins.ToString();
+				replaceAccountsPopup.GuestCouponAmount.text = UserManager.Instance.User.Bills.ToString();
+				replaceAccountsPopup.GuestLevelAmount.text = UserManager.Instance.User.Level.ToString();
 			}
 			// Refreshes so the button moves from login to invite.
 			this.setupInviteButton();

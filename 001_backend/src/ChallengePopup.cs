@@ -21,37 +21,36 @@ public class ChallengePopup : BasePopup
 		{
 			this.handleTutorialTriggerEvents();
 		}
-		int num = 0;
+		int cardIndex = 0;
 		foreach (KeyValuePair<string, MultiplayerStackData.MatchData> keyValuePair in MultiplayerStackData.Instance.AvailableMatches)
 		{
-			ChallengeItem challengeItem = this.challengeItems[num];
+			ChallengeItem challengeItem = this.challengeItems[cardIndex];
 			// The card and every button under it take the match id, so names such as
 			// "PlayButton.<id>" are unique across cards.
 			challengeItem.name = keyValuePair.Value.Id;
-			ChallengeItem component = challengeItem.GetComponent<ChallengeItem>();
-			component.SetMatchData(keyValuePair.Value);
-			component.SetChallengeName(keyValuePair.Value.Name);
-			bool flag = this.ShouldLockChallenge(keyValuePair.Value);
+			ChallengeItem card = challengeItem.GetComponent<ChallengeItem>();
+			card.SetMatchData(keyValuePair.Value);
+			card.SetChallengeName(keyValuePair.Value.Name);
+			bool locked = this.ShouldLockChallenge(keyValuePair.Value);
 			// SetLocked runs first because it hides the bottom panel. Only unlocked cards bring it
 			// back through SetAvailable.
-			component.SetLocked(flag);
-			if (!flag)
+			card.SetLocked(locked);
+			if (!locked)
 			{
-				component.SetAvailable(this.HasEnoughPogs(keyValuePair.Value));
+				card.SetAvailable(this.HasEnoughPogs(keyValuePair.Value));
 			}
-			component.SetupProfilePictures();
-			Button[] componentsInChildren = challengeItem.transform.GetComponentsInChildren<Button>(true);
-			foreach (Button button in componentsInChildren)
+			card.SetupProfilePictures();
+			foreach (Button button in challengeItem.transform.GetComponentsInChildren<Button>(true))
 			{
 				button.name = button.name + "." + challengeItem.name;
 			}
 			// During the tutorial the card shows no bottom panel or shortfall button.
 			if (!TutorialManager.Instance.IsTutorialComplete)
 			{
-				component.BottomPanel.gameObject.SetActive(false);
-				component.NotEnoughCapsButton.gameObject.SetActive(false);
+				card.BottomPanel.gameObject.SetActive(false);
+				card.NotEnoughCapsButton.gameObject.SetActive(false);
 			}
-			num++;
+			cardIndex++;
 		}
 		this.SetupPageIndicator();
 		base.Start();

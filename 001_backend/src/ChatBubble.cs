@@ -20,15 +20,15 @@ public class ChatBubble : MonoBehaviour
 		{
 			return;
 		}
-		foreach (GameObject gameObject in this.MessageObjects)
+		foreach (GameObject messageObject in this.MessageObjects)
 		{
-			gameObject.SetActive(false);
+			messageObject.SetActive(false);
 		}
 		// True only on a pure client, not a host.
-		bool flag = !PogsManager.Instance.isServer && PogsManager.Instance.isClient;
+		bool isPureClient = !PogsManager.Instance.isServer && PogsManager.Instance.isClient;
 		// A bubble whose isClientBubble matches the local role shows sent taunts, and the other
 		// shows received ones. The arrays must be at least as long as the list.
-		List<TauntManager.Taunt> list = (flag != this.isClientBubble) ? TauntManager.Instance.ReceivedTaunts : TauntManager.Instance.SentTaunts;
+		List<TauntManager.Taunt> list = (isPureClient != this.isClientBubble) ? TauntManager.Instance.ReceivedTaunts : TauntManager.Instance.SentTaunts;
 		this.BubbleObject.SetActive(list.Count > 0);
 		for (int j = 0; j < list.Count; j++)
 		{

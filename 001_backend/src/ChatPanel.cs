@@ -81,19 +81,19 @@ public class ChatPanel : MonoBehaviour
 		{
 			tauntButton.button.gameObject.SetActive(false);
 		}
-		int num = 0;
+		int buttonIndex = 0;
 		// Fills min(taunts, buttons) buttons. The rest stay hidden.
-		while (num < slammerData.Taunts.Length && num < this.TauntButtons.Length)
+		while (buttonIndex < slammerData.Taunts.Length && buttonIndex < this.TauntButtons.Length)
 		{
-			this.TauntButtons[num].button.gameObject.SetActive(true);
-			string text = slammerData.Taunts[num];
-			Sprite emoticon = TauntManager.Instance.GetEmoticon(key, this.TauntButtons[num].id);
-			this.TauntButtons[num].text.gameObject.SetActive(emoticon == null);
-			this.TauntButtons[num].icon.gameObject.SetActive(emoticon != null);
-			this.TauntButtons[num].background.gameObject.SetActive(emoticon == null);
-			this.TauntButtons[num].text.text = text;
-			this.TauntButtons[num].icon.sprite = emoticon;
-			num++;
+			this.TauntButtons[buttonIndex].button.gameObject.SetActive(true);
+			string text = slammerData.Taunts[buttonIndex];
+			Sprite emoticon = TauntManager.Instance.GetEmoticon(key, this.TauntButtons[buttonIndex].id);
+			this.TauntButtons[buttonIndex].text.gameObject.SetActive(emoticon == null);
+			this.TauntButtons[buttonIndex].icon.gameObject.SetActive(emoticon != null);
+			this.TauntButtons[buttonIndex].background.gameObject.SetActive(emoticon == null);
+			this.TauntButtons[buttonIndex].text.text = text;
+			this.TauntButtons[buttonIndex].icon.sprite = emoticon;
+			buttonIndex++;
 		}
 		GameplayStats.Instance.OpenChatPanel();
 	}

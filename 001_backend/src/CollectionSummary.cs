@@ -20,16 +20,16 @@ public class CollectionSummary : MonoBehaviour
 		{
 			return;
 		}
-		int num = 0;
+		int totalCaps = 0;
 		for (int i = 0; i < this.PogsCountByRarity.Length; i++)
 		{
 			// Rarities are 1-based, so slot i shows rarity i + 1.
 			int amountOfCapsByRarity = UserManager.Instance.User.GetAmountOfCapsByRarity(i + 1);
 			this.PogsCountByRarity[i].text = amountOfCapsByRarity.ToString();
 			this.PogsIconByRarity[i].color = PogsDatabase.Instance.GetColorFromRarity(i + 1);
-			num += amountOfCapsByRarity;
+			totalCaps += amountOfCapsByRarity;
 		}
-		this.TotalNumberOfPogs.text = num.ToString();
+		this.TotalNumberOfPogs.text = totalCaps.ToString();
 		this.TotalValueOfPogs.text = CollectionSummary.GetTotalPogsValue().ToString();
 	}
 
@@ -38,11 +38,11 @@ public class CollectionSummary : MonoBehaviour
 	/// </summary>
 	public static int GetTotalPogsValue()
 	{
-		int num = 0;
+		int totalValue = 0;
 		foreach (KeyValuePair<string, Cap> keyValuePair in UserManager.Instance.User.Caps)
 		{
-			num += PogsDatabase.Instance.GetPogValue(keyValuePair.Key);
+			totalValue += PogsDatabase.Instance.GetPogValue(keyValuePair.Key);
 		}
-		return num;
+		return totalValue;
 	}
 }

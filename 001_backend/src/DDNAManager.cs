@@ -325,10 +325,10 @@ public class DDNAManager : MonoBehaviour
 			data.Add("sessionStartTimestamp", ATManager.Instance.SessionStartedAtServerTime);
 		}
 
-		ATMFirstLaunch data2 = ATManager.Instance.firstLaunchData;
-		if (data2.Status == ATMDataLoadingStatus.LOADED && !string.IsNullOrEmpty(data2.ServerTimestamp))
+		ATMFirstLaunch firstLaunch = ATManager.Instance.firstLaunchData;
+		if (firstLaunch.Status == ATMDataLoadingStatus.LOADED && !string.IsNullOrEmpty(firstLaunch.ServerTimestamp))
 		{
-			data.Add("firstLaunchTimestamp", data2.ServerTimestamp);
+			data.Add("firstLaunchTimestamp", firstLaunch.ServerTimestamp);
 		}
 
 		string serverTimestamp = this.GetServerTimestamp();

@@ -24,10 +24,7 @@ public class RateUsController : MonoBehaviour
     public RateUsController()
     {
         this.numberOfContinuousWin = 5;
-        List<string> list1 = new List<string>();
-        list1.Add("WaitToSpawnPopup");
-        list1.Add("AlreadyRated");
-        this.rateUsPrefKeys = list1;
+        this.rateUsPrefKeys = new List<string> { "WaitToSpawnPopup", "AlreadyRated" };
     }
 
     private void Awake()
@@ -61,9 +58,9 @@ public class RateUsController : MonoBehaviour
     {
         // True if any cap is New and of MaxRarity. An empty list leaves the previous value
         // unchanged.
-        foreach (string text1 in capIds)
+        foreach (string capId in capIds)
         {
-            if ((UserManager.Instance.User.GetCapStatus(text1) == CapStatus.New) && (PogsDatabase.Instance.GetPogRarity(text1) == PogsDatabase.Instance.MaxRarity))
+            if ((UserManager.Instance.User.GetCapStatus(capId) == CapStatus.New) && (PogsDatabase.Instance.GetPogRarity(capId) == PogsDatabase.Instance.MaxRarity))
             {
                 this.NewCapCondition = true;
                 break;
