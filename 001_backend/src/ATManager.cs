@@ -116,8 +116,7 @@ public class ATManager : MonoBehaviour
 
     public string ToTimestamp(DateTime dt)
     {
-        string strDTiOSComp = dt.ToString("yyyy-MM-dd HH:mm:ss.fff").Replace(".1000", ".999");
-        return strDTiOSComp;
+        return dt.ToString("yyyy-MM-dd HH:mm:ss.fff").Replace(".1000", ".999");
     }
 
     public string DeviceTimestamp()
@@ -161,8 +160,8 @@ public class ATManager : MonoBehaviour
                 var serverTimeString = jResponse["server_time"].ToString();
                 // server_time is read as milliseconds since the Unix epoch. Example: "86400000"
                 // gives one day after 1970-01-01.
-                var _DTnoOffSet = TimeSpan.FromMilliseconds(double.Parse(serverTimeString));
-                ServerStartDateTime = (new DateTime(1970, 1, 1) + _DTnoOffSet);
+                var sinceEpoch = TimeSpan.FromMilliseconds(double.Parse(serverTimeString));
+                ServerStartDateTime = (new DateTime(1970, 1, 1) + sinceEpoch);
                 ClientStartDateTime = DeviceDateTime();
                 IsServerDateTime = true;
             }

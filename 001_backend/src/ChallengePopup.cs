@@ -105,9 +105,8 @@ public class ChallengePopup : BasePopup
 			return false;
 		}
 		User user = UserManager.Instance.User;
-		bool result;
 		// The out value is ignored.
-		return MultiplayerStackData.Instance.HasRequiredPogForMatch(user, matchData.Id, false, out result);
+		return MultiplayerStackData.Instance.HasRequiredPogForMatch(user, matchData.Id, false, out _);
 	}
 
 	/// <summary>

@@ -74,8 +74,7 @@ public class DetailStreetViewPopup : BasePopup
 	private bool CanPlay()
 	{
 		var user = backend.UserManager.Instance.User;
-		bool usePal;
-		return (user.Coins >= matchData.EntryFee) && MultiplayerStackData.Instance.HasRequiredPogForMatch (user, matchData.Id, false, out usePal);
+		return (user.Coins >= matchData.EntryFee) && MultiplayerStackData.Instance.HasRequiredPogForMatch (user, matchData.Id, false, out _);
 	}
 
 	[Serializable]

@@ -42,16 +42,15 @@ public class PurchaseConfirmationPopup : BasePopup
 	/// </summary>
 	FlyingItem selectFlyingItemList(string name)
 	{
-		FlyingItem returner = new FlyingItem();
-		foreach (FlyingItem a in flyingItemList)
+		foreach (FlyingItem item in flyingItemList)
 		{
-			if (a.Name == name)
+			if (item.Name == name)
 			{
-				return a;
+				return item;
 			}
 		}
 		Debug.LogError("!!!!!! SOMETHING IS WRONG !!!!!!");
-		return returner;
+		return new FlyingItem();
 	}
 	/// <summary>
 	/// The array length equals childCount when this runs, and the order follows sibling index.
@@ -89,13 +88,13 @@ public class PurchaseConfirmationPopup : BasePopup
 			coinObjectsHolder.gameObject.SetActive(false);
 			couponObjectsHolder.gameObject.SetActive(false);
 
-			GameObject a = MainSceneUIManager.Instance.GetButtonByButtonName("TopPanel", "SlamCounterAddSlamButton").gameObject;
+			GameObject addButton = MainSceneUIManager.Instance.GetButtonByButtonName("TopPanel", "SlamCounterAddSlamButton").gameObject;
 
 			SetTriggerTargetAnim(SlamCounter.Instance.GetComponent<Animator>(), "CoinCollect", "Slam");
 			posToPosGroupMover.FirstObjectReachTarget += TriggerGetCurrencyAnim;
 			// The target is the child at index 1 under the add button's parent, so the top panel
 			// must keep that child order.
-			moveItemToTarget(slamObjectsHolder, a.transform.parent.GetChild(1));
+			moveItemToTarget(slamObjectsHolder, addButton.transform.parent.GetChild(1));
 
 
 			// Only slams also close when the whole transition finishes.
@@ -106,21 +105,21 @@ public class PurchaseConfirmationPopup : BasePopup
 			couponObjectsHolder.gameObject.SetActive(false);
 			slamObjectsHolder.gameObject.SetActive(false);
 			
-			GameObject a = MainSceneUIManager.Instance.GetButtonByButtonName("TopPanel", "CoinCounterAddCoinButton").gameObject;
+			GameObject addButton = MainSceneUIManager.Instance.GetButtonByButtonName("TopPanel", "CoinCounterAddCoinButton").gameObject;
 
 			SetTriggerTargetAnim(CoinCounter.Instance.GetComponent<Animator>(), "CoinCollect", "Coin");
 			posToPosGroupMover.FirstObjectReachTarget += TriggerGetCurrencyAnim;
-			moveItemToTarget(coinObjectsHolder, a.transform.parent.GetChild(1));
+			moveItemToTarget(coinObjectsHolder, addButton.transform.parent.GetChild(1));
 		}
 		if (isCoupons)
 		{
 			coinObjectsHolder.gameObject.SetActive(false);
 			slamObjectsHolder.gameObject.SetActive(false);
-			GameObject a = MainSceneUIManager.Instance.GetButtonByButtonName("TopPanel", "CouponDisplayAddCouponButton").gameObject;
+			GameObject addButton = MainSceneUIManager.Instance.GetButtonByButtonName("TopPanel", "CouponDisplayAddCouponButton").gameObject;
 
 			SetTriggerTargetAnim(CouponCounter.Instance.GetComponent<Animator>(), "CoinCollect", "Coupon");
 			posToPosGroupMover.FirstObjectReachTarget += TriggerGetCurrencyAnim;
-			moveItemToTarget(couponObjectsHolder, a.transform.parent.GetChild(1));
+			moveItemToTarget(couponObjectsHolder, addButton.transform.parent.GetChild(1));
 		}
 		setProductInfoText(productType, productId);
 	}

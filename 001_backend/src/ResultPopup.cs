@@ -166,9 +166,8 @@ public class ResultPopup : BasePopup {
     }
 
     private bool HasEnoughPogsForRematch() {
-        bool haveEnough;
         // Only the return value is used; the out flag is discarded.
-        return MultiplayerStackData.Instance.HasRequiredPogForMatch(UserManager.Instance.User, GameplayStats.Instance.CurrentMatch.MatchType, false, out haveEnough);
+        return MultiplayerStackData.Instance.HasRequiredPogForMatch(UserManager.Instance.User, GameplayStats.Instance.CurrentMatch.MatchType, false, out _);
     }
 
     private bool CanBuyCapsToRematch() {

@@ -340,8 +340,8 @@ public class SpaceController : MonoBehaviour {
 	}
 
 	public void ShowMatchDetails(string matchType) {
-		var tv = PopupManager.Instance.SpawnPopup("DetailStreetViewPopup").GetComponent<DetailStreetViewPopup>();
-		tv.SetStreetInfo(matchType);
+		var detailPopup = PopupManager.Instance.SpawnPopup("DetailStreetViewPopup").GetComponent<DetailStreetViewPopup>();
+		detailPopup.SetStreetInfo(matchType);
 	}
 
 	public void FindMatch(string matchType, string region) {
@@ -817,22 +817,22 @@ public class SpaceController : MonoBehaviour {
 			yield break;
 		}
 
-		UserManager.Instance.User.PVP.Reconnect(outgoing.hostId, outgoing.clientId, cb => {
+		UserManager.Instance.User.PVP.Reconnect(outgoing.hostId, outgoing.clientId, serverData => {
 			// A server answer replaces all three local pog lists. A null answer keeps the local
 			// rebuild.
-			if (cb != null) {
+			if (serverData != null) {
 				outgoing.remainingPogs.Clear();
 				outgoing.hostFlippedPogs.Clear();
 				outgoing.clientFlippedPogs.Clear();
-				foreach (var cap in cb.RemainingCaps) {
+				foreach (var cap in serverData.RemainingCaps) {
 					var pogDetail = new GameplayStats.PogDetail(cap.id, cap.owner);
 					outgoing.remainingPogs.Add(pogDetail);
 				}
-				foreach (var cap in cb.FlippedCaps[outgoing.hostId]) {
+				foreach (var cap in serverData.FlippedCaps[outgoing.hostId]) {
 					var pogDetail = new GameplayStats.PogDetail(cap.id, cap.owner);
 					outgoing.hostFlippedPogs.Add(pogDetail);
 				}
-				foreach (var cap in cb.FlippedCaps[outgoing.clientId]) {
+				foreach (var cap in serverData.FlippedCaps[outgoing.clientId]) {
 					var pogDetail = new GameplayStats.PogDetail(cap.id, cap.owner);
 					outgoing.clientFlippedPogs.Add(pogDetail);
 				}

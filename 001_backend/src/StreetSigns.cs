@@ -39,8 +39,6 @@ public class StreetSigns : MonoBehaviour
         }
 
         User user = UserManager.Instance.User;
-        bool hasTenPogs;
-
-        return user.Coins >= matchData.EntryFee && MultiplayerStackData.Instance.HasRequiredPogForMatch(user, matchData.Id, false, out hasTenPogs);
+        return user.Coins >= matchData.EntryFee && MultiplayerStackData.Instance.HasRequiredPogForMatch(user, matchData.Id, false, out _);
     }
 }

@@ -144,10 +144,10 @@ namespace backend
             FB.Mobile.AppInvite(
                     new Uri(appURL),
                     new Uri(inviteImageURL),
-                    cb =>
+                    result =>
                     {
                         // Cancelled dialogs and errors both report false.
-                        callback(!cb.Cancelled && string.IsNullOrEmpty(cb.Error));
+                        callback(!result.Cancelled && string.IsNullOrEmpty(result.Error));
                     }
                 );
         }

@@ -82,23 +82,23 @@ namespace backend
             userInfo.Add("pushTriggerAt", whenToFire.ToString("yyyy-MM-dd HH:mm:ss"));
             userInfo.Add("pushTimeOffset", DeltaDNA.ClientInfo.TimezoneOffset);
 
-            CrossPlatformNotification notificationVarible = new CrossPlatformNotification();
-            notificationVarible.AlertBody = text;
-            notificationVarible.FireDate = whenToFire;
-            notificationVarible.UserInfo = userInfo;
+            CrossPlatformNotification notification = new CrossPlatformNotification();
+            notification.AlertBody = text;
+            notification.FireDate = whenToFire;
+            notification.UserInfo = userInfo;
 
-            notificationVarible.AndroidProperties = new CrossPlatformNotification.AndroidSpecificProperties();
-            notificationVarible.AndroidProperties.ContentTitle = "Super Slam";
-            notificationVarible.AndroidProperties.Tag = "Super Slam";
-            notificationVarible.AndroidProperties.TickerText = text;
-            notificationVarible.AndroidProperties.LargeIcon = "Asset/RAW/SS_AppIcon/Andriod/SS_AD_192x192.png";
+            notification.AndroidProperties = new CrossPlatformNotification.AndroidSpecificProperties();
+            notification.AndroidProperties.ContentTitle = "Super Slam";
+            notification.AndroidProperties.Tag = "Super Slam";
+            notification.AndroidProperties.TickerText = text;
+            notification.AndroidProperties.LargeIcon = "Asset/RAW/SS_AppIcon/Andriod/SS_AD_192x192.png";
 
 #if UNITY_IOS
-            notificationVarible.iOSProperties = new CrossPlatformNotification.iOSSpecificProperties();
-            notificationVarible.iOSProperties.AlertAction = action;
+            notification.iOSProperties = new CrossPlatformNotification.iOSSpecificProperties();
+            notification.iOSProperties.AlertAction = action;
 #endif
 
-            NPBinding.NotificationService.ScheduleLocalNotification(notificationVarible);
+            NPBinding.NotificationService.ScheduleLocalNotification(notification);
             // 여기서는 스키마를 고정해서 Json으로 파싱한다. userInfo의 스키마는 고정되었다고 본다.
             ATMLocalPush push = JsonConvert.DeserializeObject<ATMLocalPush>(JsonConvert.SerializeObject(userInfo));
 

@@ -395,8 +395,7 @@ namespace backend
 			}
 
 			bool monopoly = false;
-			bool hasAirhorn;
-			if (!MultiplayerStackData.Instance.HasRequiredPogForMatch(user, invitation.StreetID, monopoly, out hasAirhorn)) {
+			if (!MultiplayerStackData.Instance.HasRequiredPogForMatch(user, invitation.StreetID, monopoly, out _)) {
 				DeclineInvitation(PVPDeclineReason.Manual, null);
 				return;
 			}
@@ -411,8 +410,7 @@ namespace backend
 					CancelInvitation(null, invitedPlayerID, false);
 				AcceptIncomingInvitation(true);
 			} else {
-				RectTransform b = PopupManager.Instance.SpawnPopup ("IncomingPopup", false, false, false);
-				IncomingMatchPopup popup = b.GetComponent<IncomingMatchPopup> ();
+				IncomingMatchPopup popup = PopupManager.Instance.SpawnPopup ("IncomingPopup", false, false, false).GetComponent<IncomingMatchPopup> ();
 				popup.SetMatchData (this.invitation);
 			}
 		}
@@ -564,10 +562,10 @@ namespace backend
 				new SendPVPInvite.Params { playerID = user.PlayerID, streetID = cmd.param.ToString () }, response => {
 					ResponseRequest r = response as ResponseRequest;
 					if (r != null) {
-						JObject jarr = (JObject)r.JsonData;
+						JObject json = (JObject)r.JsonData;
 
-						bool invited = jarr ["invited"].ToObject<bool> ();
-						string playerId = jarr ["player_id_invited"].ToObject<string> ();
+						bool invited = json ["invited"].ToObject<bool> ();
+						string playerId = json ["player_id_invited"].ToObject<string> ();
 						OnMatchSearch (invited, playerId, cmd);
 					} else {
 						OnMatchSearch (false, string.Empty, cmd);
