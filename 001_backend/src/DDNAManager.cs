@@ -306,7 +306,7 @@ public class DDNAManager : MonoBehaviour
 		return param;
 	}
 
-	Dictionary<string, object> NewDeviceBasic()
+	Dictionary<string, object> NewEventParams()
 	{
 		Dictionary<string, object> data = new Dictionary<string, object>();
 		data = this.AddUserIDs(data);
@@ -602,1276 +602,1276 @@ public class DDNAManager : MonoBehaviour
 
 	public void RecordDDNAClientDevice()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
 
-		this.RecordEvent("clientDevice", newDevice1);
+		this.RecordEvent("clientDevice", eventParams);
 	}
 
 	public void RecordDDNAGameStarted()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1.Add("userLocale", this.GetStringValue(ClientInfo.Locale));
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams.Add("userLocale", this.GetStringValue(ClientInfo.Locale));
 		if (!string.IsNullOrEmpty(DDNA.Instance.AndroidRegistrationID))
 		{
-			newDevice1.Add("androidRegistrationID", DDNA.Instance.AndroidRegistrationID);
+			eventParams.Add("androidRegistrationID", DDNA.Instance.AndroidRegistrationID);
 		}
 		if (!string.IsNullOrEmpty(DDNA.Instance.PushNotificationToken))
 		{
-			newDevice1.Add("pushNotificationToken", DDNA.Instance.PushNotificationToken);
+			eventParams.Add("pushNotificationToken", DDNA.Instance.PushNotificationToken);
 		}
 
-		this.RecordEvent("gameStarted", newDevice1);
+		this.RecordEvent("gameStarted", eventParams);
 	}
 
 	public void RecordBuyPack(backend.GlobalData.Kiosk product)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("productID", product.product_id);
-		newDevice1.Add("productType", product.pack_type);
-		newDevice1.Add("amount", product.pack_amount);
-		newDevice1.Add("priceCoin", product.price_coin);
-		newDevice1.Add("priceCoupon", product.price_coupon);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("productID", product.product_id);
+		eventParams.Add("productType", product.pack_type);
+		eventParams.Add("amount", product.pack_amount);
+		eventParams.Add("priceCoin", product.price_coin);
+		eventParams.Add("priceCoupon", product.price_coupon);
 
-		this.RecordEvent("buyPack", newDevice1);
+		this.RecordEvent("buyPack", eventParams);
 	}
 
 	public void RecordRateUsFiveStarsYes()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rateUs5StarsYes", newDevice1);
+		this.RecordEvent("rateUs5StarsYes", eventParams);
 	}
 
 	public void RecordRateUsFiveStarsNo()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rateUs5StarsNo", newDevice1);
+		this.RecordEvent("rateUs5StarsNo", eventParams);
 	}
 
 	public void RecordRateUsFeedbackSend()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rateUsFeedbackSend", newDevice1);
+		this.RecordEvent("rateUsFeedbackSend", eventParams);
 	}
 
 	public void RecordRateUsFeedbackCancel()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rateUsFeedbackCancel", newDevice1);
+		this.RecordEvent("rateUsFeedbackCancel", eventParams);
 	}
 
 	public void RecordRateUsThanksFeedback()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rateUsThanksFeedback", newDevice1);
+		this.RecordEvent("rateUsThanksFeedback", eventParams);
 	}
 
 	public void RecordRateUsThanksStore()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rateUsThanksStore", newDevice1);
+		this.RecordEvent("rateUsThanksStore", eventParams);
 	}
 
 	public void RecordSessionInit()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
 
-		this.RecordEvent("sessionInit", newDevice1);
+		this.RecordEvent("sessionInit", eventParams);
 	}
 
 	public void RecordSessionStart()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddSoundStatus(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddSoundStatus(eventParams);
 
-		newDevice1 = this.AddCollectionInfo(newDevice1);
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		eventParams = this.AddCollectionInfo(eventParams);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("sessionStart", newDevice1);
+		this.RecordEvent("sessionStart", eventParams);
 	}
 
 	public void RecordInitSoloLoadingTime(long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("totalSec", totalSec);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("totalSec", totalSec);
 
-		this.RecordEvent("initSoloLoadingTime", newDevice1);
+		this.RecordEvent("initSoloLoadingTime", eventParams);
 	}
 
 	public void RecordWelcomeStartupTime(long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("totalSec", totalSec);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("totalSec", totalSec);
 
-		this.RecordEvent("welcomeStartupTime", newDevice1);
+		this.RecordEvent("welcomeStartupTime", eventParams);
 	}
 
 	public void RecordWelcomeSoloLoadingTime(long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("totalSec", totalSec);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("totalSec", totalSec);
 
-		this.RecordEvent("welcomeSoloLoadingTime", newDevice1);
+		this.RecordEvent("welcomeSoloLoadingTime", eventParams);
 	}
 
 	public void RecordSessionRestart(string reason)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1.Add("reason", reason);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams.Add("reason", reason);
 
-		this.RecordEvent("sessionRestart", newDevice1);
+		this.RecordEvent("sessionRestart", eventParams);
 	}
 
 	public void RecordSessionPause()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
 
-		this.RecordEvent("sessionPause", newDevice1);
+		this.RecordEvent("sessionPause", eventParams);
 	}
 
 	public void RecordSessionContinue()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
 
-		this.RecordEvent("sessionContinue", newDevice1);
+		this.RecordEvent("sessionContinue", eventParams);
 	}
 
 	public void RecordSessionEnd(string reason, string customSessionID)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1.Add("reason", reason);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams.Add("reason", reason);
 
 		string customSessionIDKey = "customSessionID";
-		if (!newDevice1.ContainsKey(customSessionIDKey))
+		if (!eventParams.ContainsKey(customSessionIDKey))
 		{
-			newDevice1.Add(customSessionIDKey, this.GetStringValue(customSessionID));
+			eventParams.Add(customSessionIDKey, this.GetStringValue(customSessionID));
 		}
 		else
 		{
-			newDevice1[customSessionIDKey] = this.GetStringValue(customSessionID);
+			eventParams[customSessionIDKey] = this.GetStringValue(customSessionID);
 		}
 
-		this.RecordEvent("sessionEnd", newDevice1);
+		this.RecordEvent("sessionEnd", eventParams);
 	}
 
 	public void RecordAppsFlyerAttribution()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, true);
-		newDevice1 = this.AddDeviceInfo(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, true);
+		eventParams = this.AddDeviceInfo(eventParams);
 
-		this.RecordEvent("appsflyerAttr", newDevice1);
+		this.RecordEvent("appsflyerAttr", eventParams);
 	}
 
 	public void RecordAddButtonTapped(string name)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", name);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", name);
 
-		this.RecordEvent("addButtonTapped", newDevice1);
+		this.RecordEvent("addButtonTapped", eventParams);
 	}
 
 	public void RecordButtonTapped(string name, string currentPopup = null)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", name);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", name);
 
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("buttonTapped", newDevice1);
+		this.RecordEvent("buttonTapped", eventParams);
 	}
 
 	public void RecordCustomButtonTapped(string name, string currentPopup = null)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("tap" + name, newDevice1);
+		this.RecordEvent("tap" + name, eventParams);
 	}
 
 	public void RecordChooseGuestProgress(User guestUser, User facebookUser)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserData(newDevice1, guestUser, "guest");
-		newDevice1 = this.AddUserData(newDevice1, facebookUser, "facebook");
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserData(eventParams, guestUser, "guest");
+		eventParams = this.AddUserData(eventParams, facebookUser, "facebook");
 
-		if (!newDevice1.ContainsKey("facebookID"))
+		if (!eventParams.ContainsKey("facebookID"))
 		{
-			newDevice1.Add("facebookID", facebookUser.FacebookID);
+			eventParams.Add("facebookID", facebookUser.FacebookID);
 		}
 
-		this.RecordEvent("chooseGuestProgress", newDevice1);
+		this.RecordEvent("chooseGuestProgress", eventParams);
 	}
 
 	public void RecordChooseFacebookProgress(User guestUser, User facebookUser)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserData(newDevice1, guestUser, "guest");
-		newDevice1 = this.AddUserData(newDevice1, facebookUser, "facebook");
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserData(eventParams, guestUser, "guest");
+		eventParams = this.AddUserData(eventParams, facebookUser, "facebook");
 
-		if (!newDevice1.ContainsKey("facebookID"))
+		if (!eventParams.ContainsKey("facebookID"))
 		{
-			newDevice1.Add("facebookID", facebookUser.FacebookID);
+			eventParams.Add("facebookID", facebookUser.FacebookID);
 		}
 
-		this.RecordEvent("chooseFacebookProgress", newDevice1);
+		this.RecordEvent("chooseFacebookProgress", eventParams);
 	}
 
 	public void RecordCollectionSetTapped(int setID, int tier, int slammerID, 
 		bool setUnlocked, int newCaps, int unlockedCaps)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("setID", setID);
-		newDevice1.Add("tier", tier);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("setID", setID);
+		eventParams.Add("tier", tier);
 
 		backend.GlobalData.Slammer slammer = GlobalDataManager.Data.GetSlammerBySlammerID(slammerID);
-		newDevice1.Add("slammerID", slammer.slammer_id);
-		if (!string.IsNullOrEmpty(slammer.texture)) newDevice1.Add("texture", slammer.texture);
-		if (!string.IsNullOrEmpty(slammer.slammer_name)) newDevice1.Add("name", slammer.slammer_name);
-		if (!string.IsNullOrEmpty(slammer.material)) newDevice1.Add("material", slammer.material);
+		eventParams.Add("slammerID", slammer.slammer_id);
+		if (!string.IsNullOrEmpty(slammer.texture)) eventParams.Add("texture", slammer.texture);
+		if (!string.IsNullOrEmpty(slammer.slammer_name)) eventParams.Add("name", slammer.slammer_name);
+		if (!string.IsNullOrEmpty(slammer.material)) eventParams.Add("material", slammer.material);
 
-		newDevice1.Add("unlocked", setUnlocked);
-		newDevice1.Add("newCaps", newCaps);
-		newDevice1.Add("unlockedCaps", unlockedCaps);
+		eventParams.Add("unlocked", setUnlocked);
+		eventParams.Add("newCaps", newCaps);
+		eventParams.Add("unlockedCaps", unlockedCaps);
 
-		this.RecordEvent("clnSetTapped", newDevice1);
+		this.RecordEvent("clnSetTapped", eventParams);
 	}
 
 	public void RecordCollectionSlammerTapped(backend.GlobalData.Slammer slammer, bool slammerUnlocked, int unlockedCaps)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("setID", slammer.set_id);
-		newDevice1.Add("slammerID", slammer.slammer_id);
-		newDevice1.Add("unlocked", slammerUnlocked);
-		newDevice1.Add("unlockedCaps", unlockedCaps);
-		if (!string.IsNullOrEmpty(slammer.texture)) newDevice1.Add("texture", slammer.texture);
-		if (!string.IsNullOrEmpty(slammer.slammer_name)) newDevice1.Add("name", slammer.slammer_name);
-		if (!string.IsNullOrEmpty(slammer.material)) newDevice1.Add("material", slammer.material);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("setID", slammer.set_id);
+		eventParams.Add("slammerID", slammer.slammer_id);
+		eventParams.Add("unlocked", slammerUnlocked);
+		eventParams.Add("unlockedCaps", unlockedCaps);
+		if (!string.IsNullOrEmpty(slammer.texture)) eventParams.Add("texture", slammer.texture);
+		if (!string.IsNullOrEmpty(slammer.slammer_name)) eventParams.Add("name", slammer.slammer_name);
+		if (!string.IsNullOrEmpty(slammer.material)) eventParams.Add("material", slammer.material);
 
-		this.RecordEvent("clnSlammerTapped", newDevice1);
+		this.RecordEvent("clnSlammerTapped", eventParams);
 	}
 
 	public void RecordCollectionSlammerUnlocked(backend.GlobalData.Slammer slammer)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddCollectionInfo(newDevice1);
-		newDevice1.Add("setID", slammer.set_id);
-		newDevice1.Add("slammerID", slammer.slammer_id);
-		if (!string.IsNullOrEmpty(slammer.texture)) newDevice1.Add("texture", slammer.texture);
-		if (!string.IsNullOrEmpty(slammer.slammer_name)) newDevice1.Add("name", slammer.slammer_name);
-		if (!string.IsNullOrEmpty(slammer.material)) newDevice1.Add("material", slammer.material);
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddCollectionInfo(eventParams);
+		eventParams.Add("setID", slammer.set_id);
+		eventParams.Add("slammerID", slammer.slammer_id);
+		if (!string.IsNullOrEmpty(slammer.texture)) eventParams.Add("texture", slammer.texture);
+		if (!string.IsNullOrEmpty(slammer.slammer_name)) eventParams.Add("name", slammer.slammer_name);
+		if (!string.IsNullOrEmpty(slammer.material)) eventParams.Add("material", slammer.material);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("clnSlammerUnlocked", newDevice1);
+		this.RecordEvent("clnSlammerUnlocked", eventParams);
 	}
 
 	public void RecordCollectionSlammerEquipped(backend.GlobalData.Slammer slammer)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1.Add("setID", slammer.set_id);
-		newDevice1.Add("slammerID", slammer.slammer_id);
-		if (!string.IsNullOrEmpty(slammer.texture)) newDevice1.Add("texture", slammer.texture);
-		if (!string.IsNullOrEmpty(slammer.slammer_name)) newDevice1.Add("name", slammer.slammer_name);
-		if (!string.IsNullOrEmpty(slammer.material)) newDevice1.Add("material", slammer.material);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams.Add("setID", slammer.set_id);
+		eventParams.Add("slammerID", slammer.slammer_id);
+		if (!string.IsNullOrEmpty(slammer.texture)) eventParams.Add("texture", slammer.texture);
+		if (!string.IsNullOrEmpty(slammer.slammer_name)) eventParams.Add("name", slammer.slammer_name);
+		if (!string.IsNullOrEmpty(slammer.material)) eventParams.Add("material", slammer.material);
 
-		this.RecordEvent("clnSlammerEquipped", newDevice1);
+		this.RecordEvent("clnSlammerEquipped", eventParams);
 	}
 
 	public void RecordCollectionCapTapped(backend.GlobalData.Cap cap, bool capUnlocked)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("setID", cap.set_id);
-		newDevice1.Add("rarity", cap.rarity);
-		newDevice1.Add("capID", cap.cap_id);
-		newDevice1.Add("unlocked", capUnlocked);
-		if (!string.IsNullOrEmpty(cap.cap_name)) newDevice1.Add("name", cap.cap_name);
-		if (!string.IsNullOrEmpty(cap.texture_front)) newDevice1.Add("texture", cap.texture_front);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("setID", cap.set_id);
+		eventParams.Add("rarity", cap.rarity);
+		eventParams.Add("capID", cap.cap_id);
+		eventParams.Add("unlocked", capUnlocked);
+		if (!string.IsNullOrEmpty(cap.cap_name)) eventParams.Add("name", cap.cap_name);
+		if (!string.IsNullOrEmpty(cap.texture_front)) eventParams.Add("texture", cap.texture_front);
 
-		this.RecordEvent("clnCapTapped", newDevice1);
+		this.RecordEvent("clnCapTapped", eventParams);
 	}
 
 	public void RecordCollectionPageSwiped(int pageIndex)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1.Add("pageIndex", pageIndex);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams.Add("pageIndex", pageIndex);
 
-		this.RecordEvent("clnPageSwiped", newDevice1);
+		this.RecordEvent("clnPageSwiped", eventParams);
 	}
 
 	public void RecordCollectionSetSwiped(int pageIndex)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1.Add("pageIndex", pageIndex);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams.Add("pageIndex", pageIndex);
 
-		this.RecordEvent("clnSetSwiped", newDevice1);
+		this.RecordEvent("clnSetSwiped", eventParams);
 	}
 
 	public void RecordCollectionComingSoonShown()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
 
-		this.RecordEvent("clnComingSoonShown", newDevice1);
+		this.RecordEvent("clnComingSoonShown", eventParams);
 	}
 
 	public void RecordErrorPopupOpened(ErrorPopup.ErrorMessage errorMessage, bool needStart)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		if (!string.IsNullOrEmpty(errorMessage.Title)) newDevice1.Add("name", errorMessage.Title);
-		if (!string.IsNullOrEmpty(errorMessage.Message)) newDevice1.Add("note", errorMessage.Message);
-		newDevice1.Add("errorCode", errorMessage.ErrorCode);
-		newDevice1.Add("needRestart", needStart);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		if (!string.IsNullOrEmpty(errorMessage.Title)) eventParams.Add("name", errorMessage.Title);
+		if (!string.IsNullOrEmpty(errorMessage.Message)) eventParams.Add("note", errorMessage.Message);
+		eventParams.Add("errorCode", errorMessage.ErrorCode);
+		eventParams.Add("needRestart", needStart);
 
-		this.RecordEvent("errorPopupOpened", newDevice1);
+		this.RecordEvent("errorPopupOpened", eventParams);
 	}
 
 	public void RecordErrorPopupClosed(string reason, string action)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1.Add("reason", reason);
-		newDevice1.Add("action", action);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams.Add("reason", reason);
+		eventParams.Add("action", action);
 
-		this.RecordEvent("errorPopupClosed", newDevice1);
+		this.RecordEvent("errorPopupClosed", eventParams);
 	}
 
 	public void RecordSendFacebookInvite(string currentPopup)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddLocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddLocation(eventParams);
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("sendFacebookInvite", newDevice1);
+		this.RecordEvent("sendFacebookInvite", eventParams);
 	}
 
 	public void RecordCancelFacebookInvite(string currentPopup)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("cancelFacebookInvite", newDevice1);
+		this.RecordEvent("cancelFacebookInvite", eventParams);
 	}
 
 	public void RecordFacebookShareButtonTapped(string share, string currentPopup = null)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", share);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", share);
 
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("tapFacebookShare", newDevice1);
+		this.RecordEvent("tapFacebookShare", eventParams);
 	}
 
 	public void RecordFacebookShareStatus(string share, bool isSuccess, string currentPopup = null)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", share);
-		newDevice1.Add("isSuccess", isSuccess);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", share);
+		eventParams.Add("isSuccess", isSuccess);
 
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("facebookShareStatus", newDevice1);
+		this.RecordEvent("facebookShareStatus", eventParams);
 	}
 
 	public void RecordFollowUsButtonTapped(string name, string currentPopup = null)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", name);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", name);
 
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("followUsButtonTapped", newDevice1);
+		this.RecordEvent("followUsButtonTapped", eventParams);
 	}
 
 	public void RecordGoogleServicesLogin()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("googleServicesLogin", newDevice1);
+		this.RecordEvent("googleServicesLogin", eventParams);
 	}
 
 	public void RecordGoogleServicesLogout()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
+		Dictionary<string, object> eventParams = this.NewEventParams();
 
-		this.RecordEvent("googleServicesLogout", newDevice1);
+		this.RecordEvent("googleServicesLogout", eventParams);
 	}
 
 	public void RecordGoogleServicesShowAchievements()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
+		Dictionary<string, object> eventParams = this.NewEventParams();
 
-		this.RecordEvent("googleServicesShowAchievements", newDevice1);
+		this.RecordEvent("googleServicesShowAchievements", eventParams);
 	}
 
 	public void RecordGoogleServicesUnlockAchievement(string id)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", id);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", id);
 
-		this.RecordEvent("googleServicesUnlockAchievement", newDevice1);
+		this.RecordEvent("googleServicesUnlockAchievement", eventParams);
 	}
 
 	public void RecordGuestToNewFacebook()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("guestToNewFacebook", newDevice1);
+		this.RecordEvent("guestToNewFacebook", eventParams);
 	}
 
 	public void RecordIAPChooseProduct(string productId, float localPrice, string localCurrency)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1.Add("productID", productId);
-		newDevice1.Add("localPrice", localPrice);
-		newDevice1.Add("localCurrency", localCurrency);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams.Add("productID", productId);
+		eventParams.Add("localPrice", localPrice);
+		eventParams.Add("localCurrency", localCurrency);
 
-		this.RecordEvent("iapChooseProduct", newDevice1);
+		this.RecordEvent("iapChooseProduct", eventParams);
 	}
 
 	public void RecordIAPPurchased(string sessionStartTimestamp, string customSessionID, string transactionID, string productID, float localPrice, string localCurrency)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddCollectionInfo(newDevice1);
-		newDevice1.Add("orderID", transactionID);
-		newDevice1.Add("productID", productID);
-		newDevice1.Add("localPrice", localPrice);
-		newDevice1.Add("localCurrency", localCurrency);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddCollectionInfo(eventParams);
+		eventParams.Add("orderID", transactionID);
+		eventParams.Add("productID", productID);
+		eventParams.Add("localPrice", localPrice);
+		eventParams.Add("localCurrency", localCurrency);
 
-		if (!newDevice1.ContainsKey("customSessionID"))
+		if (!eventParams.ContainsKey("customSessionID"))
 		{
-			newDevice1.Add("customSessionID", customSessionID);
+			eventParams.Add("customSessionID", customSessionID);
 		}
 
-		if (!newDevice1.ContainsKey("sessionStartTimestamp"))
+		if (!eventParams.ContainsKey("sessionStartTimestamp"))
 		{
-			newDevice1.Add("sessionStartTimestamp", sessionStartTimestamp);
+			eventParams.Add("sessionStartTimestamp", sessionStartTimestamp);
 		}
 
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("iapPurchased", newDevice1);
+		this.RecordEvent("iapPurchased", eventParams);
 	}
 
 	public void RecordIAPFail(string productId, int errorCode)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1.Add("productID", productId);
-		newDevice1.Add("errorCode", errorCode);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams.Add("productID", productId);
+		eventParams.Add("errorCode", errorCode);
 
-		this.RecordEvent("iapFail", newDevice1);
+		this.RecordEvent("iapFail", eventParams);
 	}
 
 	public void RecordNewInstall()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
 
-		this.RecordEvent("newInstall", newDevice1);
+		this.RecordEvent("newInstall", eventParams);
 	}
 
 	public void RecordTapPackButton(backend.GlobalData.Kiosk product, bool enoughCurrency)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("productID", product.product_id);
-		newDevice1.Add("productType", product.pack_type);
-		newDevice1.Add("amount", product.pack_amount);
-		newDevice1.Add("priceCoin", product.price_coin);
-		newDevice1.Add("priceCoupon", product.price_coupon);
-		newDevice1.Add("enoughCurrency", enoughCurrency);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("productID", product.product_id);
+		eventParams.Add("productType", product.pack_type);
+		eventParams.Add("amount", product.pack_amount);
+		eventParams.Add("priceCoin", product.price_coin);
+		eventParams.Add("priceCoupon", product.price_coupon);
+		eventParams.Add("enoughCurrency", enoughCurrency);
 
-		this.RecordEvent("tapPackButton", newDevice1);
+		this.RecordEvent("tapPackButton", eventParams);
 	}
 
 	public void RecordPackInfoButtonTapped(string buttonName)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", buttonName);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", buttonName);
 
-		this.RecordEvent("packInfoButtonTapped", newDevice1);
+		this.RecordEvent("packInfoButtonTapped", eventParams);
 	}
 
 	public void RecordLocalPushScheduled(ATMLocalPush push)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1.Add("pushID", push.pushID);
-		newDevice1.Add("language", push.pushLanguage);
-		newDevice1.Add("scheduledLocalTimestamp", push.pushSetAt);
-		newDevice1.Add("triggeredLocalTimestamp", push.pushTriggerAt);
-		newDevice1.Add("timeOffset", push.pushTimeOffset);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams.Add("pushID", push.pushID);
+		eventParams.Add("language", push.pushLanguage);
+		eventParams.Add("scheduledLocalTimestamp", push.pushSetAt);
+		eventParams.Add("triggeredLocalTimestamp", push.pushTriggerAt);
+		eventParams.Add("timeOffset", push.pushTimeOffset);
 
 		if (!string.IsNullOrEmpty(push.pushTargetSpace))
 		{
-			newDevice1.Add("targetSpace", push.pushTargetSpace);
+			eventParams.Add("targetSpace", push.pushTargetSpace);
 		}
 
 		if (!string.IsNullOrEmpty(push.pushTargetPopup))
 		{
-			newDevice1.Add("targetPopup", push.pushTargetPopup);
+			eventParams.Add("targetPopup", push.pushTargetPopup);
 		}
 
-		this.RecordEvent("localPushScheduled", newDevice1);
+		this.RecordEvent("localPushScheduled", eventParams);
 	}
 
 	public void RecordLocalPushOpened(ATMLocalPush push, string pushOpenedTimestamp)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("pushID", push.pushID);
-		newDevice1.Add("language", push.pushLanguage);
-		newDevice1.Add("scheduledLocalTimestamp", push.pushSetAt);
-		newDevice1.Add("triggeredLocalTimestamp", push.pushTriggerAt);
-		newDevice1.Add("timeOffset", push.pushTimeOffset);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("pushID", push.pushID);
+		eventParams.Add("language", push.pushLanguage);
+		eventParams.Add("scheduledLocalTimestamp", push.pushSetAt);
+		eventParams.Add("triggeredLocalTimestamp", push.pushTriggerAt);
+		eventParams.Add("timeOffset", push.pushTimeOffset);
 
 		if (!string.IsNullOrEmpty(push.pushTargetSpace))
 		{
-			newDevice1.Add("targetSpace", push.pushTargetSpace);
+			eventParams.Add("targetSpace", push.pushTargetSpace);
 		}
 
 		if (!string.IsNullOrEmpty(push.pushTargetPopup))
 		{
-			newDevice1.Add("targetPopup", push.pushTargetPopup);
+			eventParams.Add("targetPopup", push.pushTargetPopup);
 		}
 
-		newDevice1.Add("openedLocalTimestamp", pushOpenedTimestamp);
+		eventParams.Add("openedLocalTimestamp", pushOpenedTimestamp);
 
-		this.RecordEvent("localPushOpened", newDevice1);
+		this.RecordEvent("localPushOpened", eventParams);
 	}
 
 	public void RecordLocalPushScheduleCancelled(ATMLocalPush push)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1.Add("pushID", push.pushID);
-		newDevice1.Add("language", push.pushLanguage);
-		newDevice1.Add("scheduledLocalTimestamp", push.pushSetAt);
-		newDevice1.Add("triggeredLocalTimestamp", push.pushTriggerAt);
-		newDevice1.Add("timeOffset", push.pushTimeOffset);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams.Add("pushID", push.pushID);
+		eventParams.Add("language", push.pushLanguage);
+		eventParams.Add("scheduledLocalTimestamp", push.pushSetAt);
+		eventParams.Add("triggeredLocalTimestamp", push.pushTriggerAt);
+		eventParams.Add("timeOffset", push.pushTimeOffset);
 
 		if (!string.IsNullOrEmpty(push.pushTargetSpace))
 		{
-			newDevice1.Add("targetSpace", push.pushTargetSpace);
+			eventParams.Add("targetSpace", push.pushTargetSpace);
 		}
 
 		if (!string.IsNullOrEmpty(push.pushTargetPopup))
 		{
-			newDevice1.Add("targetPopup", push.pushTargetPopup);
+			eventParams.Add("targetPopup", push.pushTargetPopup);
 		}
 
-		this.RecordEvent("localPushCancelled", newDevice1);
+		this.RecordEvent("localPushCancelled", eventParams);
 	}
 
 	public void RecordNewGuest()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddSoundStatus(newDevice1);
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddSoundStatus(eventParams);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("newGuest", newDevice1);
+		this.RecordEvent("newGuest", eventParams);
 	}
 
 	public void RecordNewFacebook(ATMFacebookProfile profile)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddSoundStatus(newDevice1);
-		newDevice1 = this.AddFacebookProfile(newDevice1, profile);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddSoundStatus(eventParams);
+		eventParams = this.AddFacebookProfile(eventParams, profile);
 
 		string facebookIDKey = "facebookID";
-		if (!newDevice1.ContainsKey(facebookIDKey))
+		if (!eventParams.ContainsKey(facebookIDKey))
 		{
-			newDevice1.Add(facebookIDKey, profile.Id);
+			eventParams.Add(facebookIDKey, profile.Id);
 		}
 		else
 		{
-			newDevice1[facebookIDKey] = profile.Id;
+			eventParams[facebookIDKey] = profile.Id;
 		}
 
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("newFacebook", newDevice1);
+		this.RecordEvent("newFacebook", eventParams);
 	}
 
 	public void RecordLoginGuest()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddSoundStatus(newDevice1);
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddSoundStatus(eventParams);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("loginGuest", newDevice1);
+		this.RecordEvent("loginGuest", eventParams);
 	}
 
 	public void RecordLoginFacebook(ATMFacebookProfile profile)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddDeviceInfo(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddSoundStatus(newDevice1);
-		newDevice1 = this.AddFacebookProfile(newDevice1, profile);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddDeviceInfo(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddSoundStatus(eventParams);
+		eventParams = this.AddFacebookProfile(eventParams, profile);
 
 		string facebookIDKey = "facebookID";
-		if (!newDevice1.ContainsKey(facebookIDKey))
+		if (!eventParams.ContainsKey(facebookIDKey))
 		{
-			newDevice1.Add(facebookIDKey, profile.Id);
+			eventParams.Add(facebookIDKey, profile.Id);
 		}
 		else
 		{
-			newDevice1[facebookIDKey] = profile.Id;
+			eventParams[facebookIDKey] = profile.Id;
 		}
 
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("loginFacebook", newDevice1);
+		this.RecordEvent("loginFacebook", eventParams);
 	}
 
 	public void RecordPopupOpened(string name)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1.Add("name", name);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams.Add("name", name);
 
-		this.RecordEvent("popupOpened", newDevice1);
+		this.RecordEvent("popupOpened", eventParams);
 	}
 
 	public void RecordPopupClosed(string name)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1.Add("name", name.Replace("(Clone)", string.Empty));
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams.Add("name", name.Replace("(Clone)", string.Empty));
 
-		this.RecordEvent("popupClosed", newDevice1);
+		this.RecordEvent("popupClosed", eventParams);
 	}
 
 	public void RecordRewardedVideoAdAvailability(string placementName, bool videoAdAvailable, bool placementAvailable)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", placementName);
-		newDevice1.Add("videoAdAvailable", videoAdAvailable);
-		newDevice1.Add("placementAvailable", placementAvailable);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", placementName);
+		eventParams.Add("videoAdAvailable", videoAdAvailable);
+		eventParams.Add("placementAvailable", placementAvailable);
 
-		this.RecordEvent("rwVDOAdAvailability", newDevice1);
+		this.RecordEvent("rwVDOAdAvailability", eventParams);
 	}
 
 	public void RecordRewardedVideoInitSuccess()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
 
-		this.RecordEvent("rwVDOAdInitSuccess", newDevice1);
+		this.RecordEvent("rwVDOAdInitSuccess", eventParams);
 	}
 
 	public void RecordRewardedVideoInitFail(int errorCode, string errorMessage, int code)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("errorCode", errorCode);
-		newDevice1.Add("note", errorMessage);
-		newDevice1.Add("code", code);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("errorCode", errorCode);
+		eventParams.Add("note", errorMessage);
+		eventParams.Add("code", code);
 
-		this.RecordEvent("rwVDOAdInitFail", newDevice1);
+		this.RecordEvent("rwVDOAdInitFail", eventParams);
 	}
 
 	public void RecordRewardedVideoAdViewOpened(string placementName)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", placementName);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", placementName);
 
-		this.RecordEvent("rwVDOAdViewOpened", newDevice1);
+		this.RecordEvent("rwVDOAdViewOpened", eventParams);
 	}
 
 	public void RecordRewardedVideoAdViewClosed(string placementName, long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", placementName);
-		newDevice1.Add("totalSec", totalSec);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", placementName);
+		eventParams.Add("totalSec", totalSec);
 
-		this.RecordEvent("rwVDOAdViewClosed", newDevice1);
+		this.RecordEvent("rwVDOAdViewClosed", eventParams);
 	}
 
 	public void RecordRewardedVideoAdRewarded(string placementName, string rewardName, int rewardAmount)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", placementName);
-		newDevice1.Add("rewardName", rewardName);
-		newDevice1.Add("rewardAmount", rewardAmount);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", placementName);
+		eventParams.Add("rewardName", rewardName);
+		eventParams.Add("rewardAmount", rewardAmount);
 
-		this.RecordEvent("rwVDOAdRewarded", newDevice1);
+		this.RecordEvent("rwVDOAdRewarded", eventParams);
 	}
 
 	public void RecordRewardedVideoAdButtonShown(string placementName, string rewardName, int rewardAmount)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", placementName);
-		newDevice1.Add("rewardName", rewardName);
-		newDevice1.Add("rewardAmount", rewardAmount);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", placementName);
+		eventParams.Add("rewardName", rewardName);
+		eventParams.Add("rewardAmount", rewardAmount);
 
-		this.RecordEvent("rwVDOAdButtonShown", newDevice1);
+		this.RecordEvent("rwVDOAdButtonShown", eventParams);
 	}
 
 	public void RecordRewardedVideoAdButtonTapped(string placementName, string rewardName, int rewardAmount)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", placementName);
-		newDevice1.Add("rewardName", rewardName);
-		newDevice1.Add("rewardAmount", rewardAmount);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", placementName);
+		eventParams.Add("rewardName", rewardName);
+		eventParams.Add("rewardAmount", rewardAmount);
 
-		this.RecordEvent("rwVDOAdButtonTapped", newDevice1);
+		this.RecordEvent("rwVDOAdButtonTapped", eventParams);
 	}
 
 	public void RecordSoloNoSlamAlert()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
 
-		this.RecordEvent("soloNoSlamAlert", newDevice1);
+		this.RecordEvent("soloNoSlamAlert", eventParams);
 	}
 
 	public void RecordSoloStackCreated(int stackSize, int[] raritiesAmount, int stackVal)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("stackSize", stackSize);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("stackSize", stackSize);
 
 		for (int i = 0; i < raritiesAmount.Length; i++)
 		{
-			newDevice1.Add(string.Format("r{0}Amount", i + 1), raritiesAmount[i]);
+			eventParams.Add(string.Format("r{0}Amount", i + 1), raritiesAmount[i]);
 		}
 
-		newDevice1.Add("stackVal", stackVal);
+		eventParams.Add("stackVal", stackVal);
 
-		this.RecordEvent("soloStackCreated", newDevice1);
+		this.RecordEvent("soloStackCreated", eventParams);
 	}
 
 	public void RecordSoloSlamUsed(GameplayStats.FlipDetail flipData, string slamResult, int stackBeforeSlam)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
 
 		backend.GlobalData.Slammer usedSlammer = GlobalDataManager.Data.GetSlammerBySlammerID(int.Parse(flipData.SlammerUsed));
-		newDevice1.Add("slammerID", usedSlammer.slammer_id);
-		if (!string.IsNullOrEmpty(usedSlammer.texture)) newDevice1.Add("texture", usedSlammer.texture);
-		if (!string.IsNullOrEmpty(usedSlammer.slammer_name)) newDevice1.Add("name", usedSlammer.slammer_name);
-		if (!string.IsNullOrEmpty(usedSlammer.material)) newDevice1.Add("material", usedSlammer.material);
+		eventParams.Add("slammerID", usedSlammer.slammer_id);
+		if (!string.IsNullOrEmpty(usedSlammer.texture)) eventParams.Add("texture", usedSlammer.texture);
+		if (!string.IsNullOrEmpty(usedSlammer.slammer_name)) eventParams.Add("name", usedSlammer.slammer_name);
+		if (!string.IsNullOrEmpty(usedSlammer.material)) eventParams.Add("material", usedSlammer.material);
 
-		newDevice1.Add("slammerAngle", flipData.SlamAngle);
-		newDevice1.Add("coins", flipData.CoinsEarned);
-		newDevice1.Add("xp", flipData.ExpEarned);
-		newDevice1.Add("coupons", 0);
-		newDevice1.Add("flippedCaps", flipData.PogsFlipped.Count);
-		newDevice1.Add("isPreFlip", flipData.IsPreFlip);
-		newDevice1.Add("slamResult", slamResult);
-		newDevice1.Add("stackBeforeSlam", stackBeforeSlam);
+		eventParams.Add("slammerAngle", flipData.SlamAngle);
+		eventParams.Add("coins", flipData.CoinsEarned);
+		eventParams.Add("xp", flipData.ExpEarned);
+		eventParams.Add("coupons", 0);
+		eventParams.Add("flippedCaps", flipData.PogsFlipped.Count);
+		eventParams.Add("isPreFlip", flipData.IsPreFlip);
+		eventParams.Add("slamResult", slamResult);
+		eventParams.Add("stackBeforeSlam", stackBeforeSlam);
 
-		this.RecordEvent("soloSlamUsed", newDevice1);
+		this.RecordEvent("soloSlamUsed", eventParams);
 	}
 
 	public void RecordSoloStackCleared(int stackSize, int stackVal, int usedSlams,
 		int missCount, int earnedCoins, int earnedXP, int earnedCoupons)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("coins", earnedCoins);
-		newDevice1.Add("xp", earnedXP);
-		newDevice1.Add("coupons", earnedCoupons);
-		newDevice1.Add("stackSize", stackSize);
-		newDevice1.Add("stackVal", stackVal);
-		newDevice1.Add("usedSlams", usedSlams);
-		newDevice1.Add("missCount", missCount);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("coins", earnedCoins);
+		eventParams.Add("xp", earnedXP);
+		eventParams.Add("coupons", earnedCoupons);
+		eventParams.Add("stackSize", stackSize);
+		eventParams.Add("stackVal", stackVal);
+		eventParams.Add("usedSlams", usedSlams);
+		eventParams.Add("missCount", missCount);
 
-		this.RecordEvent("soloStackCleared", newDevice1);
+		this.RecordEvent("soloStackCleared", eventParams);
 	}
 
 	public void RecordSoloStackClearedReward(int capsFlippedCoinBonus, int skillRatingCoinBonus, int firstDailyStackCoupons)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("capsFlippedCoins", capsFlippedCoinBonus);
-		newDevice1.Add("skillRatingCoins", skillRatingCoinBonus);
-		newDevice1.Add("firstDailyStackCoupons", firstDailyStackCoupons);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("capsFlippedCoins", capsFlippedCoinBonus);
+		eventParams.Add("skillRatingCoins", skillRatingCoinBonus);
+		eventParams.Add("firstDailyStackCoupons", firstDailyStackCoupons);
 
-		this.RecordEvent("soloStackClearedReward", newDevice1);
+		this.RecordEvent("soloStackClearedReward", eventParams);
 	}
 
 	public void RecordSpaceChanged()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1.Add("prevSpace", this.GetPreviousSpaceId());
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUILocation(eventParams);
+		eventParams.Add("prevSpace", this.GetPreviousSpaceId());
 
-		this.RecordEvent("spaceChanged", newDevice1);
+		this.RecordEvent("spaceChanged", eventParams);
 	}
 
 	public void RecordStoreOpened(string storeName)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1.Add("name", storeName);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams.Add("name", storeName);
 
-		this.RecordEvent("storeOpened", newDevice1);
+		this.RecordEvent("storeOpened", eventParams);
 	}
 
 	public void RecordToggleSound(string name, string currentPopup = null)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddSoundStatus(newDevice1);
-		newDevice1.Add("name", name);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddSoundStatus(eventParams);
+		eventParams.Add("name", name);
 
 		if (!string.IsNullOrEmpty(currentPopup))
 		{
-			newDevice1.Add("currentPopup", currentPopup);
+			eventParams.Add("currentPopup", currentPopup);
 		}
 
-		this.RecordEvent("toggleSound", newDevice1);
+		this.RecordEvent("toggleSound", eventParams);
 	}
 
 	public void RecordTutorialStart(string tutCode)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("tutCode", tutCode);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("tutCode", tutCode);
 
-		this.RecordEvent("tutorialStart", newDevice1);
+		this.RecordEvent("tutorialStart", eventParams);
 	}
 
 	public void RecordTutorialStepStart(string tutCode, string tutStep)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("tutCode", tutCode);
-		newDevice1.Add("tutStep", tutStep);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("tutCode", tutCode);
+		eventParams.Add("tutStep", tutStep);
 
-		this.RecordEvent("tutorialStepStart", newDevice1);
+		this.RecordEvent("tutorialStepStart", eventParams);
 	}
 
 	public void RecordTutorialStepComplete(string tutCode, string tutStep, long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("tutCode", tutCode);
-		newDevice1.Add("tutStep", tutStep);
-		newDevice1.Add("totalSec", totalSec);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("tutCode", tutCode);
+		eventParams.Add("tutStep", tutStep);
+		eventParams.Add("totalSec", totalSec);
 
-		this.RecordEvent("tutorialStepComplete", newDevice1);
+		this.RecordEvent("tutorialStepComplete", eventParams);
 	}
 
 	public void RecordTutorialStepLeave(string tutCode, string tutStep)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("tutCode", tutCode);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("tutCode", tutCode);
 
 		if (!string.IsNullOrEmpty(tutStep))
 		{
-			newDevice1.Add("tutStep", tutStep);
+			eventParams.Add("tutStep", tutStep);
 		}
 
-		this.RecordEvent("tutorialStepLeave", newDevice1);
+		this.RecordEvent("tutorialStepLeave", eventParams);
 	}
 
 	public void RecordTutorialComplete(string tutCode)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("tutCode", tutCode);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("tutCode", tutCode);
 
-		this.RecordEvent("tutorialComplete", newDevice1);
+		this.RecordEvent("tutorialComplete", eventParams);
 	}
 
 	public void RecordUnlockTier()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddCollectionInfo(newDevice1);
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddCollectionInfo(eventParams);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("unlockTier", newDevice1);
+		this.RecordEvent("unlockTier", eventParams);
 	}
 
 	public void RecordUnlockLevel()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1 = this.AddCollectionInfo(newDevice1);
-		newDevice1 = this.AddUserCreatedTimestamp(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams = this.AddCollectionInfo(eventParams);
+		eventParams = this.AddUserCreatedTimestamp(eventParams);
 
-		this.RecordEvent("unlockLevel", newDevice1);
+		this.RecordEvent("unlockLevel", eventParams);
 	}
 
 	public void RecordChallengeTauntEmoticonReceive(string matchId, string emoticonName)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", emoticonName);
-		newDevice1.Add("matchID", matchId);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", emoticonName);
+		eventParams.Add("matchID", matchId);
 
-		this.RecordEvent("challengeTauntEmoticonReceive", newDevice1);
+		this.RecordEvent("challengeTauntEmoticonReceive", eventParams);
 	}
 
 	public void RecordChallengeTauntEmoticonSubmit(string matchId, string emoticonName, int attemptTapChat)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("name", emoticonName);
-		newDevice1.Add("matchID", matchId);
-		newDevice1.Add("attempts", attemptTapChat);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("name", emoticonName);
+		eventParams.Add("matchID", matchId);
+		eventParams.Add("attempts", attemptTapChat);
 
-		this.RecordEvent("challengeTauntEmoticonSubmit", newDevice1);
+		this.RecordEvent("challengeTauntEmoticonSubmit", eventParams);
 	}
 
 	public void RecordChallengeTapBattleNowButton(int[] currentRarities, string streetId, int availableStreetCount)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
 		for (int i = 0; i < currentRarities.Length; i++)
 		{
-			newDevice1.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
+			eventParams.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
 		}
-		newDevice1.Add("streetID", streetId);
-		newDevice1.Add("availableStreetCount", availableStreetCount);
+		eventParams.Add("streetID", streetId);
+		eventParams.Add("availableStreetCount", availableStreetCount);
 
-		this.RecordEvent("challengeTapBattleNowButton", newDevice1);
+		this.RecordEvent("challengeTapBattleNowButton", eventParams);
 	}
 
 	public void RecordChallengeCancelSentInvitation(int[] currentRarities, string streetId, int availableStreetCount)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
 		for (int i = 0; i < currentRarities.Length; i++)
 		{
-			newDevice1.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
+			eventParams.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
 		}
-		newDevice1.Add("streetID", streetId);
-		newDevice1.Add("availableStreetCount", availableStreetCount);
+		eventParams.Add("streetID", streetId);
+		eventParams.Add("availableStreetCount", availableStreetCount);
 
-		this.RecordEvent("challengeCancelSentInvitation", newDevice1);
+		this.RecordEvent("challengeCancelSentInvitation", eventParams);
 	}
 
 	public void RecordChallengeReceiveInvitation(int[] currentRarities, string streetId, string inviterId)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
 		for (int i = 0; i < currentRarities.Length; i++)
 		{
-			newDevice1.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
+			eventParams.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
 		}
-		newDevice1.Add("streetID", streetId);
-		newDevice1.Add("inviterID", inviterId);
+		eventParams.Add("streetID", streetId);
+		eventParams.Add("inviterID", inviterId);
 
-		this.RecordEvent("challengeReceiveInvitation", newDevice1);
+		this.RecordEvent("challengeReceiveInvitation", eventParams);
 	}
 
 	public void RecordChallengeAcceptInvitation(int[] currentRarities, string streetId, string inviterId)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
 		for (int i = 0; i < currentRarities.Length; i++)
 		{
-			newDevice1.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
+			eventParams.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
 		}
-		newDevice1.Add("streetID", streetId);
-		newDevice1.Add("inviterID", inviterId);
+		eventParams.Add("streetID", streetId);
+		eventParams.Add("inviterID", inviterId);
 
-		this.RecordEvent("challengeAcceptInvitation", newDevice1);
+		this.RecordEvent("challengeAcceptInvitation", eventParams);
 	}
 
 	public void RecordChallengeDeclineInvitation(int[] currentRarities, string streetId, string inviterId, string reason)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
 		for (int i = 0; i < currentRarities.Length; i++)
 		{
-			newDevice1.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
+			eventParams.Add(string.Format("r{0}Amount", i + 1), currentRarities[i]);
 		}
-		newDevice1.Add("streetID", streetId);
-		newDevice1.Add("inviterID", inviterId);
-		newDevice1.Add("reason", reason);
+		eventParams.Add("streetID", streetId);
+		eventParams.Add("inviterID", inviterId);
+		eventParams.Add("reason", reason);
 
-		this.RecordEvent("challengeDeclineInvitation", newDevice1);
+		this.RecordEvent("challengeDeclineInvitation", eventParams);
 	}
 
 	public void RecordChallengeCapsShuffled(int priceCoin)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("priceCoin", priceCoin);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("priceCoin", priceCoin);
 
-		this.RecordEvent("challengeCapsShuffled", newDevice1);
+		this.RecordEvent("challengeCapsShuffled", eventParams);
 	}
 
 	private Dictionary<string, object> AddChallengeSlammerDetail(int hostSlammerId, int clientSlammerId, Dictionary<string, object> param)
@@ -1893,330 +1893,330 @@ public class DDNAManager : MonoBehaviour
 
 	public void RecordChallengeMatchStart(ATMatchStart match)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("isHost", match.hostUserId == UserManager.Instance.User.PlayerID);
-		newDevice1.Add("matchID", match.matchId);
-		newDevice1.Add("streetID", match.streetId);
-		newDevice1.Add("hostUserID", match.hostUserId);
-		newDevice1.Add("hostLevel", match.hostLevel);
-		newDevice1.Add("hostTier", match.hostTier);
-		newDevice1.Add("clientUserID", match.clientUserId);
-		newDevice1.Add("clientLevel", match.clientLevel);
-		newDevice1.Add("clientTier", match.clientTier);
-		newDevice1 = this.AddChallengeSlammerDetail(int.Parse(match.hostSlammer), int.Parse(match.clientSlammer), newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("isHost", match.hostUserId == UserManager.Instance.User.PlayerID);
+		eventParams.Add("matchID", match.matchId);
+		eventParams.Add("streetID", match.streetId);
+		eventParams.Add("hostUserID", match.hostUserId);
+		eventParams.Add("hostLevel", match.hostLevel);
+		eventParams.Add("hostTier", match.hostTier);
+		eventParams.Add("clientUserID", match.clientUserId);
+		eventParams.Add("clientLevel", match.clientLevel);
+		eventParams.Add("clientTier", match.clientTier);
+		eventParams = this.AddChallengeSlammerDetail(int.Parse(match.hostSlammer), int.Parse(match.clientSlammer), eventParams);
 
-		this.RecordEvent("challengeMatchStart", newDevice1);
+		this.RecordEvent("challengeMatchStart", eventParams);
 	}
 
 	public void RecordChallengeMatchComplete(ATMatchEnd match, string hostResult, string clientResult, long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("isHost", match.hostUserId == UserManager.Instance.User.PlayerID);
-		newDevice1.Add("matchID", match.matchId);
-		newDevice1.Add("streetID", match.streetId);
-		newDevice1.Add("hostUserID", match.hostUserId);
-		newDevice1.Add("hostLevel", match.hostLevel);
-		newDevice1.Add("clientUserID", match.clientUserId);
-		newDevice1.Add("clientLevel", match.clientLevel);
-		newDevice1.Add("turns", match.turns);
-		newDevice1.Add("hostGainedXP", match.hostGainedXP);
-		newDevice1.Add("hostGotCaps", match.hostGotCaps);
-		newDevice1.Add("hostLostCaps", match.hostLostCaps);
-		newDevice1.Add("hostGotCapsVal", match.hostGotCapsVal);
-		newDevice1.Add("hostLostCapsVal", match.hostLostCapsVal);
-		newDevice1.Add("clientGainedXP", match.clientGainedXP);
-		newDevice1.Add("clientGotCaps", match.clientGotCaps);
-		newDevice1.Add("clientLostCaps", match.clientLostCaps);
-		newDevice1.Add("clientGotCapsVal", match.clientGotCapsVal);
-		newDevice1.Add("clientLostCapsVal", match.clientLostCapsVal);
-		newDevice1.Add("hostResult", hostResult);
-		newDevice1.Add("clientResult", clientResult);
-		newDevice1.Add("totalSec", totalSec);
-		newDevice1.Add("hostTier", match.hostTier);
-		newDevice1.Add("clientTier", match.clientTier);
-		newDevice1 = this.AddChallengeSlammerDetail(int.Parse(match.hostSlammer), int.Parse(match.clientSlammer), newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("isHost", match.hostUserId == UserManager.Instance.User.PlayerID);
+		eventParams.Add("matchID", match.matchId);
+		eventParams.Add("streetID", match.streetId);
+		eventParams.Add("hostUserID", match.hostUserId);
+		eventParams.Add("hostLevel", match.hostLevel);
+		eventParams.Add("clientUserID", match.clientUserId);
+		eventParams.Add("clientLevel", match.clientLevel);
+		eventParams.Add("turns", match.turns);
+		eventParams.Add("hostGainedXP", match.hostGainedXP);
+		eventParams.Add("hostGotCaps", match.hostGotCaps);
+		eventParams.Add("hostLostCaps", match.hostLostCaps);
+		eventParams.Add("hostGotCapsVal", match.hostGotCapsVal);
+		eventParams.Add("hostLostCapsVal", match.hostLostCapsVal);
+		eventParams.Add("clientGainedXP", match.clientGainedXP);
+		eventParams.Add("clientGotCaps", match.clientGotCaps);
+		eventParams.Add("clientLostCaps", match.clientLostCaps);
+		eventParams.Add("clientGotCapsVal", match.clientGotCapsVal);
+		eventParams.Add("clientLostCapsVal", match.clientLostCapsVal);
+		eventParams.Add("hostResult", hostResult);
+		eventParams.Add("clientResult", clientResult);
+		eventParams.Add("totalSec", totalSec);
+		eventParams.Add("hostTier", match.hostTier);
+		eventParams.Add("clientTier", match.clientTier);
+		eventParams = this.AddChallengeSlammerDetail(int.Parse(match.hostSlammer), int.Parse(match.clientSlammer), eventParams);
 
-		this.RecordEvent("challengeMatchComplete", newDevice1);
+		this.RecordEvent("challengeMatchComplete", eventParams);
 	}
 
 	public void RecordChallengeSlamUsed(string matchId, GameplayStats.FlipDetail flipData, string slamResult, int stackBeforeSlam)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("matchID", matchId);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("matchID", matchId);
 
 		backend.GlobalData.Slammer usedSlammer = GlobalDataManager.Data.GetSlammerBySlammerID(int.Parse(flipData.SlammerUsed));
-		newDevice1.Add("slammerID", usedSlammer.slammer_id);
-		if (!string.IsNullOrEmpty(usedSlammer.texture)) newDevice1.Add("texture", usedSlammer.texture);
-		if (!string.IsNullOrEmpty(usedSlammer.slammer_name)) newDevice1.Add("name", usedSlammer.slammer_name);
-		if (!string.IsNullOrEmpty(usedSlammer.material)) newDevice1.Add("material", usedSlammer.material);
+		eventParams.Add("slammerID", usedSlammer.slammer_id);
+		if (!string.IsNullOrEmpty(usedSlammer.texture)) eventParams.Add("texture", usedSlammer.texture);
+		if (!string.IsNullOrEmpty(usedSlammer.slammer_name)) eventParams.Add("name", usedSlammer.slammer_name);
+		if (!string.IsNullOrEmpty(usedSlammer.material)) eventParams.Add("material", usedSlammer.material);
 
-		newDevice1.Add("slammerAngle", flipData.SlamAngle);
-		newDevice1.Add("userScore", flipData.TotalScore);
-		newDevice1.Add("flippedCaps", flipData.PogsFlipped.Count);
-		newDevice1.Add("isPreFlip", flipData.IsPreFlip);
-		newDevice1.Add("slamResult", slamResult);
-		newDevice1.Add("stackBeforeSlam", stackBeforeSlam);
+		eventParams.Add("slammerAngle", flipData.SlamAngle);
+		eventParams.Add("userScore", flipData.TotalScore);
+		eventParams.Add("flippedCaps", flipData.PogsFlipped.Count);
+		eventParams.Add("isPreFlip", flipData.IsPreFlip);
+		eventParams.Add("slamResult", slamResult);
+		eventParams.Add("stackBeforeSlam", stackBeforeSlam);
 
-		this.RecordEvent("challengeSlamUsed", newDevice1);
+		this.RecordEvent("challengeSlamUsed", eventParams);
 	}
 
 	public void RecordChallengeOpponentLeaveMatch(ATMatchLeave match, string reason, long totalSec)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("isHost", match.isHost);
-		newDevice1.Add("matchID", match.matchId);
-		newDevice1.Add("streetID", match.streetId);
-		newDevice1.Add("turns", match.turns);
-		newDevice1.Add("opponentID", match.opponentUserId);
-		newDevice1.Add("opponentLevel", match.opponentLevel);
-		newDevice1.Add("opponentTier", match.opponentTier);
-		newDevice1.Add("reason", reason);
-		newDevice1.Add("totalSec", totalSec);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("isHost", match.isHost);
+		eventParams.Add("matchID", match.matchId);
+		eventParams.Add("streetID", match.streetId);
+		eventParams.Add("turns", match.turns);
+		eventParams.Add("opponentID", match.opponentUserId);
+		eventParams.Add("opponentLevel", match.opponentLevel);
+		eventParams.Add("opponentTier", match.opponentTier);
+		eventParams.Add("reason", reason);
+		eventParams.Add("totalSec", totalSec);
 
-		this.RecordEvent("challengeOpponentLeaveMatch", newDevice1);
+		this.RecordEvent("challengeOpponentLeaveMatch", eventParams);
 	}
 
 	public void RecordChallengeMatchReconnected(ATMatchStart match)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1.Add("isHost", match.hostUserId == UserManager.Instance.User.PlayerID);
-		newDevice1.Add("matchID", match.matchId);
-		newDevice1.Add("streetID", match.streetId);
-		newDevice1.Add("hostUserID", match.hostUserId);
-		newDevice1.Add("hostLevel", match.hostLevel);
-		newDevice1.Add("hostTier", match.hostTier);
-		newDevice1.Add("clientUserID", match.clientUserId);
-		newDevice1.Add("clientLevel", match.clientLevel);
-		newDevice1.Add("clientTier", match.clientTier);
-		newDevice1 = this.AddChallengeSlammerDetail(int.Parse(match.hostSlammer), int.Parse(match.clientSlammer), newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams.Add("isHost", match.hostUserId == UserManager.Instance.User.PlayerID);
+		eventParams.Add("matchID", match.matchId);
+		eventParams.Add("streetID", match.streetId);
+		eventParams.Add("hostUserID", match.hostUserId);
+		eventParams.Add("hostLevel", match.hostLevel);
+		eventParams.Add("hostTier", match.hostTier);
+		eventParams.Add("clientUserID", match.clientUserId);
+		eventParams.Add("clientLevel", match.clientLevel);
+		eventParams.Add("clientTier", match.clientTier);
+		eventParams = this.AddChallengeSlammerDetail(int.Parse(match.hostSlammer), int.Parse(match.clientSlammer), eventParams);
 
-		this.RecordEvent("challengeMatchReconnected", newDevice1);
+		this.RecordEvent("challengeMatchReconnected", eventParams);
 	}
 
 	public void RecordKioskOpened(string reason)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1.Add("reason", reason);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams.Add("reason", reason);
 
-		this.RecordEvent("kioskOpened", newDevice1);
+		this.RecordEvent("kioskOpened", eventParams);
 	}
 
 	public void RecordVerCheckNeedUpdateAlert()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
 
-		this.RecordEvent("verCheckNeedUpdateAlert", newDevice1);
+		this.RecordEvent("verCheckNeedUpdateAlert", eventParams);
 	}
 
 	public void RecordVerCheckMaintenanceBreakAlert()
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
 
-		this.RecordEvent("verCheckMaintenanceBreakAlert", newDevice1);
+		this.RecordEvent("verCheckMaintenanceBreakAlert", eventParams);
 	}
 
 	public void RecordVirtualCurrenciesEarned(int earnedCoins, int earnedSlams, int earnedCoupons, string reason)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1.Add("coins", earnedCoins);
-		newDevice1.Add("coupons", earnedCoupons);
-		newDevice1.Add("slams", earnedSlams);
-		newDevice1.Add("reason", reason);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams.Add("coins", earnedCoins);
+		eventParams.Add("coupons", earnedCoupons);
+		eventParams.Add("slams", earnedSlams);
+		eventParams.Add("reason", reason);
 
-		this.RecordEvent("virtualCurrenciesEarned", newDevice1);
+		this.RecordEvent("virtualCurrenciesEarned", eventParams);
 	}
 
 	public void RecordVirtualCurrenciesUsed(int usedCoins, int usedSlams, int usedCoupons, string reason)
 	{
-		Dictionary<string, object> newDevice1 = this.NewDeviceBasic();
-		newDevice1 = this.AddAFAttribution(newDevice1, false);
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddUserGameStats(newDevice1);
-		newDevice1 = this.AddLocation(newDevice1);
-		newDevice1 = this.AddUILocation(newDevice1);
-		newDevice1.Add("coins", usedCoins);
-		newDevice1.Add("coupons", usedCoupons);
-		newDevice1.Add("slams", usedSlams);
-		newDevice1.Add("reason", reason);
+		Dictionary<string, object> eventParams = this.NewEventParams();
+		eventParams = this.AddAFAttribution(eventParams, false);
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddUserGameStats(eventParams);
+		eventParams = this.AddLocation(eventParams);
+		eventParams = this.AddUILocation(eventParams);
+		eventParams.Add("coins", usedCoins);
+		eventParams.Add("coupons", usedCoupons);
+		eventParams.Add("slams", usedSlams);
+		eventParams.Add("reason", reason);
 		
-		this.RecordEvent("virtualCurrenciesUsed", newDevice1);
+		this.RecordEvent("virtualCurrenciesUsed", eventParams);
 	}
 
 	public void RecordLeaderboardViewed(long totalTimeSpentInSecond)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("totalSec", totalTimeSpentInSecond);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("totalSec", totalTimeSpentInSecond);
 
-		this.RecordEvent("leaderboardViewed", newDevice1);
+		this.RecordEvent("leaderboardViewed", eventParams);
 	}
 
 	public void RecordFreePackOpened()
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("name", "FreePackOpened");
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("name", "FreePackOpened");
 
-		this.RecordEvent("popupOpened", newDevice1);
+		this.RecordEvent("popupOpened", eventParams);
 	}
 
 	public void RecordPrizePackOpened()
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("name", "PrizePackOpened");
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("name", "PrizePackOpened");
 
-		this.RecordEvent("popupOpened", newDevice1);
+		this.RecordEvent("popupOpened", eventParams);
 	}
 
 	public void RecordMissionGotNew(int missionId, int missionSlot, string reason)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("missionID", missionId.ToString());
-		newDevice1.Add("missionSlot", missionSlot);
-		newDevice1.Add("reason", reason);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("missionID", missionId.ToString());
+		eventParams.Add("missionSlot", missionSlot);
+		eventParams.Add("reason", reason);
 
-		this.RecordEvent("missionGotNew", newDevice1);
+		this.RecordEvent("missionGotNew", eventParams);
 	}
 
 	public void RecordMissionClaimed(int missionId, int missionSlot, int coins, int coupons, int slams)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("missionID", missionId.ToString());
-		newDevice1.Add("missionSlot", missionSlot);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("missionID", missionId.ToString());
+		eventParams.Add("missionSlot", missionSlot);
 
-		if (coins > 0) newDevice1.Add("coins", coins);
-		if (coupons > 0) newDevice1.Add("coupons", coupons);
-		if (slams > 0) newDevice1.Add("slams", slams);
+		if (coins > 0) eventParams.Add("coins", coins);
+		if (coupons > 0) eventParams.Add("coupons", coupons);
+		if (slams > 0) eventParams.Add("slams", slams);
 
-		this.RecordEvent("missionClaimed", newDevice1);
+		this.RecordEvent("missionClaimed", eventParams);
 	}
 
 	public void RecordMissionChanged(int missionId, int missionSlot, int coins, int coupons, int slams, float progress)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("missionID", missionId.ToString());
-		newDevice1.Add("missionSlot", missionSlot);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("missionID", missionId.ToString());
+		eventParams.Add("missionSlot", missionSlot);
 
-		if (coins > 0) newDevice1.Add("coins", coins);
-		if (coupons > 0) newDevice1.Add("coupons", coupons);
-		if (slams > 0) newDevice1.Add("slams", slams);
+		if (coins > 0) eventParams.Add("coins", coins);
+		if (coupons > 0) eventParams.Add("coupons", coupons);
+		if (slams > 0) eventParams.Add("slams", slams);
 
-		newDevice1.Add("percentProgress", progress * 100f);
+		eventParams.Add("percentProgress", progress * 100f);
 
-		this.RecordEvent("missionChanged", newDevice1);
+		this.RecordEvent("missionChanged", eventParams);
 	}
 
 	public void RecordMissionSlotUnlocked(int missionSlot)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("missionSlot", missionSlot);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("missionSlot", missionSlot);
 
-		this.RecordEvent("missionSlotUnlocked", newDevice1);
+		this.RecordEvent("missionSlotUnlocked", eventParams);
 	}
 
 	public void RecordTrophyButtonTapped(bool hasNotification)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("hasNotification", hasNotification);
-		newDevice1.Add("name", "Trophy");
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("hasNotification", hasNotification);
+		eventParams.Add("name", "Trophy");
 
-		this.RecordEvent("buttonTapped", newDevice1);
+		this.RecordEvent("buttonTapped", eventParams);
 	}
 
 	public void RecordLeaderboardButtonTapped()
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("name", "Leaderboard");
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("name", "Leaderboard");
 
-		this.RecordEvent("buttonTapped", newDevice1);
+		this.RecordEvent("buttonTapped", eventParams);
 	}
 
 	public void RecordFBInviteFriends(int totalFriends, int slamReward)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("totalFriends", totalFriends);
-		newDevice1.Add("slams", slamReward);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("totalFriends", totalFriends);
+		eventParams.Add("slams", slamReward);
 		
-		this.RecordEvent("fbInviteFriends", newDevice1);
+		this.RecordEvent("fbInviteFriends", eventParams);
 	}
 
 	public void RecordReferralInstall(int coinsReward, string inviters)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("coins", coinsReward);
-		newDevice1.Add("note", inviters);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("coins", coinsReward);
+		eventParams.Add("note", inviters);
 
-		this.RecordEvent("fbReferralInstall", newDevice1);
+		this.RecordEvent("fbReferralInstall", eventParams);
 	}
 
 	public void RecordReferrerReward(int coinsReward)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("coins", coinsReward);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("coins", coinsReward);
 
-		this.RecordEvent("fbReferrerReward", newDevice1);
+		this.RecordEvent("fbReferrerReward", eventParams);
 	}
 
 	public void RecordChangeLanguage(string newLanguage)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1.Add("userLanguage", this.GetStringValue(ClientInfo.LanguageCode));
-		newDevice1.Add("userLocale", this.GetStringValue(ClientInfo.Locale));
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams.Add("userLanguage", this.GetStringValue(ClientInfo.LanguageCode));
+		eventParams.Add("userLocale", this.GetStringValue(ClientInfo.Locale));
 
 		ATMLocation data = ATManager.Instance.locationData;
-		newDevice1.Add("userCountryName", this.GetStringValue(data.CountryName));
+		eventParams.Add("userCountryName", this.GetStringValue(data.CountryName));
 
-		newDevice1.Add("gameLanguage", newLanguage);
+		eventParams.Add("gameLanguage", newLanguage);
 
-		this.RecordEvent("changeLanguage", newDevice1);
+		this.RecordEvent("changeLanguage", eventParams);
 	}
 
 	public void RecordRematchRespond(string streetId, string matchId, string reason, string note, int priceCoupon)
 	{
-		Dictionary<string, object> newDevice1 = this.CreateGenericParams();
-		newDevice1 = this.AddUserProgress(newDevice1);
-		newDevice1 = this.AddCollectionInfo(newDevice1);
-		newDevice1.Add("streetID", streetId);
-		newDevice1.Add("matchID", matchId);
-		newDevice1.Add("reason", reason);
-		newDevice1.Add("note", note);
+		Dictionary<string, object> eventParams = this.CreateGenericParams();
+		eventParams = this.AddUserProgress(eventParams);
+		eventParams = this.AddCollectionInfo(eventParams);
+		eventParams.Add("streetID", streetId);
+		eventParams.Add("matchID", matchId);
+		eventParams.Add("reason", reason);
+		eventParams.Add("note", note);
 		if (reason == "BuyCaps")
 		{
-			newDevice1.Add("priceCoupon", priceCoupon);
+			eventParams.Add("priceCoupon", priceCoupon);
 		}
 
-		this.RecordEvent("rematchRespond", newDevice1);
+		this.RecordEvent("rematchRespond", eventParams);
 	}
 }
