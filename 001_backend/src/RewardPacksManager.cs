@@ -230,7 +230,7 @@ public class RewardPacksManager : MonoBehaviour
     float CalculateRemainingTime(double serverTimeInSeconds, double localTimeInSeconds, double secondsPerRefill, double lastRefillTimeInSeconds)
     {
         double timeElapsedSinceRequest = Time.unscaledTime - localTimeInSeconds;
-        double timeElapsedSinceLastRequest = serverTimeInSeconds - lastRefillTimeInSeconds; ;
+        double timeElapsedSinceLastRequest = serverTimeInSeconds - lastRefillTimeInSeconds;
         double remainingTime = secondsPerRefill - (timeElapsedSinceRequest + timeElapsedSinceLastRequest);
         return (float)remainingTime;
     }
@@ -240,8 +240,7 @@ public class RewardPacksManager : MonoBehaviour
         RewardPacksData data = UserManager.Instance.User.LastRewardPacksData;
         // The server time is divided before the cast. If ServerTimeMS is an integer, its fraction
         // of a second is dropped, but the claim time keeps its fraction.
-        float remainingTime = CalculateRemainingTime((double)(data.ServerTimeMS / 1000), (double)data.LocalTime, secondsPerRefill, ((double)lastPackClaimTimeMS) / 1000.0);
-        return remainingTime; 
+        return CalculateRemainingTime((double)(data.ServerTimeMS / 1000), (double)data.LocalTime, secondsPerRefill, lastPackClaimTimeMS / 1000.0);
     }
 
 	public void SetRemainingTime(float remainingTime, int secondsPerRefill, RefillTimeUpdator reillTimeUpdator)

@@ -217,7 +217,7 @@ namespace backend
             // otherwise it is 601. HandleFatalError destroys this component, so this fires once.
             if (disconnected)
             {
-                HandleFatalError(!sessionTimeouted ? 601 : 600);
+                HandleFatalError(!sessionTimeouted ? ErrorCodes.DISCONNECTED_FROM_SERVER : ErrorCodes.SESSION_TIMEOUT);
                 return;
             }
 
@@ -248,11 +248,11 @@ namespace backend
                         if (gotWelcomeMessage) // Stage 2
                         {
                             UserManager.Instance.ForceLogoutNextSession();
-                            HandleFatalError(603);
+                            HandleFatalError(ErrorCodes.CONNECTION_SEVERED);
                         }
                         else // Stage 1
                         {
-                            HandleFatalError(602);
+                            HandleFatalError(ErrorCodes.CONNECTION_TIMEOUT);
                         }
                     }
                 }
@@ -397,15 +397,15 @@ namespace backend
         /// </summary>
         private static readonly HashSet<int> fatalErrors = new HashSet<int>
         {
-            520,
-            593,
-            542,
-            601,
-            600,
-            602,
-            610,
-            603,
-            771
+            ErrorCodes.DOUBLE_LOGIN,
+            ErrorCodes.FORCE_UPDATE,
+            ErrorCodes.MAINTENANCE_MODE,
+            ErrorCodes.DISCONNECTED_FROM_SERVER,
+            ErrorCodes.SESSION_TIMEOUT,
+            ErrorCodes.CONNECTION_TIMEOUT,
+            ErrorCodes.CUSTOM_FATAL_ERROR,
+            ErrorCodes.CONNECTION_SEVERED,
+            ErrorCodes.SERVER_SHUTTING_DOWN
         };
 
         private void OnMessageReceivedMain(Message message)

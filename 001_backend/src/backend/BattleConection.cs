@@ -238,7 +238,7 @@ namespace backend
             }
 
             // Integer division truncates: 40 and 45 give 42.
-            return (int)sum / list.Count;
+            return sum / list.Count;
         }
     }
 
