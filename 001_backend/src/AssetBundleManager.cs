@@ -305,7 +305,7 @@ public class AssetBundleManager : MonoBehaviour
     private class ReferenceCounter
     {
         private readonly Dictionary<string, int> referenceCount = new Dictionary<string, int>();
-        private readonly Dictionary<string, string> assetNameLookup = new Dictionary<string, string>();
+        private readonly Dictionary<int, string> assetNameLookup = new Dictionary<int, string>();
         private readonly Dictionary<string, UnityEngine.Object> assetObjectLookup = new Dictionary<string, UnityEngine.Object>();
 
         public void Clear() {
@@ -321,7 +321,7 @@ public class AssetBundleManager : MonoBehaviour
         }
 
         public bool HasReference(UnityEngine.Object assetObject) {
-            return assetNameLookup.ContainsKey(assetObject.GetInstanceID().ToString());
+            return assetNameLookup.ContainsKey(assetObject.GetInstanceID());
         }
 
         public UnityEngine.Object GetObjectAndIncreaseReference(string assetName) {
@@ -335,12 +335,12 @@ public class AssetBundleManager : MonoBehaviour
             referenceCount[assetName] = 1;
             // Keyed by the loaded object's instance id, so loaded objects that share a name stay
             // apart.
-            assetNameLookup[assetObject.GetInstanceID().ToString()] = assetName;
+            assetNameLookup[assetObject.GetInstanceID()] = assetName;
             assetObjectLookup[assetName] = assetObject;
         }
 
         public int RemoveReference(UnityEngine.Object assetObject) {
-            var assetName = assetNameLookup[assetObject.GetInstanceID().ToString()];
+            var assetName = assetNameLookup[assetObject.GetInstanceID()];
             // No lower bound. Removing more often than loading takes the count below zero.
             referenceCount[assetName] -= 1;
 
