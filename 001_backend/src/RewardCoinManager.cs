@@ -59,10 +59,8 @@ public class RewardCoinManager : MonoBehaviour
     private string coinCollectedSoundId;
     private int[] coinSounds = { 18, 30, 35, 40, 45, 55 };
 
-    [HideInInspector]
     public bool IsSequence { get { return sequenceing > 0; } }
 
-    [HideInInspector]
     public bool IsAnimating { get { return animating > 0; } }
 
     void Start()

@@ -446,7 +446,6 @@ public class SoundManager : MonoBehaviour
         public float remainingLoopTime;
         [HideInInspector]
         public float fadeSpeed;
-        [HideInInspector]
         public bool isBGM => type != SoundType.SFX;
     }
 
