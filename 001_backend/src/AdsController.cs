@@ -46,7 +46,11 @@ public class AdsController : AbstractAdsController
 
     ~AdsController()
     {
-        instance = null;
+        // A controller replaced by Init leaves the shared instance to its successor.
+        if (instance == this)
+        {
+            instance = null;
+        }
     }
 
 

@@ -204,6 +204,16 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnAdsControllerReplacedByInitLeavesItsSuccessorInPlace()
+        {
+            AdsController.Init();
+            AdsController.Init();
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            Assert.NotNull(AbstractAdsController.GetInstance());
+        }
+
+        [Fact]
         public void PlacementErrorReplyLeavesTheVideoOff()
         {
             Server.FailNextAction = "placement_available";
