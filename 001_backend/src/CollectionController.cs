@@ -1000,12 +1000,11 @@ public class CollectionController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Compares against the last index including the coming-soon page, so when ShowComingSoonPage
-	/// is false this matches the last set page.
+	/// When ShowComingSoonPage is false no page is the coming-soon page.
 	/// </summary>
 	private bool IsComingSoonPage(int pageIndex)
 	{
-		return pageIndex == GetPageCount(true) - 1;
+		return pageIndex == ComingSoonPageIndex;
 	}
 
 	private int GetEnabledPogStackCount(List<PogStack> stacks)
@@ -1109,8 +1108,8 @@ public class CollectionController : MonoBehaviour
 
 	public void UpdateTotalNotificationCount()
 	{
-		// With no UserManager the previous count is kept and no update event is raised.
-		if (!backend.UserManager.Instance)
+		// With no UserManager or no user the previous count is kept and no update event is raised.
+		if (!backend.UserManager.Instance || backend.UserManager.Instance.User == null)
 			return;
 
 		int totalNotificationCount = 0;
@@ -1988,8 +1987,11 @@ public class CollectionController : MonoBehaviour
 			}
 			else
 			{
-				// On failure the unlock button comes back so the player can retry.
+				// On failure the unlock and close buttons and the swipe come back so the player can
+				// retry or leave.
 				UnlockSlammerButton.SetActive(true);
+				CloseButton.SetActive(true);
+				capPageController.Interactable = true;
 			}
 
 			AnimationBusy = false;

@@ -65,15 +65,27 @@ namespace Game.Tests
 
             StartGame();
             Until(() => LoggedIn && Sent("add_slammer") == 1, "the granted slammer");
+            string firstSlammer = User.SlammerID.ToString();
             OpenCollection();
             OpenFirstStack();
+
+            // A refused unlock leaves the stack to retry or close.
+            Server.FailNextAction = "unlock_slammer";
+            Server.FailNextWith = GameServer.Server.BadRequest;
+            Click("UnlockSlammerButton");
+            Until(() => Sent("unlock_slammer") == 1 && Shows("UnlockSlammerButton"), "the refused unlock");
+            Assert.True(CollectionController.Instance.CloseButton.activeSelf);
+            Assert.True(CollectionController.Instance.capPageController.Interactable);
+
             Click("UnlockSlammerButton");
             Until(() => Shows("EquipButton") && !CollectionController.Instance.IsSelectedStackAnimationBusy, "the unlocked slammer");
-            Assert.Equal(1, Sent("unlock_slammer"));
+            Assert.Equal(2, Sent("unlock_slammer"));
             Assert.Equal(2, User.Tier);
 
             Click("EquipButton");
-            Until(() => Server.GetPlayer(User.PlayerID).SlammerId.ToString() == set.SlammerId, "the equipped slammer");
+            Until(() => User.SlammerID.ToString() == set.SlammerId, "the equipped slammer");
+            Assert.Equal(set.SlammerId, Server.GetPlayer(User.PlayerID).SlammerId.ToString());
+            Assert.Equal(backend.SlammerStatus.Available, User.GetSlammerStatus(firstSlammer));
 
             StartGame();
             Until(() => LoggedIn, "the log-in");

@@ -160,6 +160,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void TheHostsReadOfItsOpponentLeavesItsOwnPackClockAlone()
+        {
+            RegisterGuest();
+            UntilMainScreen();
+            float ownClock = User.LastRewardPacksData.LocalTime;
+            User opponent = null;
+
+            User.GetOpponent(User.PlayerID, o => opponent = o);
+            Until(() => opponent != null, "the opponent");
+            Assert.Equal(ownClock, User.LastRewardPacksData.LocalTime);
+            Assert.True(opponent.LastRewardPacksData.LocalTime > ownClock);
+        }
+
+        [Fact]
         public void ReconnectDataCountsEachFlippedCapAndDropsFlippedIdsFromTheStack()
         {
             JObject json = JObject.Parse("{\"match_state\":{\"a\":[\"1\",\"1\",\"2\"],\"b\":[\"3\",\"4\"]},"

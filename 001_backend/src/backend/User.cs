@@ -392,6 +392,10 @@ namespace backend
                     this.XP = Utils.ParseProperty(res.JsonData, "xp", 0);
                     this.Level = Utils.ParseProperty(res.JsonData, "level", 0);
                 }
+                if (callback != null)
+                {
+                    callback();
+                }
             }));
         }
 
@@ -581,6 +585,12 @@ namespace backend
                     var res = response as ResponseRequest;
                     if (res != null)
                     {
+                        // The slammer equipped before is only unlocked now.
+                        Slammer previous;
+                        if (this.Slammers.TryGetValue(this.SlammerID.ToString(), out previous))
+                        {
+                            previous.Status = SlammerStatus.Available;
+                        }
                         this.SlammerID = int.Parse(slammerId);
                         this.Slammers[slammerId].Status = SlammerStatus.Equipped;
                         if (ATManager.Instance != null)
@@ -726,7 +736,7 @@ namespace backend
 				var res = response as ResponseRequest;
 				if (res != null)
 				{
-					this.LastRewardPacksData.LocalTime = Time.unscaledTime;
+					opponent.LastRewardPacksData.LocalTime = Time.unscaledTime;
 					callback(opponent);
 				}
 				else
