@@ -151,6 +151,7 @@ public class MissionPopup : BasePopup
 
     private bool videoAvailable;
     private Action playCallback;
+    private bool videoRewarded;
 
     public override void Start()
     {
@@ -165,6 +166,7 @@ public class MissionPopup : BasePopup
         // OnVideoAvailable.
         videoAvailable = AbstractAdsController.GetInstance().RegisterVideoAvailability(OnVideoAvailable);
         AbstractAdsController.GetInstance().RegisterVideoClosedEvent(OnVideoClosed);
+        SupersonicEvents.onRewardedVideoAdRewardedEvent += OnVideoRewarded;
 
         RefreshSlots();
     }
@@ -176,6 +178,7 @@ public class MissionPopup : BasePopup
     {
         AbstractAdsController.GetInstance().UnregisterVideoAvailability(OnVideoAvailable);
         AbstractAdsController.GetInstance().UnregisterVideoClosedEvent(OnVideoClosed);
+        SupersonicEvents.onRewardedVideoAdRewardedEvent -= OnVideoRewarded;
 
         base.ClosePopup();
 
@@ -280,15 +283,28 @@ public class MissionPopup : BasePopup
         RefreshSlots();
     }
 
+    private void OnVideoRewarded(SupersonicPlacement placement)
+    {
+        videoRewarded = true;
+    }
+
     /// <summary>
-    /// The callback is cleared after it runs, so a later close without PlayVideo does not run it
-    /// again. It runs on any close, whatever the video's outcome.
+    /// The callback is cleared after the close, so a later close without PlayVideo does not run it
+    /// again. It runs only for a video watched to its reward; otherwise the slots come back as
+    /// they were.
     /// </summary>
     private void OnVideoClosed()
     {
         if (playCallback != null)
         {
-            playCallback();
+            if (videoRewarded)
+            {
+                playCallback();
+            }
+            else
+            {
+                RefreshSlots();
+            }
             playCallback = null;
         }
     }
@@ -300,6 +316,7 @@ public class MissionPopup : BasePopup
     private void PlayVideo(Action finished)
     {
         playCallback = finished;
+        videoRewarded = false;
         Supersonic.Agent.showRewardedVideo("adsMissionChange");
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Supersonic (ironSource) rewarded-video Unity plugin (Supersonic): plain; a video is always available, and showing one raises opened, rewarded ("Slams", 1) and closed at once.
+// Stand-in for the Supersonic (ironSource) rewarded-video Unity plugin (Supersonic): plain; a video is always available, and showing one raises opened, rewarded ("Slams", 1) and closed at once (only a test, through ClosedEarly, closes it unrewarded).
 using System;
 
 public interface SupersonicIAgent
@@ -29,10 +29,16 @@ public class Supersonic : SupersonicIAgent
         return new SupersonicPlacement(placementName, "Slams", 1);
     }
 
+    // The person closes the video before its end, so it is not rewarded.
+    internal static bool ClosedEarly;
+
     public void showRewardedVideo(string placementName)
     {
         SupersonicEvents.RaiseOpened();
-        SupersonicEvents.RaiseRewarded(getPlacementInfo(placementName));
+        if (!ClosedEarly)
+        {
+            SupersonicEvents.RaiseRewarded(getPlacementInfo(placementName));
+        }
         SupersonicEvents.RaiseClosed();
     }
 }

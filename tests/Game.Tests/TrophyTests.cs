@@ -14,6 +14,7 @@ namespace Game.Tests
     {
         public override void Dispose()
         {
+            Supersonic.ClosedEarly = false;
             PlayGamesPlatform.Instance.SignOut();
             Environment.SetEnvironmentVariable("GPG_USER_ID", null);
             base.Dispose();
@@ -43,6 +44,25 @@ namespace Game.Tests
             Until(() => User.Coins == coins + 100, "the mission's reward");
             Assert.Equal(coins + 100, ServerPlayer.Coins);
             Assert.DoesNotContain(ServerPlayer.Missions, slot => slot.MissionId == 1);
+        }
+
+        [Fact]
+        public void LockedSlotOpensOnlyForAVideoWatchedToItsEnd()
+        {
+            RegisterGuest();
+            OpenTrophySpace();
+            Click("MissionsButton");
+            Until(() => Shows("WatchButton3"), "the locked slot");
+
+            Supersonic.ClosedEarly = true;
+            Click("WatchButton3");
+            Click("WatchButton3");
+            Assert.Equal(0, Sent("unlock_mission"));
+
+            Supersonic.ClosedEarly = false;
+            Click("WatchButton3");
+            Until(() => Shows("ChangeButton3"), "the unlocked slot");
+            Assert.Equal(1, Sent("unlock_mission"));
         }
 
         [Fact]
