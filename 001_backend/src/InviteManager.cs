@@ -147,9 +147,17 @@ public class InviteManager : MonoBehaviour {
 								DeleteInviteRequest();
 								SaveCurrentFBInviteTime();
 							}
-							else if (ATManager.Instance != null)
+							else
 							{
-								ATManager.Instance.RecordCancelFbInvite(placementID);
+								// The friends are not paid for yet, so they can be invited again at once.
+								foreach (var fbId in filteredFriends)
+								{
+									PlayerPrefs.DeleteKey(GetFBFriendInvitedTimeKey(fbId));
+								}
+								if (ATManager.Instance != null)
+								{
+									ATManager.Instance.RecordCancelFbInvite(placementID);
+								}
 							}
 							if (OnFinished != null)
 							{
@@ -204,8 +212,9 @@ public class InviteManager : MonoBehaviour {
 
 	/// <summary>
 	/// Waits until a user exists and Facebook is logged in, plus 2 s. It then resends every 10 s
-	/// until the server reports success, and shows InviteSentPopup on that success. The stored key
-	/// is removed on the first reply, success or not, and later loops resend the in-memory string.
+	/// until the server reports success, and on that success starts the friends' cooldown and shows
+	/// InviteSentPopup. The stored key is removed on the first reply, success or not, and later
+	/// loops resend the in-memory string.
 	/// </summary>
 	IEnumerator CheckAndResendFailedFBInviteRoutine()
 	{
@@ -235,6 +244,12 @@ public class InviteManager : MonoBehaviour {
 					if (success)
 					{
 						Debug.Log("Successfully resend invite: " + receiverIDsString);
+						// The friends paid for start their cooldown now.
+						string nextTimeBinary = System.DateTime.Now.ToBinary().ToString();
+						foreach (var fbId in receiverList)
+						{
+							SaveFBFriendInvitedTime(fbId, nextTimeBinary);
+						}
 						ShowInviteSentPopup(GetTotalSlamReward(receiverList.Count));
 					}
 					waitingResult = false;

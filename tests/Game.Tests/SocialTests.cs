@@ -164,6 +164,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AFailedInviteCanBeSentAgainAtOnce()
+        {
+            RegisterFacebook("fb1", "f1:Bo");
+            Server.FailNextAction = "send_facebook_invite";
+            Server.FailNextWith = 500;
+            Assert.False(Invite());
+
+            Assert.True(Invite());
+            Assert.Equal(2, Sent("send_facebook_invite"));
+            Assert.Equal(15, ServerPlayer.Slams);
+        }
+
+        [Fact]
         public void AFailedInviteIsResentAtTheNextStartAndOnlyItsSuccessShowsInviteSentPopup()
         {
             RegisterFacebook("fb1", "f1:Bo");
@@ -180,6 +193,9 @@ namespace Game.Tests
             Until(() => Shows("InviteSentPopup(Clone)"), "the resend's success", 0.1f);
             Assert.Equal(3, Sent("send_facebook_invite"));
             Assert.Equal(15, ServerPlayer.Slams);
+            // The friend paid for is in the cooldown.
+            Assert.True(Invite());
+            Assert.Equal(3, Sent("send_facebook_invite"));
         }
 
         [Fact]
