@@ -23,5 +23,20 @@ namespace Game.Tests
             Assert.Equal(User.GlobalDataVersion, Server.DataVersion);
             Assert.NotEmpty(GlobalDataManager.Data.Caps);
         }
+
+        [Fact]
+        public void ACacheThatDoesNotParseIsDownloadedAgain()
+        {
+            RegisterGuest();
+            string cache = Config.LocalDataDirPath + "/GlobalData.json";
+            Utils.WriteTextFile(cache, "not the game data", Config.LocalDataEncryptionPasswd);
+
+            StartGame();
+            Until(() => LoggedIn, "the saved guest's log-in");
+
+            Assert.Equal(2, Sent("get_global_data"));
+            Assert.NotEmpty(GlobalDataManager.Data.Caps);
+            Assert.Contains("game_config", Utils.DecompressGzip(Utils.ReadTextFile(cache, Config.LocalDataEncryptionPasswd)));
+        }
     }
 }

@@ -49,11 +49,13 @@ namespace backend
         /// <summary>
         /// The version check runs two callbacks. The worker one loads the cached file when no
         /// download is needed, and the other either starts a download or calls fetched. Each
-        /// re-checks NeedDownloadGlobalData against the same server version.
+        /// re-checks NeedDownloadGlobalData against the same server version; a cached file that
+        /// does not parse is downloaded again.
         /// </summary>
         public void Initialize(Action fetched)
         {
             dbgCheck = false;
+            bool cacheLoaded = false;
 
             BackendService.Instance.SendRequest(new GetDataVersion(
                                                     (Response response) =>
@@ -62,7 +64,7 @@ namespace backend
                                                         if (httpResponse != null)
                                                         {
                                                             string serverVersion = httpResponse.JsonData["version"].ToString();
-                                                            if (NeedDownloadGlobalData(serverVersion))
+                                                            if (NeedDownloadGlobalData(serverVersion) || !cacheLoaded)
                                                             {
                                                                 DownloadGlobalData(serverVersion, fetched);
                                                             }
@@ -78,7 +80,7 @@ namespace backend
                                                         string serverVersion = httpResponse.JsonData["version"].ToString();
                                                         if (!NeedDownloadGlobalData(serverVersion))
                                                         {
-                                                            DeserializeGlobalData();
+                                                            cacheLoaded = DeserializeGlobalData();
                                                             dbgCheck = true;
                                                         }
                                                     }));
@@ -98,15 +100,16 @@ namespace backend
         private void DownloadGlobalData(string version, Action fetched)
         {
             dbgCheck = false;
+            bool parsed = false;
 
             BackendService.Instance.SendRequest(new GetGlobalData(new GetGlobalData.Params { dataVersion = version },
                                                                  (Response response) =>
                                                                  {
-                                                                     if (response is ResponseRequest)
+                                                                     if (response is ResponseRequest && parsed)
                                                                      {
                                                                          // The version is recorded only when the response is
-                                                                         // a ResponseRequest. Otherwise fetched is not called
-                                                                         // either.
+                                                                         // a ResponseRequest whose data parsed. Otherwise
+                                                                         // fetched is not called either.
                                                                          UserManager.Instance.User.GlobalDataVersion = version;
                                                                          fetched();
                                                                      }
@@ -115,15 +118,18 @@ namespace backend
                                                                 {
                                                                     ResponseRequest httpResponse = responseWorkerThread as ResponseRequest;
                                                                     // Only the "result" member of the reply is the
-                                                                    // configuration. It is parsed and then cached
-                                                                    // verbatim.
+                                                                    // configuration. It is parsed and, when it parses,
+                                                                    // cached verbatim.
                                                                     var result = JObject.Parse(httpResponse.RawData)["result"];
                                                                     string globalDataRaw = result.ToString();
-                                                                    ParseGlobalData(globalDataRaw);
+                                                                    parsed = ParseGlobalData(globalDataRaw);
                                                                     // The raw, possibly compressed text is cached, so
                                                                     // reading it back goes through the same
                                                                     // decompression step in ParseGlobalData.
-                                                                    SerializeGlobalData(globalDataRaw);
+                                                                    if (parsed)
+                                                                    {
+                                                                        SerializeGlobalData(globalDataRaw);
+                                                                    }
                                                                     dbgCheck = true;
                                                                 })
                                             );
@@ -134,7 +140,11 @@ namespace backend
             return Utils.ExistsFile(GlobalDataPath);
         }
 
-        private void ParseGlobalData(string globalDataRaw)
+        /// <summary>
+        /// False on a decompression or JSON error, after which data keeps its previous value, which
+        /// is null on a first run.
+        /// </summary>
+        private bool ParseGlobalData(string globalDataRaw)
         {
             try
             {
@@ -143,12 +153,12 @@ namespace backend
                 {
                     uncompressed = Utils.DecompressGzip(globalDataRaw);
                 }
-                // Any decompression or JSON error is swallowed, and data keeps its previous value,
-                // which is null on a first run.
                 data = JsonConvert.DeserializeObject<GlobalData>(uncompressed);
+                return data != null;
             }
             catch (Exception)
             {
+                return false;
             }
         }
 
@@ -157,16 +167,17 @@ namespace backend
             Utils.WriteTextFile(GlobalDataPath, raw, Config.LocalDataEncryptionPasswd);
         }
 
-        private void DeserializeGlobalData()
+        private bool DeserializeGlobalData()
         {
             // Must use the same password that SerializeGlobalData writes with.
             string globalDataString = Utils.ReadTextFile(GlobalDataPath, Config.LocalDataEncryptionPasswd);
             try
             {
-                ParseGlobalData(globalDataString);
+                return ParseGlobalData(globalDataString);
             }
             catch (Exception)
             {
+                return false;
             }
         }
     }
