@@ -478,12 +478,13 @@ namespace backend
             var message = Encoding.ASCII.GetString(readBuffer, 0, read);
             builder.Append(message);
 
-            // Only the latest chunk is tested, so complete lines stay buffered until a chunk ends
-            // with "\r\n". Example: "A\r\nB" then "C\r\n" yields "A" and "BC". The empty string
-            // after the final delimiter is skipped.
-            if (message.EndsWith(delimeter))
+            // Complete lines stay buffered until the buffered text ends with "\r\n", even when a
+            // read ended between its two characters. Example: "A\r\nB" then "C\r\n" yields "A" and
+            // "BC". The empty string after the final delimiter is skipped.
+            string buffered = builder.ToString();
+            if (buffered.EndsWith(delimeter))
             {
-                string[] messages = builder.ToString().Split(new[] { delimeter }, StringSplitOptions.None);
+                string[] messages = buffered.Split(new[] { delimeter }, StringSplitOptions.None);
 
                 foreach (string s in messages)
                 {
