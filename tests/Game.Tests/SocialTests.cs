@@ -154,23 +154,13 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void AFriendStillInTheCooldownIsNotPaidAgain()
-        {
-            RegisterFacebook("fb1", "f1:Bo");
-            Assert.True(Invite());
-            Assert.True(Invite());
-            Assert.Equal(1, Sent("send_facebook_invite"));
-            Assert.Equal(15, ServerPlayer.Slams);
-        }
-
-        [Fact]
-        public void AFailedInviteCanBeSentAgainAtOnce()
+        public void ARefusedInviteStartsNoCooldownAndAFriendInTheCooldownIsNotPaidAgain()
         {
             RegisterFacebook("fb1", "f1:Bo");
             Server.FailNextAction = "send_facebook_invite";
             Server.FailNextWith = 500;
             Assert.False(Invite());
-
+            Assert.True(Invite());
             Assert.True(Invite());
             Assert.Equal(2, Sent("send_facebook_invite"));
             Assert.Equal(15, ServerPlayer.Slams);
